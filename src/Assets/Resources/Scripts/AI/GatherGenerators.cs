@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Behave.Runtime;
+
+public class GatherGenerators : AgentAction, IActionClass
+{
+	/// <summary>
+	/// Allow this action to be forwarded
+	/// </summary>
+	/// Return TRUE to allow forwarding of this action, FALSE otherwise.
+	/// <param name="sender"></param>
+	
+	public bool OnForward(Tree sender)
+	{
+		return (true);
+	}
+	 
+	
+	/// <summary>
+	/// Initialize the action to tick
+	/// </summary>
+	/// Use sender.ActiveParameter to access all action parameters
+	/// <param name="sender"></param>
+	public BehaveResult Init(Tree sender)
+	{
+
+		return (BehaveResult.Success);
+	}
+
+    /// <summary>
+    /// Render the action.
+    /// </summary>
+    /// Interface to the agent, blackboard and signaler should be used to implement the action exec function.
+    /// </summary>
+    /// <returns></returns>
+    /// <c>Success</c> if successfully executed. <c>Failure</c> if failed.<c>Running</c> if still to be executed.<c>Cancel</c> to send cancel signal to the tree.
+    public BehaveResult Tick(Tree sender)
+    {
+        // My generators
+        List<IAIInterface> generatorMembers = new List<IAIInterface>();
+
+        // Check for an overlap with the given radius
+        Collider[] results = Physics.OverlapSphere(aiInterface.transform.position, sender.ActiveFloatParameter);
+
+        // Check our generators
+        for (int i = 0; i < results.Length; i++)
+        {
+            // Found another rigidbody
+            if (results[i].attachedRigidbody != null && results[i].attachedRigidbody.isKinematic && results[i].attachedRigidbody != aiInterface.rb)
+            {
+                // If it has my subname, store it
+                if (results[i].attachedRigidbody.name.ToLower().Contains("generator"))
+                {
+                    // Make this unattackable and store it
+                    MobAgent swarmMobAgent = results[i].attachedRigidbody.gameObject.GetComponent<MobAgent>();
+                    swarmMobAgent.aiInterface.hullMesh.GetComponent<Renderer>().enabled = false;
+                    swarmMobAgent.aiInterface.invincible = true;
+                    generatorMembers.Add(swarmMobAgent.aiInterface);
+                }
+            }
+        }
+
+        // Store generators
+        blackboard.Put(sender.ActiveStringParameter, generatorMembers);
+
+        // Success
+        return (BehaveResult.Success);
+    }
+	
+	/// <summary>
+	/// Reset the action. 
+	/// </summary>
+	/// This is used in non-reentrant behaviors to clean up data
+	/// <param name="sender"></param>
+	public void Reset(Tree sender)
+	{
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UnlockCampaignTile : UnlockTile 
+{
+    [SerializeField] private LangText _info;
+
+    protected override UnlockCat unlockCat { get { return UnlockCat.CAMPAIGN; } }
+
+    protected override void OnSetUnlockable(IUnlockable iul)
+    {
+        base.OnSetUnlockable(iul);
+        _info.Set(UnlockableName(iul), LangObjs.KEY_SHORTINFO);
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using Behave.Runtime;
+
+public class IncreaseFieldFloatBy : AgentAction, IActionClass {
+	#region IActionClass implementation
+	public bool OnForward (Behave.Runtime.Tree sender)
+	{
+		return true;
+	}
+	
+	public BehaveResult Init (Behave.Runtime.Tree sender)
+	{
+		return BehaveResult.Success;
+	}
+	
+	public BehaveResult Tick (Behave.Runtime.Tree sender)
+	{
+		float val;
+		blackboard.Fetch(sender.ActiveStringParameter, out val);
+		blackboard.Put(sender.ActiveStringParameter, val + sender.ActiveFloatParameter);
+		return BehaveResult.Success;
+	}
+	
+	public void Reset (Behave.Runtime.Tree sender)
+	{
+	}
+	#endregion
+	
+}

@@ -1,0 +1,28 @@
+using Behave.Runtime;
+
+
+public class RemoveField : AgentAction, IActionClass
+{
+	#region IActionClass implementation
+	public bool OnForward (Behave.Runtime.Tree sender)
+	{
+		return true;
+	}
+	
+	public BehaveResult Init (Behave.Runtime.Tree sender)
+	{
+		return BehaveResult.Success;
+	}
+	
+	public BehaveResult Tick (Behave.Runtime.Tree sender)
+	{
+		blackboard.RemoveAny(sender.ActiveStringParameter);
+		
+		return BehaveResult.Success;
+	}
+	
+	public void Reset (Behave.Runtime.Tree sender)
+	{
+	}
+	#endregion
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CraftingItemBtn : MonoBehaviour {
+	/* PROPERTIES */
+	public IModule_Mediator module;
+}

@@ -1,0 +1,4 @@
+public interface IMsgReceiver {
+	bool receiveMsgs { get ; set ; }
+	void OnReceiveMsg (string obj, string key, string[] fields);
+}

@@ -1,0 +1,5 @@
+public interface IRebindingDataService {
+	void Save ();
+	void SetData (string key, string xml);
+	string GetData (string key);
+}

@@ -1,0 +1,4 @@
+public interface ISettingWriter<T> {
+	T val { get; set; }
+	void Update ();
+}

@@ -1,0 +1,4 @@
+public interface IUnlockDataService {
+	void SetUnlocks (UnlockData data);
+	UnlockData GetUnlocks ();
+}

@@ -1,0 +1,5 @@
+public struct InputAxis {
+    public InputState posState;
+    public InputState negState;
+    public float val;
+}

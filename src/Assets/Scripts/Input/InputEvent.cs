@@ -1,0 +1,4 @@
+public struct InputEvent {
+    public InputState state;
+    public float dT;
+}

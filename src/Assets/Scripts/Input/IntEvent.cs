@@ -1,0 +1,5 @@
+public struct IntEvent {
+    public int oldValue;
+    public int newValue;
+    public int maxValue;
+}

@@ -1,0 +1,7 @@
+public enum InputState {
+    NONE,
+    STARTED,
+    ENDED,
+    ON,
+    OFF
+}

@@ -1,0 +1,9 @@
+public enum Language {
+	NONE,
+	EN,
+	FR,
+	RU,
+	DE,
+	IT,
+	ES,
+}

@@ -1,0 +1,5 @@
+public enum LightMode {
+    LOW,
+    MEDIUM,
+    FULL
+}

@@ -1,0 +1,8 @@
+public enum ModuleType {
+    NONE,
+    HULL,
+    ENGINE,
+    PRIMARY,
+    SECONDARY,
+    ITEM
+}

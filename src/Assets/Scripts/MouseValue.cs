@@ -1,0 +1,5 @@
+public struct MouseValue {
+	public float x;
+	public float y;
+	public float timestamp;
+}

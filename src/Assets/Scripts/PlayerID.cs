@@ -1,0 +1,8 @@
+public enum PlayerID {
+	NONE,
+	ONE,
+	TWO,
+	THREE,
+	FOUR,
+	AI
+}

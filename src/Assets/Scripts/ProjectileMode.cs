@@ -1,0 +1,8 @@
+public enum ProjectileMode {
+	NONE,
+	HITSCAN,
+	PATHRAY,
+	PATHSPHERE,
+	RIGID,
+	SPHERESCAN
+}

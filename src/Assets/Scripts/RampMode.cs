@@ -1,0 +1,5 @@
+public enum RampMode {
+    NONE,
+    QUAD,
+    EXP
+}

@@ -1,0 +1,6 @@
+public enum ReticleMode {
+	LOCKED,
+	FAST,
+	SLOW,
+	FIXED 
+}

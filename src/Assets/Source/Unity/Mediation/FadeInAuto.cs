@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class FadeInAuto : strange.extensions.mediation.impl.View
+{
+	[Inject] public FadeSignal fadeIn{get;set;}
+    
+	protected override void Start()
+	{
+        base.Start();
+
+		fadeIn.Dispatch(new FadeStage[]
+		{
+			new FadeStage(Color.black, Color.clear, 2f)
+		}, delegate(){}, true);
+	}
+}

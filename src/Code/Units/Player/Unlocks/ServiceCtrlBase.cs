@@ -1,0 +1,3 @@
+public class ServiceCtrlBaseExt : ServiceBaseExt{
+	protected const string FOLDER = "Control/";
+}

@@ -1,0 +1,4 @@
+public class ServiceSaveBaseExt : ServiceBaseExt{
+	protected override bool bson{ get{ return true; } }
+	protected const string FOLDER = "Save/";
+}

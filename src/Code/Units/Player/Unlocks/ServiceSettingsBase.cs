@@ -1,0 +1,3 @@
+public class ServiceSettingsBaseExt : ServiceBaseExt{
+	protected const string FOLDER = "Settings/";
+}

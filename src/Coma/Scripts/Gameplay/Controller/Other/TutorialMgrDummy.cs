@@ -1,0 +1,6 @@
+using strange.extensions.signal.impl;
+
+public class TutorialMgrDummy : TutorialMgr
+{
+	public override bool tutorial { get { return false; } }
+}

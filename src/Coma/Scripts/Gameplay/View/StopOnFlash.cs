@@ -1,0 +1,2 @@
+public class StopOnFlash : UnityEngine.MonoBehaviour {
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+using strange.extensions.signal.impl;
+
+public class QuitSignal : Signal<bool>
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+using strange.extensions.signal.impl;
+
+public class WinLevelSignal : Signal<IPlayer_Mediator>
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class OneCameraWorldCanvas : CameraWorldCanvas {
+	[SerializeField] private bool	_alignToCamera	= false;
+	[SerializeField] private bool	_smoothed		= false;
+}

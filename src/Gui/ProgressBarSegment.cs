@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ProgressBarSegment : MonoBehaviour {
+	public virtual void Switch(bool on) { }
+
+	public virtual Color col {
+		get; set;
+	}
+}

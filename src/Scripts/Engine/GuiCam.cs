@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GuiCam : MonoBehaviour {
+	void Start () {
+	}
+
+	void Update () {
+	}
+}

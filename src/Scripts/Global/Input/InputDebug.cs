@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InputDebug : MonoBehaviour
+{
+	public InputDebug()
+	{
+	}
+
+}

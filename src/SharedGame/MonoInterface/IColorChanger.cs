@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IColorChanger 
+{
+    void ChangeColor (Color newColor);
+}

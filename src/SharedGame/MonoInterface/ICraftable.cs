@@ -1,0 +1,7 @@
+using System.Collections.ObjectModel;
+
+public interface ICraftable {
+	
+	ReadOnlyCollection<IBlueprint> blueprints {get;}
+
+}

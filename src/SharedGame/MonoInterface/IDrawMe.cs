@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IDrawMe {
+
+	void Display(Rect boundingBox, int fontSize);
+	
+}

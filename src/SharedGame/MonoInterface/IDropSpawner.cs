@@ -1,0 +1,7 @@
+using strange.extensions.mediation.api;
+using UnityEngine;
+
+public interface IDropSpawner
+{
+	GameObject[] Drop (string drop, int num); 
+}

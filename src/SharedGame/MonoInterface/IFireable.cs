@@ -1,0 +1,4 @@
+public interface IFireable
+{
+    void OnFire(InputEvent evt);
+}

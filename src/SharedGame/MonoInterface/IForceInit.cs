@@ -1,0 +1,4 @@
+public interface IForceInit
+{
+	void ForceInit();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IGuiMenu : IGuiBase
+{
+    void SetupRebindingMenu (TELDANEX.RebindingMenu rm);
+}

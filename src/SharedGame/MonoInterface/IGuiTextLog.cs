@@ -1,0 +1,4 @@
+public interface IGuiTextLog : IGuiBase
+{
+	void Setup (TextLog log);
+}

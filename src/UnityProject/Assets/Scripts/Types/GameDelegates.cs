@@ -1,0 +1,3 @@
+public delegate void DamageCallback(DamageEvent damage, bool killed = false);
+
+public delegate void FadeEndCallback();
