@@ -4,7 +4,7 @@ using UnityEngine;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 
-public class Chassis_Mediator<TModel, TView> : Actor_Mediator<TModel, TView>, IChassis_Mediator
+public class Chassis_Mediator<TModel, TView> : Actor_Mediator<TModel, TView>, IChassis_Mediator, IDamageableBase, IDamagerBase
 	where TModel :  IChassis_Model
 	where TView : Chassis_View
 {

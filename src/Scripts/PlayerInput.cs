@@ -387,7 +387,7 @@ public class PlayerInput : InputReader {
 
                     if(!ctrlIsKB || !curIsKB) {
                         _ctrlMgr.SetController(activeController);
-                        _ctrlMgr.hudWeaponsLayout = ctrlIsKB ? HudWeaponsLayout.KB : HudWeaponsLayout.JOY;
+                        _ctrlMgr.hudWeaponsLayout = ctrlIsKB ? HudWeaponsLayout.MOUSE : HudWeaponsLayout.CONTROLLER;
                     }
                 }
             }

@@ -4,5 +4,6 @@ public enum ModuleType {
     ENGINE,
     PRIMARY,
     SECONDARY,
-    ITEM
+    ITEM,
+    ANY
 }

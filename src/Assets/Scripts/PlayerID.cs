@@ -4,5 +4,6 @@ public enum PlayerID {
 	TWO,
 	THREE,
 	FOUR,
-	AI
+	AI,
+	COOP
 }

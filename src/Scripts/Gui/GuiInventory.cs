@@ -764,11 +764,11 @@ public class GuiInventory : GuiBase, IGuiBase, IGuiInventory, IGuiOpenable {
 			_prim1Sel.onBtnClick.RemoveAllListeners();
 			_prim2Sel.onBtnClick.RemoveAllListeners();
 			_prim1Sel.onBtnClick.AddListener(() => {
-				equipModule.Dispatch(mod, 0);
+				equipModule.Dispatch(mod, 0, false);
 				Complete();
 			});
 			_prim2Sel.onBtnClick.AddListener(() => {
-				equipModule.Dispatch(mod, 1);
+				equipModule.Dispatch(mod, 1, false);
 				Complete();
 			});
 			// change state + select
@@ -782,11 +782,11 @@ public class GuiInventory : GuiBase, IGuiBase, IGuiInventory, IGuiOpenable {
 			_sec1Sel.onBtnClick.RemoveAllListeners();
 			_sec2Sel.onBtnClick.RemoveAllListeners();
 			_sec1Sel.onBtnClick.AddListener(() => {
-				equipModule.Dispatch(mod, 0);
+				equipModule.Dispatch(mod, 0, false);
 				Complete();
 			});
 			_sec2Sel.onBtnClick.AddListener(() => {
-				equipModule.Dispatch(mod, 1);
+				equipModule.Dispatch(mod, 1, false);
 				Complete();
 			});
 			// change state + select
@@ -794,11 +794,11 @@ public class GuiInventory : GuiBase, IGuiBase, IGuiInventory, IGuiOpenable {
 			state = InvGuiState.INV_SEC;
 		}
 		else if (mod.moduleType == ModuleType.HULL) {
-			equipHull.Dispatch(mod);
+			equipHull.Dispatch(mod, -1, false);
 			state = InvGuiState.NONE;
 		}
 		else {
-			equipModule.Dispatch(mod);
+			equipModule.Dispatch(mod, -1, false);
 			state = InvGuiState.NONE;
 		}
 	}
@@ -1062,7 +1062,7 @@ public class GuiInventory : GuiBase, IGuiBase, IGuiInventory, IGuiOpenable {
 	}
 
 	private IEnumerator SelectCraftDefaultDelayed() {
-		yield return Wait.eof;
+		yield return TELDANEX.Wait.eof;
 		if (!SelectPriority(_craftTileList)) {
 			if (!SelectPriority()) {
 				SelectLast();

@@ -63,7 +63,7 @@ public class HUDWepDisplay : View {
 						cache = new CachedWep();
 						cache.ammoLoc = new LangKeyData(kHudObj, "ammo_details", new string[] {
 						                                LangText.ToCompKey(kAmmoObj, Tools.ToString(_weapon.ammoType)), 
-						                                (_weapon.GetAmmoData().ammoSpec[_weapon.ammoType]*_weapon.ammoCostFactor).ToString(),
+						                                (_weapon.GetAmmoData(-1f).ammoSpec[_weapon.ammoType]*_weapon.ammoCostFactor).ToString(),
 						                                LangText.ToCompKey(kIconObj, Tools.ToString(_weapon.ammoType)) });
 						_mesh = (GameObject)Instantiate(value.mesh);
 						cache.mesh = _mesh;
@@ -91,7 +91,7 @@ public class HUDWepDisplay : View {
 	public void OnSwitchFireMode(FireMode mode) {
 		if(weapon != null) {
 			_ammoData[0] = LangText.ToCompKey(kAmmoObj, Tools.ToString(weapon.ammoType));
-			_ammoData[1] = (weapon.GetAmmoData().ammoSpec[weapon.ammoType]*weapon.ammoCostFactor).ToString();
+			_ammoData[1] = (weapon.GetAmmoData(-1f).ammoSpec[weapon.ammoType]*weapon.ammoCostFactor).ToString();
 			_ammoData[2] = LangText.ToCompKey(kIconObj, Tools.ToString(weapon.ammoType));
 			_ammo.Set(kHudObj, "ammo_details", _ammoData, string.Empty);
 		}

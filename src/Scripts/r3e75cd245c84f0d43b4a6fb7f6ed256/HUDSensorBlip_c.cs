@@ -50,18 +50,18 @@ public class HUDSensorBlip : MonoBehaviour {
 		while(t < _attackTime) {
 			_transform.localScale = Vector3.Lerp(_initScale * _startScale, _initScale, t/_attackTime);
 			t += Time.fixedDeltaTime;
-			yield return Wait.fu;
+			yield return TELDANEX.Wait.fu;
 		}
 		t = 0;
 		while(t < _susTime) {
 			t += Time.fixedDeltaTime;
-			yield return Wait.fu;
+			yield return TELDANEX.Wait.fu;
 		}
 		t = 0;
 		while(t < _releaseTime) {
 			_mat.color = Color.Lerp(_initCol, _endCol, t/_releaseTime);
 			t += Time.fixedDeltaTime;
-			yield return Wait.fu;
+			yield return TELDANEX.Wait.fu;
 		}
 		gameObject.SetActive(false);
 		_pool.Add(this);

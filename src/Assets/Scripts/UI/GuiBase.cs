@@ -185,7 +185,7 @@ public class GuiBase : View, IGuiBase, IGuiOpenable
 
     IEnumerator GroupHack()
     {
-        yield return Wait.eof;
+        yield return TELDANEX.Wait.eof;
         if (_switchAlpha)
         {
             foreach (var cg in _canvasGroups)
@@ -408,7 +408,7 @@ public class GuiBase : View, IGuiBase, IGuiOpenable
         int i = 0;
         while (i < frames)
         {
-            yield return Wait.eof;
+            yield return TELDANEX.Wait.eof;
             i++;
         }
         Select(go);
@@ -419,7 +419,7 @@ public class GuiBase : View, IGuiBase, IGuiOpenable
         int i = 0;
         while (i < frames)
         {
-            yield return Wait.eof;
+            yield return TELDANEX.Wait.eof;
             i++;
         }
         Select(uii);

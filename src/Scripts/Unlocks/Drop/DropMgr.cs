@@ -11,7 +11,7 @@ public class DropMgr : PoolMgrBase<DropPool, DropData, DropPool.DropType>, IDrop
         set {
             _spawners = new Dictionary<DropPool.DropType, IDropSpawner>();
             foreach( DropPool.DropType dt in Enum.GetValues( typeof( DropPool.DropType ) ) ) {
-                if( dt == DropPool.DropType.NONE ) {
+                if( dt == DropPool.DropType.SUBPOOL ) {
                     continue;
                 };
                 _spawners.Add( dt, value.GetInstance<IDropSpawner>( dt ) );
@@ -25,7 +25,7 @@ public class DropMgr : PoolMgrBase<DropPool, DropData, DropPool.DropType>, IDrop
     private Dictionary<DropPool.DropType, IDropSpawner> _spawners;
 
     protected override bool IsLocked( DropData td ) {
-        return ( td.type != DropPool.DropType.NONE && td.type != DropPool.DropType.NANITES && td.type != DropPool.DropType.AMMO && td.type != DropPool.DropType.HP && !unlockMgr.IsUnlocked( UnlockCat.MODULE, td.guid ) );
+        return ( td.type != DropPool.DropType.SUBPOOL && td.type != DropPool.DropType.NANITES && td.type != DropPool.DropType.AMMO && td.type != DropPool.DropType.HP && !unlockMgr.IsUnlocked( UnlockCat.MODULE, td.guid ) );
     }
 
     public List<GameObject> Drop( DropPoolName pool ) {
@@ -37,7 +37,7 @@ public class DropMgr : PoolMgrBase<DropPool, DropData, DropPool.DropType>, IDrop
         List<GameObject> drops = new List<GameObject>();
         List<DropData> rolled = _pools[ pool ].Roll( _levelFlatness.val );
         foreach( DropData dat in rolled ) {
-            if( dat.type == DropPool.DropType.NONE ) {
+            if( dat.type == DropPool.DropType.SUBPOOL ) {
                 var vals = Drop( dat.name );
                 foreach( GameObject g in vals ) {
                     drops.Add( g );

@@ -311,7 +311,7 @@ public class GuiHud : GuiBase, IGuiHud, IGuiOpenable, IMsgReceiver {
         med.onPickupItemFail.AddListener(OnPickupItemFail);
 
         //init perkadds
-        int nanis = mod.totalNanites;
+        int nanis = ((IPlayer_Model)mod).totalNanites;
         levelMgr.PerkBounds(nanis, out _prevPerkBound, out _nextPerkBound);
         _nanitesBar.val = nanis - _prevPerkBound;
         _nanitesBar.max = _nextPerkBound - _prevPerkBound;
@@ -427,7 +427,7 @@ public class GuiHud : GuiBase, IGuiHud, IGuiOpenable, IMsgReceiver {
             }
         }
         if(ammo.ammoType == AmmoType.NANITES && expender != null && expender.chassisModel != null) {
-            int nanis = expender.chassisModel.totalNanites;
+            int nanis = ((IPlayer_Model)expender.chassisModel).totalNanites;
             if(nanis > _nextPerkBound) {
                 levelMgr.PerkBounds(nanis, out _prevPerkBound, out _nextPerkBound);
                 _nanitesBar.max = _nextPerkBound - _prevPerkBound;

@@ -4,14 +4,6 @@ using strange.extensions.signal.impl;
 using UnityEngine.Events;
 using UnityEngine.Assertions;
 
-public interface IModuleEngine_Mediator : ICraftable, IActor_Mediator {
-    float speed { get; }
-    float aVel { get; }
-    float boost { get; }
-    float boostCost { get; }
-    float ram { get; }
-}
-
 public class ModuleEngine_Mediator<TModel, TView> : Module_Mediator<TModel, TView>, IModuleEngine_Mediator, IDamager where TModel : IModuleEngine_Model where TView : ModuleEngine_View {
     #region Protected
     protected Signal<bool> _onOverheat = new Signal<bool>();

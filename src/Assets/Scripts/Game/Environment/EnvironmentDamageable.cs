@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum EnvironmentDamageableType
-{
-    CRYSTAL,
-    LAVA
-}
-
 public class EnvironmentDamageable : MonoBehaviour, IDamageableBase, IDamageable
 {
     public EnvironmentDamageableType damageableType;

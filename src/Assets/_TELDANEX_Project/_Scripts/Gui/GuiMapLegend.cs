@@ -9,7 +9,7 @@ public class GuiMapLegend : View
 {
 	const string LEVEL_FMT = "{0}::{1}::{2}";
 	bool _lastMapZoom = false;
-	[Inject(Settings.SInput.bMAP_ZOOM)]
+	[Inject(SInput.bMAP_ZOOM)]
 	public ISetting<Dictionary<PlayerID, bool>> _mapZoom { get; set; }
 
 	[Inject]

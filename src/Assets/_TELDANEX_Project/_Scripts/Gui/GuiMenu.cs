@@ -53,13 +53,13 @@ public class GuiMenu : GuiBase, IGuiMenu
 	[Inject]
 	public IGamePrefsMgr _gpMgr { get; set; }
 
-	[Inject(Settings.SGame.bTUTORIAL)]
+	[Inject(SGame.bTUTORIAL)]
 	public ISetting<bool> _tutorial { get; set; }
 
-	[Inject(Settings.SDifficulty.bALLOW_SAVE_ANYWHERE)]
+	[Inject(SDifficulty.bALLOW_SAVE_ANYWHERE)]
 	public ISetting<bool> _allowSave { get; set; }
 
-	[Inject(Settings.SGame.bWARN_BEFORE_QUIT_TO_MENU)]
+	[Inject(SGame.bWARN_BEFORE_QUIT_TO_MENU)]
 	public ISetting<bool> _warnBeforeQuitToMenu { get; set; }
 
 	[Inject]
@@ -360,7 +360,7 @@ public class GuiMenu : GuiBase, IGuiMenu
 
 	IEnumerator SwitchDelayedSelect(SubmenuBase menu)
 	{
-		yield return Wait.eof;
+		yield return TELDANEX.Wait.eof;
 
 		var toSel = menu.defaultElement;
 

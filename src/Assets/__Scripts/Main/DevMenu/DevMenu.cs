@@ -356,12 +356,12 @@ public class DevMenu : View
 
 	public void UI_TogglePosterise()
 	{		
-		togglePosteriseFX.Dispatch();
+		togglePosteriseFX.Dispatch(default(SignalDummy));
 	}
 	
 	public void UI_TogglePixel()
 	{
-		togglePixelFX.Dispatch();
+		togglePixelFX.Dispatch(default(SignalDummy));
 	}
 
 	public void UI_ToggleBloom()
@@ -546,9 +546,9 @@ public class DevMenu : View
 				ammoTypes.Add(val, 1000000);
 			}
 		}
-		var ammoData = new AmmoData(ammoTypes, 1, 1);
+		var ammoData = new AmmoData(ammoTypes, 1, 1, 0, false);
 
-		playerMediators.val[_playerID].chassisModel.ExpendAmmo(ammoData);
+		playerMediators.val[_playerID].chassisModel.ExpendAmmo(ammoData, null);
 	}
 
 	public void UI_AddKills()

@@ -32,7 +32,7 @@ public class CraftCmd : CraftBaseCmd
                 return false;
             }
 
-            med.chassisModel.ExpendAmmo(AmmoType.NANITES, costOfCrafting);
+            med.chassisModel.ExpendAmmo(new Dictionary<AmmoType, float> { { AmmoType.NANITES, costOfCrafting } }, null);
         }
         return true;
     }

@@ -73,7 +73,7 @@ public class GuiPerksMenu : GuiBase, IGuiPerksMenu
             else
             {
                 Setup(_choices, _numPerks, _nanites, _closeOnDone);
-                Select(_items[0], lastSelected: true);
+                Select(_items[0], true);
             }
         }
         else
@@ -122,7 +122,7 @@ public class GuiPerksMenu : GuiBase, IGuiPerksMenu
         foreach (IPerk p in _perks)
         {
             PerkMenuItem item = Instantiate(_perkItemPrefab);
-            item.SetPerk(p, gMenu: this, currentCopies: _pMgr.CurrentCopies(p.perkID, _chassis));
+            item.SetPerk(p, this, _pMgr.CurrentCopies(p.perkID, _chassis));
             item.transform.SetParent(_perkListParent, false);
             item.playBtnClick = PlayClick;
             item.playBtnSelect = PlaySelect;

@@ -82,7 +82,7 @@ public class GuiSticky : View
             rotationDeriver = cam;
             _transform.position = cam.position;
             //We use a custom rotation
-            if(_rMode.val != ReticleMode.INSTANT)
+            if(_rMode.val != ReticleMode.LOCKED)
             {
                 float smoothTime = 1;
                 if (_rMode.val == ReticleMode.SLOW)

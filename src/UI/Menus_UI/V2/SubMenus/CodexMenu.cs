@@ -89,7 +89,7 @@ public class CodexMenu : SubmenuBase
             else
             {
                 //Not unlocked,make a button to display unlock progress
-                MenuButtonElement mb = SetupButton(style.btn, null, _mobBtnList);
+                MenuButtonElement mb = SetupButton(style.btn, null, _mobBtnList, null, null);
                 mb.interactable = false;
                 HUDElement hud = mb.GetComponentInChildren<HUDElement>(true);
                 hud.SetLabel(icu.name, LangObjs.KEY_NAME);

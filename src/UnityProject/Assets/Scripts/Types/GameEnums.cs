@@ -8,6 +8,7 @@ public enum AmmoType
     DART = 5,
     MISSILE = 6,
     ADVANCED = 7,
+    ALL = 8,
 }
 
 public enum AnimMode
@@ -15,13 +16,6 @@ public enum AnimMode
     POSITION = 0,
     ROTATION = 1,
     SCALE = 2,
-}
-
-public enum AntialiasingMode
-{
-    OFF = 0,
-    FXAA = 1,
-    SMAA = 2,
 }
 
 public enum AudioState

@@ -115,7 +115,7 @@ public class AutoAimFX : MonoBehaviour
         while (t > t1)
         {
             t -= Time.deltaTime;
-            yield return Wait.eof;
+            yield return TELDANEX.Wait.eof;
         }
 
         Color col = lr.material.GetColor("_TintColor");
@@ -125,7 +125,7 @@ public class AutoAimFX : MonoBehaviour
         {
             t -= Time.deltaTime;
             lr.material.SetColor("_TintColor", Color.Lerp(end, col, t / t1));
-            yield return Wait.eof;
+            yield return TELDANEX.Wait.eof;
         }
 
         Destroy(gameObject);

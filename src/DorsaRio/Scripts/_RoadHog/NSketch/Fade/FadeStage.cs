@@ -4,30 +4,30 @@ using System;
 
 [Serializable]
 public struct FadeStage {
-	public FadeStage(float s, float e, float t, bool world, bool gui, bool map, bool top)
+	public FadeStage(float s, float e, float t, bool render = true, bool audio = false, bool block = false, bool final = false)
         : this()
 	{
         start = new Color(0, 0, 0, s);
         end = new Color(0, 0, 0, e);
         
         time = t;
-		camWorld = world;
-        camGui = gui;
-        camMap = map;
-        camTop = top;
+		camWorld = render;
+        camGui = audio;
+        camMap = block;
+        camTop = final;
 	}
 
-    public FadeStage(Color s, Color e, float t, bool world, bool gui, bool map, bool top)
+    public FadeStage(Color start, Color end, float time, bool render = true, bool audio = false, bool block = false, bool final = false)
         : this()
     {
-        start = s;
-        end = e;
+        this.start = start;
+        this.end = end;
 
-        time = t;
-        camWorld = world;
-        camGui = gui;
-        camMap = map;
-        camTop = top;
+        this.time = time;
+        camWorld = render;
+        camGui = audio;
+        camMap = block;
+        camTop = final;
     }
 
     public FadeStage(float t, bool world, bool gui, bool map, bool top)
@@ -44,17 +44,17 @@ public struct FadeStage {
         pause = true;
     }
 
-    public FadeStage(Color e, bool world, bool gui, bool map, bool top)
-        : this(-1, world, gui, map, top)
+    public FadeStage(Color color, bool render, bool audio, bool block, bool final)
+        : this(-1, render, audio, block, final)
     {
-        end = e;
+        end = color;
         pause = false;
     }
 
-    public FadeStage(Action callback)
+    public FadeStage(Action action)
         : this()
     {
-        this.callback = callback;
+        callback = action;
     }
 
     public Color start { get; private set; }

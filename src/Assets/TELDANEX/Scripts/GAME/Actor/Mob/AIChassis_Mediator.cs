@@ -828,7 +828,7 @@ public class AIChassis_Mediator : Chassis_Mediator<IAIChassis_Model,AIChassis_Vi
 
 	void OnDamaged (DamageEvent de, ShakeEvent? se)
 	{		
-		if (de.damager.playerID != PlayerID.NULL && de.damager.playerID != PlayerID.AI) {
+		if (de.damager.playerID != PlayerID.NONE && de.damager.playerID != PlayerID.AI) {
 			hasBeenHitByPlayer = true;
 			lastPlayerHitBy = de.damager.playerID;
 		}

@@ -1,0 +1,2 @@
+// Model contract of a secondary weapon module.
+public interface IWeaponSecondary_Model : IModuleWeapon_Model { }

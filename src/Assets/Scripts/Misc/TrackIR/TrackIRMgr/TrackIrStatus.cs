@@ -1,0 +1,4 @@
+public enum TrackIrStatus
+{
+    NONE, PRESENT, RUNNING, TRACKING
+}

@@ -1,0 +1,4 @@
+public enum SPickups {
+	NONE,
+	HEALTH_SETTINGS
+}

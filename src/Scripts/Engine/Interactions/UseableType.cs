@@ -1,0 +1,4 @@
+public enum UseableType
+{
+    NONE, CRATE, LOG, TELEPORTER
+}

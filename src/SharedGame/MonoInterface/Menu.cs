@@ -1,0 +1,4 @@
+// Parameter types of the old menu interface IMenu (nothing implements it).
+public class Menu { }
+
+public class MenuLayout { }

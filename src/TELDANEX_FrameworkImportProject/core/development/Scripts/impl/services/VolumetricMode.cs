@@ -1,0 +1,4 @@
+public enum VolumetricMode
+{
+    OFF, STATIC, DYNAMIC
+}
