@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using strange.extensions.context.impl;
@@ -20,6 +21,8 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataDir);
         Directory.SetCurrentDirectory(dataDir);
         Engine.Reset();
+        // a new session: the Steam API may be started again
+        Type.GetType("SteamManager, Game").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Console.SetOut(_log);
     }
 

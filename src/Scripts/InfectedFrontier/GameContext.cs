@@ -222,6 +222,7 @@ public class GameContext : MainContext
         //INFESTED FRONTIER LEVEL
         injectionBinder.Bind<ILevelMgr>().To<CampaignMgr>().ToSingleton();
         commandBinder.Bind<NextLevelSignal>().To<CampaignNextLevelCmd>();
+        commandBinder.Bind<CampaignStartSignal>().To<CampaignStartCmd>();
 
         injectionBinder.Bind<ITutorialMgr>().To<TutorialMgrCmp>().ToSingleton();
 

@@ -159,6 +159,7 @@ public class MainContext : MVCSContext
         foreach (PlayerID pid in new PlayerID[] { PlayerID.ONE, PlayerID.TWO, PlayerID.THREE, PlayerID.FOUR })
         {
             injectionBinder.Bind<IPlayerCtrlMgr>().ToName(pid).ToValue(new PlayerCtrlMgr(pid));
+            BindSetting(pid, HudWeaponsLayout.MOUSE);
         }
 
         injectionBinder.Bind<IGamePrefsMgr>().To<GamePrefsMgr>().ToSingleton();
@@ -170,6 +171,12 @@ public class MainContext : MVCSContext
         injectionBinder.Bind<ITextLogMgr>().To<TextLogMgr>().ToSingleton();
         injectionBinder.Bind<ICodexMgr>().To<CodexMgr>().ToSingleton();
         injectionBinder.Bind<ICampaignUnlockMgr>().To<CampaignUnlockMgr>().ToSingleton();
+
+        injectionBinder.Bind<IAutoAimer>().To<AutoAimer>().ToSingleton();
+
+        commandBinder.Bind<SplashFadeSignal>().To<SplashFadeCmd>();
+        commandBinder.Bind<ReparentRebindingMenuSignal>().To<ReparentRebindingMenuCmd>();
+        injectionBinder.Bind<TELDANEX.ComfortCalibrator.ComfortCalibratorStartSignal>().ToSingleton();
 
         ModeSpecificBindings();
     }
