@@ -28,6 +28,15 @@ public abstract class GameTest : IDisposable
 
     protected string log { get { return _log.ToString(); } }
 
+    // quits and starts the game again on the same data folder, as a new session
+    protected MainContext Restart()
+    {
+        Application.Quit();
+        Engine.Reset();
+        Type.GetType("SteamManager, Game").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        return Boot();
+    }
+
     protected MainContext Boot()
     {
         GameBootstrap boot = new GameObject("Bootstrap").AddComponent<GameBootstrap>();

@@ -143,6 +143,7 @@ public class MainContext : MVCSContext
         injectionBinder.Bind<ISteamHelper>().To<SteamHelper>().ToSingleton();
         injectionBinder.Bind<IAchievementMgr>().To<SteamAchievementMgr>().ToSingleton();
         injectionBinder.Bind<List<IStatsListener>>().ToValue(new List<IStatsListener>());
+        injectionBinder.Bind<StatsSteamListener>().ToSingleton();
         injectionBinder.Bind<IStatsMgr>().To<StatsMgr>().ToSingleton();
         injectionBinder.Bind<IUnlockMgr>().To<UnlockMgr>().ToSingleton();
 
@@ -187,6 +188,7 @@ public class MainContext : MVCSContext
 
         ILevelMgr levelMgr = injectionBinder.GetInstance<ILevelMgr>();
         injectionBinder.Bind<ILevelMgr>().ToName(levelMgr.mode).ToValue(levelMgr);
+        injectionBinder.GetInstance<List<IStatsListener>>().Add(injectionBinder.GetInstance<StatsSteamListener>());
 
         EagerInstantiation();
     }

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using Steamworks;
+using Xunit;
+
+public class ServiceTests : GameTest
+{
+    [Fact]
+    public void GamePrefsAreSavedAndLoadedBackInTheNextSession()
+    {
+        MainContext context = Boot();
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().shake = ScreenShakeSetting.OFF;
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().campaignDifficulty = 2;
+
+        context = Restart();
+
+        Assert.Equal(ScreenShakeSetting.OFF, context.injectionBinder.GetInstance<ISetting<ScreenShakeSetting>>(SGame.eSCREEN_SHAKE).val);
+        Assert.Equal(2, context.injectionBinder.GetInstance<IGamePrefsMgr>().campaignDifficulty);
+    }
+
+    [Fact]
+    public void PlayerControlPrefsAreKeptPerPlayerAcrossSessions()
+    {
+        MainContext context = Boot();
+        context.injectionBinder.GetInstance<IPlayerCtrlMgr>(PlayerID.TWO).mouseSensitivity = 3.5f;
+
+        context = Restart();
+        context.injectionBinder.GetInstance<IPlayerCtrlMgr>(PlayerID.TWO);
+
+        Dictionary<PlayerID, float> sensitivity = context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, float>>>(SInput.fMOUSE_SENSITIVITY).val;
+        Assert.Equal(3.5f, sensitivity[PlayerID.TWO]);
+        Assert.NotEqual(3.5f, context.injectionBinder.GetInstance<IPlayerCtrlMgr>(PlayerID.ONE).mouseSensitivity);
+    }
+
+    [Fact]
+    public void WorldFactorsComeFromTheDataFilePerDifficultyWithTheModeOverridingTheDefaults()
+    {
+        MainContext context = Boot();
+        IWorldFactorMgr factors = context.injectionBinder.GetInstance<IWorldFactorMgr>();
+        ISetting<float> enemyDamage = context.injectionBinder.GetInstance<ISetting<float>>(WorldFactor.ENEMY_DMG);
+        ISetting<float> ammoDecay = context.injectionBinder.GetInstance<ISetting<float>>(WorldFactor.AMMO_DECAY);
+
+        factors.SetDifficulty(0, GameMode.CMP_MAIN.ToString());
+        Assert.Equal(0.6f, enemyDamage.val);
+        Assert.Equal(1.5f, ammoDecay.val);
+
+        factors.SetDifficulty(2, GameMode.CMP_HARD.ToString());
+        Assert.Equal(1.75f, enemyDamage.val);
+        Assert.Equal(0.75f, ammoDecay.val);
+
+        factors.SetFactor(WorldFactor.ENEMY_DMG, 2f, false);
+        Assert.Equal(3.5f, enemyDamage.val);
+    }
+
+    [Fact]
+    public void StatsReachSteamThroughTheStatsListener()
+    {
+        MainContext context = Boot();
+        IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+
+        stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.MODULE_TYPE, "PRIMARY" } });
+        stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.MODULE_TYPE, "SECONDARY" } });
+        UnityEngine.Engine.Run(2);
+
+        int kills = 0, primaryKills = 0;
+        Assert.True(SteamUserStats.GetStat("kills", out kills) && SteamUserStats.GetStat("kills_primary", out primaryKills));
+        Assert.Equal(2, kills);
+        Assert.Equal(1, primaryKills);
+        Assert.Equal(2f, stats.GetGlobalTotals(StatName.KILLS, PlayerID.ONE).total);
+    }
+}
