@@ -252,6 +252,7 @@ public class StatsMgr : IStatsMgr {
 					StatData globalName2 = null;
 					if(!globalCat.tags.TryGetValue(kvp3.Key, out globalName2)) {
 						globalName2 = new StatData();
+						globalCat.tags.Add(kvp3.Key, globalName2);
 					}
 					if(globalName2.maxPerRun < kvp3.Value.total) {
 						globalName2.maxPerRun = kvp3.Value.total;

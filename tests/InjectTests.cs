@@ -18,6 +18,14 @@ public class InjectTests : GameTest
         return typeof(Mediator).IsAssignableFrom(owner) && (typeof(View).IsAssignableFrom(member) || member.IsInterface && member.Name.EndsWith("_View"));
     }
 
+    static IEnumerable<Type> Chain(Type type)
+    {
+        for (Type t = type; t != null && t.Assembly == type.Assembly; t = t.BaseType)
+        {
+            if (t == type || t.IsGenericType) yield return t;
+        }
+    }
+
     [Fact]
     public void EveryInjectInSrcResolvesAgainstTheRunningGameContext()
     {
@@ -28,7 +36,8 @@ public class InjectTests : GameTest
         List<string> missing = new List<string>();
         foreach (Type owner in types.Where(t => !t.ContainsGenericParameters))
         {
-            foreach (MemberInfo m in owner.GetMembers(Members).Where(m => m is PropertyInfo || m is FieldInfo))
+            // a generic base's members are checked as the concrete type closes it
+            foreach (MemberInfo m in Chain(owner).SelectMany(t => t.GetMembers(Members)).Where(m => m is PropertyInfo || m is FieldInfo))
             {
                 InjectAttribute inject = m.GetCustomAttribute<InjectAttribute>();
                 Type type = m is PropertyInfo p ? p.PropertyType : ((FieldInfo)m).FieldType;

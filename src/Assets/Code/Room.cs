@@ -556,7 +556,7 @@ public class Room : Pathnode
 					Debug.LogWarning("LINK PATHNODES FAILED for " + name + "\n" + ex.Message + "\n" + ex.StackTrace + "\n");
 					break;
 				}
-				yield return e.Current;
+				yield return e2.Current;
 			}
         }
         foreach (var door in disabledDoors)

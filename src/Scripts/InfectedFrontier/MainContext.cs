@@ -131,6 +131,7 @@ public class MainContext : MVCSContext
 
         //=============================SERVICES================================
         injectionBinder.Bind<JsonSerializerSettings>().ToValue(new JsonSerializerSettings());
+        injectionBinder.Bind<JsonSerializerSettings>().ToName(TypeNameHandling.All).ToValue(new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
         injectionBinder.Bind<ITime>().To<Retime>().ToSingleton();
 
         injectionBinder.Bind<ISaveDataService>().To<SaveDataService>().ToSingleton();

@@ -18,7 +18,6 @@ public class ActionQ : QAction, IActionQ {
 			if(!q.isPaused) {
 				q.Update(dT);
 				if(q.isFinished) {
-					q.OnEnd();
 					Remove(q);
 				} else if(q.isBlocking) { break; }
 			} else if(q.isBlocking) {

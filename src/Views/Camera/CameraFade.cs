@@ -46,6 +46,11 @@ public abstract class CameraFade : View, IForceInit {
         }
     }
 
+    protected override void Start() {
+        base.Start();
+        ForceInit();
+    }
+
     public void ForceInit() {
         if(!_all.Contains(this)) {
             _all.Add(this);

@@ -835,6 +835,7 @@ public class Inventory : MonoBehaviour, IInventory
     if (item != null)
     {
       item.onExpire.AddListener(this.OnItemExpire);
+      activeItems.Add(item);
       _onUseItem.Dispatch(item);
       if (items.ContainsValue(item))
       {

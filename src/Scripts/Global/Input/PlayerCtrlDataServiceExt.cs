@@ -61,7 +61,7 @@ public class PlayerCtrlDataServiceExt : ServiceCtrlBaseExt, IPlayerCtrlDataServi
 
 	public void UnsetController(PlayerID pid = PlayerID.ONE)
 	{
-		CtrlData value = default(CtrlData);
+		CtrlData value = new CtrlData();
 		data[pid] = value;
 		SavePlayerCtrlData(value, pid);
 	}

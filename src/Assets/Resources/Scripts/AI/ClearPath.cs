@@ -39,7 +39,7 @@ public class ClearPath : AgentAction, IActionClass
     public BehaveResult Tick(Tree sender)
     {
         blackboard.Remove("pathWithContext" + sender.ActiveContext);
-        blackboard.Remove(sender.ActiveStringParameter);
+        blackboard.RemoveAny(sender.ActiveStringParameter);
         return (BehaveResult.Success);
     }
 

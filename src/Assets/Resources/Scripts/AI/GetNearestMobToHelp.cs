@@ -41,7 +41,7 @@ public class GetNearestMobToHelp : AgentAction, IActionClass
     public BehaveResult Tick(Tree sender)
     {
         // Reset
-        blackboard.Remove(sender.ActiveStringParameter);
+        blackboard.RemoveAny(sender.ActiveStringParameter);
 
         // The agent that will get healed
         IAIInterface healAgent = null;

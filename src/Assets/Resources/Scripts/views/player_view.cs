@@ -134,22 +134,22 @@ public class Player_View : Chassis_View {
     }
     public void OnDequipPrimary(IModule_Mediator mod, int slot, bool hullEquipping = false) {
         if (!hullEquipping && allowSounds) {
-            Sound.PlayLocal(_equipPrim, transform, null, 0f);
+            Sound.PlayLocal(_dequipPrim, transform, null, 0f);
         }
     }
     public void OnDequipSecondary(IModule_Mediator mod, int slot, bool hullEquipping = false) {
         if (!hullEquipping && allowSounds) {
-            Sound.PlayLocal(_equipSec, transform, null, 0f);
+            Sound.PlayLocal(_dequipSec, transform, null, 0f);
         }
     }
     public void OnDequipEngine(IModule_Mediator mod, int slot, bool hullEquipping = false) {
         if (!hullEquipping && allowSounds) {
-            Sound.PlayLocal(_equipEngine, transform, null, 0f);
+            Sound.PlayLocal(_dequipEngine, transform, null, 0f);
         }
     }
     public void OnDequipHull(IModule_Mediator mod, int slot, bool hullEquipping = false) {
         if (allowSounds) {
-            Sound.PlayLocal(_equipHull, transform, null, 0f);
+            Sound.PlayLocal(_dequipHull, transform, null, 0f);
         }
     }
     #endregion

@@ -52,7 +52,7 @@ public class Player_Model : Chassis_Model, IChassis_Model, IPlayer_Model, IActor
             { AmmoType.BULLET, ModuleFactor.AMMO_BULLETS },
             { AmmoType.PLASMA, ModuleFactor.AMMO_PLASMA },
             { AmmoType.DART, ModuleFactor.AMMO_DART },
-            { AmmoType.MISSILE, ModuleFactor.AMMO_DART },
+            { AmmoType.MISSILE, ModuleFactor.AMMO_MISSILES },
             { AmmoType.ADVANCED, ModuleFactor.AMMO_ADVANCED }
         };
     protected Dictionary<AmmoType, float> maxAmmoFactors =

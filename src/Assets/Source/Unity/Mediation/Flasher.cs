@@ -85,7 +85,7 @@ public class Flasher : MonoBehaviour
 		if(_flash != null)
 			StopCoroutine(_flash);
 		if(gameObject.activeInHierarchy && enabled)
-			_flash = Coroutiner.StartCoroutine(Loop(sound));
+			_flash = Coroutiner.StartCoroutine(Loop(sound), this);
 	}
 
 	public void Reset(float alpha)

@@ -169,6 +169,9 @@ public class AmmoPickup : Pickup
 			go = ap._parent;
 			pool.RemoveAt(index);
 			go.SetActive(true);
+			go.transform.parent = null;
+			go.transform.position = pos;
+			go.transform.rotation = rot;
 		}
 		else
 		{
@@ -180,7 +183,6 @@ public class AmmoPickup : Pickup
 			{
 				go.transform.localScale *= 0.5f;
 			}
-			pool.Add(ap);
 			ap._myPool = pool;
 		}
 		ap.SetAmmo(ammoType, ammo, fade);
@@ -201,6 +203,9 @@ public class AmmoPickup : Pickup
 			go = hp_pu._parent;
 			_healthPool.RemoveAt(index);
 			go.SetActive(true);
+			go.transform.parent = null;
+			go.transform.position = pos;
+			go.transform.rotation = rot;
 		}
 		else
 		{
@@ -208,7 +213,6 @@ public class AmmoPickup : Pickup
 			go.name = "HealthShardPickup";
 			hp_pu = AddPUCompToThisGO(go).AddComponent<HealthShardPickup>();
 			hp_pu._parent = go;
-			_healthPool.Add(hp_pu);
 			hp_pu._myPool = _healthPool;
 		}
 		hp_pu.SetHP(hp, true);

@@ -67,6 +67,7 @@ public class SL0Wrapper
     private IEnumerator PostGenerate()
     {
         yield return Spawner.StartSpawn();
+        yield return Visnode.OnStart();
         int frames = 0;
         while (players.val.Count == 0 && frames++ < MAX_PLAYER_WAIT_FRAMES)
         {

@@ -452,7 +452,7 @@ public class PlayerCtrlMgr : IPlayerCtrlMgr
     {
 
         _mainCtrl = null;
-        _service.UnsetController(PlayerID.ONE);
+        _service.UnsetController(_pid);
     }
 
     private void OnChangeController(Controller ctrl)
@@ -516,7 +516,7 @@ public class PlayerCtrlMgr : IPlayerCtrlMgr
             if (string.Compare(prefs.kLayoutName, value) != 0)
             {
                 prefs.kLayoutName = value;
-                _service.SetPrefs(prefs, PlayerID.ONE);
+                _service.SetPrefs(prefs, _pid);
             }
         }
     }
@@ -532,7 +532,7 @@ public class PlayerCtrlMgr : IPlayerCtrlMgr
             if (string.Compare(prefs.mLayoutName, value) != 0)
             {
                 prefs.mLayoutName = value;
-                _service.SetPrefs(prefs, PlayerID.ONE);
+                _service.SetPrefs(prefs, _pid);
             }
         }
     }
@@ -634,7 +634,7 @@ public class PlayerCtrlMgr : IPlayerCtrlMgr
         set
         {
             prefs.customCtrlMap = value;
-            _service.SetPrefs(prefs, PlayerID.ONE);
+            _service.SetPrefs(prefs, _pid);
         }
     }
 
