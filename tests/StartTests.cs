@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +20,19 @@ public class StartTests : GameTest
         Assert.Equal(300f, speeds[ProjectileSpeed.P_FAST]);
         Assert.Equal(20f, context.injectionBinder.GetInstance<ISetting<float>>(SWorld.fAMMO_DECAY).val);
         Assert.False(context.injectionBinder.GetInstance<ISetting<bool>>(GApp.bQUITTING).val);
+    }
+
+    [Fact]
+    public void TheHostBootsRunsItsCommandsAndQuitsWithThePrefsSaved()
+    {
+        Console.SetIn(new StringReader("frames 30\nscreen\nquit\nframes 30\n"));
+        Assembly.Load("Host").EntryPoint.Invoke(null, new object[] { new string[0] });
+
+        Assert.Single(log.Split('\n'), l => l.Trim() == "Bootstrapped");
+        Assert.Contains("selected: none", log);
+        Assert.DoesNotContain("Exception", log);
+        Assert.True(Engine.quitRequested);
+        Assert.True(File.Exists(Path.Combine(dataDir, "PlayerData", "Settings", "prefs.json")));
     }
 
     [Fact]
