@@ -20,10 +20,15 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Directory.CreateDirectory(dataDir);
         Directory.SetCurrentDirectory(dataDir);
-        Engine.Reset();
-        // a new session: the Steam API may be started again
-        Type.GetType("SteamManager, Game").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        NewSession();
         Console.SetOut(_log);
+    }
+
+    // a new session: an empty engine, and the Steam API may be started again
+    static void NewSession()
+    {
+        Engine.Reset();
+        Type.GetType("SteamManager, Game").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     protected string log { get { return _log.ToString(); } }
@@ -32,8 +37,7 @@ public abstract class GameTest : IDisposable
     protected MainContext Restart()
     {
         Application.Quit();
-        Engine.Reset();
-        Type.GetType("SteamManager, Game").GetField("s_EverInialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        NewSession();
         return Boot();
     }
 
