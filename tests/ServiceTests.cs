@@ -68,3 +68,43 @@ public class ServiceTests : GameTest
         Assert.Equal(2f, stats.GetGlobalTotals(StatName.KILLS, PlayerID.ONE).total);
     }
 }
+
+public class ServiceStateTests : GameTest
+{
+    [Fact]
+    public void PerformanceSettingsAreSavedAndAppliedInTheNextSession()
+    {
+        MainContext context = Boot();
+        context.injectionBinder.GetInstance<IPerfMgr>().antialiasing = AntialiasingMode.FXAA;
+        Assert.Equal(AntialiasingMode.FXAA, context.injectionBinder.GetInstance<ISetting<AntialiasingMode>>(SPerf.eANTIALIASING).val);
+
+        context = Restart();
+
+        Assert.Equal(AntialiasingMode.FXAA, context.injectionBinder.GetInstance<ISetting<AntialiasingMode>>(SPerf.eANTIALIASING).val);
+    }
+
+    [Fact]
+    public void TextsComeInTheChosenLanguageWithEnglishAndTheKeyAsFallbacks()
+    {
+        ILangMgr lang = Boot().injectionBinder.GetInstance<ILangMgr>();
+
+        lang.ChangeLanguage(Language.FR);
+        Assert.Equal("Quitter", lang.GetString("menu_main", "quit"));
+        Assert.Equal("Quit?", lang.GetString("menu_main", "confirm_quit"));
+        Assert.Equal("{menu_main.no_such_text}", lang.GetString("menu_main", "no_such_text"));
+    }
+
+    [Fact]
+    public void AStatConditionUnlocksItsRewardOnceAndTheUnlockIsKept()
+    {
+        MainContext context = Boot();
+        context.injectionBinder.GetInstance<IStatsMgr>().AddStat(StatName.LEVELS_WON, 1f, PlayerID.ONE);
+        IUnlockMgr unlocks = context.injectionBinder.GetInstance<IUnlockMgr>();
+
+        IUnlockable perk = Assert.Single(unlocks.EvalGlobalUnlocks(), u => unlocks.IsUnlocked(UnlockCat.PERK, u.guid));
+        Assert.DoesNotContain(unlocks.EvalGlobalUnlocks(), u => u.guid == perk.guid);
+
+        context = Restart();
+        Assert.True(context.injectionBinder.GetInstance<IUnlockMgr>().IsUnlocked(UnlockCat.PERK, perk.guid));
+    }
+}
