@@ -56,6 +56,9 @@ public class ServiceTests : GameTest
     {
         MainContext context = Boot();
         IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+        int killsBefore = 0, primaryKillsBefore = 0;
+        SteamUserStats.GetStat("kills", out killsBefore);
+        SteamUserStats.GetStat("kills_primary", out primaryKillsBefore);
 
         stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.MODULE_TYPE, "PRIMARY" } });
         stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.MODULE_TYPE, "SECONDARY" } });
@@ -63,8 +66,8 @@ public class ServiceTests : GameTest
 
         int kills = 0, primaryKills = 0;
         Assert.True(SteamUserStats.GetStat("kills", out kills) && SteamUserStats.GetStat("kills_primary", out primaryKills));
-        Assert.Equal(2, kills);
-        Assert.Equal(1, primaryKills);
+        Assert.Equal(2, kills - killsBefore);
+        Assert.Equal(1, primaryKills - primaryKillsBefore);
         Assert.Equal(2f, stats.GetGlobalTotals(StatName.KILLS, PlayerID.ONE).total);
     }
 }
