@@ -219,16 +219,8 @@ public class MainContext : MVCSContext
     {
         Setting<T> setting = new Setting<T>();
         setting.val = value;
-        if (name == null)
-        {
-            injectionBinder.Bind<ISetting<T>>().ToValue(setting);
-            injectionBinder.Bind<ISettingWriter<T>>().ToValue(setting);
-        }
-        else
-        {
-            injectionBinder.Bind<ISetting<T>>().ToName(name).ToValue(setting);
-            injectionBinder.Bind<ISettingWriter<T>>().ToName(name).ToValue(setting);
-        }
+        injectionBinder.Bind<ISetting<T>>().ToName(name).ToValue(setting);
+        injectionBinder.Bind<ISettingWriter<T>>().ToName(name).ToValue(setting);
     }
 
     protected void BindPlayerSettingDictionary<T>(object name = null)
