@@ -33,7 +33,8 @@ namespace strange.extensions.mediation.api
 
 namespace strange.extensions.mediation.impl
 {
-    // The project's View: registers with its context on Awake (again on Start if no context was found then);
+    // The project's View: registers on Awake with the context of a ContextView among its parents; on Start, its last
+    // try, with the first context made if none is found;
     // OnDestroy calls PreDestroy and then removes the view's mediators.
     public class View : MonoBehaviour, IView
     {
@@ -56,7 +57,7 @@ namespace strange.extensions.mediation.impl
         {
             if (!registered)
             {
-                Register();
+                Register(false);
             }
         }
 
@@ -64,7 +65,7 @@ namespace strange.extensions.mediation.impl
         {
             if (!registered)
             {
-                Register();
+                Register(true);
             }
         }
 
@@ -81,8 +82,8 @@ namespace strange.extensions.mediation.impl
         {
         }
 
-        // The context of the nearest ContextView among this object and its parents, else the first context made.
-        void Register()
+        // The context of the nearest ContextView among this object and its parents, else, on the last try, the first context made.
+        void Register(bool finalTry)
         {
             IContext found = null;
             for (Transform t = transform; t != null && found == null; t = t.parent)
@@ -93,7 +94,10 @@ namespace strange.extensions.mediation.impl
                     found = cv.context;
                 }
             }
-            found = found ?? Context.firstContext;
+            if (found == null && finalTry)
+            {
+                found = Context.firstContext;
+            }
             if (found != null)
             {
                 found.AddView(this);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Resources (text assets from the Resources folder, prefab templates, placeholder art)
+// Stand-in for UnityEngine: Resources (text assets from the Resources folder, prefabs from their descriptions or as templates, placeholder art)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,7 +35,8 @@ namespace UnityEngine
             }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = Template(name, type);
+                string description = PrefabDescription.FileOf(path);
+                var go = description != null ? PrefabDescription.Build(description, name) : Template(name, type);
                 return type == typeof(Object) || type == typeof(GameObject) ? go : go.GetComponent(type);
             }
             if (type.IsAbstract) return null;
