@@ -339,6 +339,8 @@ namespace strange.extensions.injector.impl
                 }
                 info = new Info();
                 HashSet<MethodInfo> setters = new HashSet<MethodInfo>();
+                // a property hidden by a derived one of the same name ("new") is not an injection point of its own
+                HashSet<string> names = new HashSet<string>();
                 HashSet<MethodInfo> posts = new HashSet<MethodInfo>();
                 List<MethodInfo> post = new List<MethodInfo>();
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
@@ -347,7 +349,7 @@ namespace strange.extensions.injector.impl
                     {
                         InjectAttribute a = (InjectAttribute)Attribute.GetCustomAttribute(p, typeof(InjectAttribute), true);
                         MethodInfo setter = p.GetSetMethod(true);
-                        if (a != null && setter != null && p.GetIndexParameters().Length == 0 && setters.Add(setter.GetBaseDefinition()))
+                        if (a != null && setter != null && p.GetIndexParameters().Length == 0 && setters.Add(setter.GetBaseDefinition()) && names.Add(p.Name))
                         {
                             PropertyInfo pi = p;
                             info.points.Add(new Point { type = p.PropertyType, name = a.name, set = (o, v) => pi.SetValue(o, v) });

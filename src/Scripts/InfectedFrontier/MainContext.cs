@@ -225,7 +225,16 @@ public class MainContext : MVCSContext
 
     protected void BindPlayerSettingDictionary<T>(object name = null)
     {
-        BindSetting<Dictionary<PlayerID, T>>(name, new Dictionary<PlayerID, T>(new PlayerIDComparer()));
+        Dictionary<PlayerID, T> perPlayer = new Dictionary<PlayerID, T>(new PlayerIDComparer());
+        // a setting has a value for each player; a dictionary of players' mediators starts empty
+        if (typeof(T).IsValueType)
+        {
+            foreach (PlayerID pid in System.Enum.GetValues(typeof(PlayerID)))
+            {
+                perPlayer.Add(pid, default(T));
+            }
+        }
+        BindSetting<Dictionary<PlayerID, T>>(name, perPlayer);
     }
 
     protected void BindJsonModelConverter<T>()

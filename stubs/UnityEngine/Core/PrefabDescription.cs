@@ -72,7 +72,15 @@ namespace UnityEngine
             return go;
         }
 
+        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
         static Type ComponentType(string name)
+        {
+            if (types.TryGetValue(name, out var known)) return known;
+            return types[name] = FindComponentType(name);
+        }
+
+        static Type FindComponentType(string name)
         {
             Type best = null;
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())

@@ -11,7 +11,8 @@ namespace UnityEngine
         {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "Environment", "StaticProps", "Props", "PlayerShields", "EnemyShields", "IgnorePickups", "DoorTrigger", "Transparent",
-            "Map", "Pathnode", "Enemies",
+            "Map", "Pathnode", "Enemies", "Player", "PlayerProjectiles", "PlayerProjectilesSolid", "EnemyProjectiles", "EnemyProjectilesSolid",
+            "Shunt",
         };
 
         int m_Mask;
