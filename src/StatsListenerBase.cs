@@ -11,7 +11,7 @@ public class StatPushSpec {
 	public ServiceStatType type;
 
 	public bool Query(Dictionary<StatCat, string> tags) {
-		if(filter == null || filter.Count == 0) return true;
+		if(filter == null || filter.Count == 0 || tags == null) return true;
 		foreach(KeyValuePair<StatCat, string> kvp in filter) {
 			string tag = null;
 			if(tags.TryGetValue(kvp.Key, out tag) && string.Compare(tag, kvp.Value) != 0) 
