@@ -566,50 +566,87 @@ public class DevMenu : View
 
 	public void UI_UnlockBP()
 	{
+		UnlockCategory(UnlockCat.BLUEPRINT);
 	}
 
 	public void UI_UnlockCP()
 	{
+		UnlockCategory(UnlockCat.CAMPAIGN);
 	}
 
 	public void UI_UnlockCL()
 	{
+		UnlockCategory(UnlockCat.CLASS);
 	}
 
 	public void UI_UnlockDT()
 	{
+		UnlockCategory(UnlockCat.DATA);
 	}
 
 	public void UI_UnlockMB()
 	{
+		UnlockCategory(UnlockCat.MOB);
 	}
 
 	public void UI_UnlockMD()
 	{
+		UnlockCategory(UnlockCat.MODULE);
 	}
 
 	public void UI_UnlockPK()
 	{
+		UnlockCategory(UnlockCat.PERK);
 	}
 
 	public void UI_UnlockTX()
 	{
+		UnlockCategory(UnlockCat.TEXT);
 	}
 
 	public void UI_UnlockAll()
 	{
+		foreach (UnlockCat cat in System.Enum.GetValues(typeof(UnlockCat)))
+		{
+			UnlockCategory(cat);
+		}
+	}
+
+	private void UnlockCategory(UnlockCat cat)
+	{
+		var mgrs = cat == UnlockCat.MODULE ? injectionBinder.GetInstance<List<IUnlockablesMgr>>(UnlockCat.MODULE)
+			: new List<IUnlockablesMgr> { injectionBinder.GetInstance<IUnlockablesMgr>(cat) };
+		foreach (var mgr in mgrs)
+		{
+			foreach (var iul in mgr.unlockables)
+			{
+				_unlockMgr.Unlock(iul);
+			}
+		}
 	}
 
 	public void UI_UnlockLogs()
 	{
+		// every log picked up in turn, as the log buttons do (the last unlockable is FULCRUM, which the last log unlocks)
+		for (int i = 0; i < _logMgr.unlockables.Count - 1; i++)
+		{
+			logMgr.OnPickup(logMgr.DebugGetLog(i));
+		}
 	}
 
 	public void UI_WipeSteam()
 	{
+		Steamworks.SteamUserStats.ResetAllStats(true);
+		Steamworks.SteamUserStats.StoreStats();
 	}
 
 	public void UI_Achieve()
 	{
+		for (uint i = 0; i < Steamworks.SteamUserStats.GetNumAchievements(); i++)
+		{
+			Steamworks.SteamUserStats.SetAchievement(Steamworks.SteamUserStats.GetAchievementName(i));
+		}
+		Steamworks.SteamUserStats.StoreStats();
 	}
 
 	public void UI_ResetCam()
