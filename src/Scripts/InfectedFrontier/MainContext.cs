@@ -212,6 +212,7 @@ public class MainContext : MVCSContext
         injectionBinder.GetInstance<IStatsMgr>();
         injectionBinder.GetInstance<IAchievementMgr>();
         injectionBinder.GetInstance<IWorldFactorMgr>();
+        injectionBinder.GetInstance<ISoundMgr>();
         injectionBinder.GetInstance<IMusicMgr>();
     }
 
