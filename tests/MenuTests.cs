@@ -1,0 +1,238 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using strange.extensions.injector.impl;
+
+public class MenuTests : GameTest
+{
+    static Transform Scene { get { return Object.FindObjectOfType<GameBootstrap>().transform; } }
+
+    static GameObject UI(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static LangText Label(string name, Transform parent)
+    {
+        GameObject go = UI(name, parent);
+        go.AddComponent<Text>();
+        return go.AddComponent<LangText>();
+    }
+
+    static UIInteractable Btn(string name, Transform parent)
+    {
+        GameObject go = UI(name, parent);
+        go.AddComponent<Button>();
+        Label("Value", go.transform);
+        return go.AddComponent<UIInteractable>();
+    }
+
+    static T Element<T>(string name, Transform parent) where T : Component
+    {
+        return UI(name, parent).AddComponent<T>();
+    }
+
+    // The menu style's element prefabs, as the scene's menus point at them.
+    static MenuStyle Style()
+    {
+        Transform assets = new GameObject("StyleAssets").transform;
+        MenuButtonElement btn = Element<MenuButtonElement>("Btn", assets);
+        Btn("Button", btn.transform);
+        Label("Label", btn.transform);
+        HUDElement progress = Element<HUDElement>("Progress", btn.transform);
+        progress.Set("_labelText", Label("Name", progress.transform));
+        progress.gameObject.SetActive(false);
+        MenuLabelElement label = Element<MenuLabelElement>("Label", assets);
+        Label("Text", label.transform);
+        MenuSliderElement slider = Element<MenuSliderElement>("Slider", assets);
+        Label("Label", slider.transform);
+        UI("Slider", slider.transform).AddComponent<Slider>();
+        MenuBidirectionalApplyElement bidir = Element<MenuBidirectionalApplyElement>("BidirA", assets);
+        bidir.Set("_applyBtn", Btn("Apply", bidir.transform));
+        typeof(MenuBidirectionalElement).GetField("_prevBtn", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bidir, Btn("Prev", bidir.transform));
+        typeof(MenuBidirectionalElement).GetField("_nextBtn", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bidir, Btn("Next", bidir.transform));
+        bidir.Set("_value", Label("Value", bidir.transform));
+        return new GameObject("Style").AddComponent<MenuStyle>().Set("_btn", btn).Set("_btnL", btn).Set("_btnS", btn).Set("_label", label)
+            .Set("_slider", slider).Set("_bidirA", bidir).Set("_divider", UI("Divider", assets));
+    }
+
+    static void SetBase<T>(object target, string field, object value)
+    {
+        typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    // The options menu as the boot scene holds it (its tabs and one interaction group) with the given pages, set up for the player.
+    static GuiMenu PlaceOptions(PlayerID pid, params SubmenuBase[] pages)
+    {
+        GameObject go = UI("OptionsMenu", Scene);
+        go.SetActive(false);
+        GuiMenu menu = go.AddComponent<GuiMenu>();
+        MenuTabElement tab = Element<MenuTabElement>("Tab", null);
+        Btn("Button", tab.transform);
+        menu.Set("_tabPrefab", tab).Set("_tabsParent", UI("Tabs", go.transform).transform).Set("_restartBtn", UI("Restart", go.transform));
+        SetBase<GuiBase>(menu, "_rootGroups", new CanvasGroup[0]);
+        SetBase<GuiBase>(menu, "_toDeactivate", new GameObject[0]);
+        SetBase<GuiBase>(menu, "_interactionGroups", new[] { go.AddComponent<CanvasGroup>() });
+        foreach (SubmenuBase page in pages)
+        {
+            page.transform.SetParent(go.transform, false);
+            page.gameObject.SetActive(true);
+        }
+        go.SetActive(true);
+        menu.SetupPlayerID(pid);
+        Engine.Run(2);
+        menu.Open();
+        Engine.Run(1);
+        return menu;
+    }
+
+    // The controls page: its parents for settings, layouts and controllers, the rebinding button and the rebinding menu's place.
+    static ControlMenu ControlsPage(MenuStyle style)
+    {
+        GameObject go = UI("Controls", null);
+        go.SetActive(false);
+        ControlMenu page = go.AddComponent<ControlMenu>().Set("style", style).Set("_prefsParent", UI("Prefs", go.transform).transform)
+            .Set("_layoutsParent", UI("Layouts", go.transform).transform).Set("_layoutsLabel", UI("LayoutsLabel", go.transform))
+            .Set("_controllersParent", UI("Controllers", go.transform).transform).Set("_rebindingBtn", UI("Rebinding", go.transform))
+            .Set("_applyWarning", UI("ApplyWarning", go.transform));
+        Element<RebindingMenuParent>("RebindingParent", go.transform);
+        return page;
+    }
+
+    // Player one plays on the keyboard, so the joystick layout row is hidden; its buttons still switch the layout.
+    [Fact]
+    public void ControlsMenuSwitchesFromTheDefaultLayoutAndGivesUpFocusWhileTheRebindingMenuIsOpen()
+    {
+        MainContext context = Boot();
+        ControlMenu controls = ControlsPage(Style());
+        CanvasGroup focus = PlaceOptions(PlayerID.ONE, controls).GetComponent<CanvasGroup>();
+        IPlayerCtrlMgr one = context.injectionBinder.GetInstance<IPlayerCtrlMgr>(PlayerID.ONE);
+        Assert.Equal(("Standard", "Standard"), (one.ctrlLayoutName, context.injectionBinder.GetInstance<IPlayerCtrlMgr>(PlayerID.TWO).ctrlLayoutName));
+
+        Transform layouts = controls.GetComponentInChildren<MenuBidirectionalApplyElement>(true).transform;
+        layouts.Find("Next").GetComponent<UIInteractable>().onBtnClick.Invoke();
+        layouts.Find("Apply").GetComponent<UIInteractable>().onBtnClick.Invoke();
+        Assert.Equal("Southpaw", one.ctrlLayoutName);
+        Assert.Equal("Southpaw", context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, string>>>(SInput.sCTRL_LAYOUT).val[PlayerID.ONE]);
+
+        controls.UI_LaunchRebindingMenu();
+        TELDANEX.RebindingMenu rebinding = controls.GetComponentInChildren<TELDANEX.RebindingMenu>();
+        Assert.False(rebinding == null || focus.interactable);
+        rebinding.gameObject.SetActive(false);
+        Assert.True(focus.interactable);
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    // The codex page: the mob list (with its scroll bar) and the stand where a chosen mob is shown.
+    static CodexMenu CodexPage(MenuStyle style)
+    {
+        GameObject go = UI("Codex", null);
+        go.SetActive(false);
+        GameObject list = UI("Mobs", go.transform);
+        list.AddComponent<ScrollBarMgr>().Set("_bar", UI("Bar", go.transform).AddComponent<Scrollbar>()).Set("_scrollRect", list.GetComponent<RectTransform>());
+        return go.AddComponent<CodexMenu>().Set("style", style).Set("_mobBtnList", list.transform).Set("_meshParent", UI("Stand", go.transform).transform)
+            .Set("_meshBase", UI("Base", go.transform)).Set("_meshLayer", "UI");
+    }
+
+    [Fact]
+    public void CodexListsTheMobsWithTheirKillProgressAndTheUnlockedOnesToChoose()
+    {
+        MainContext context = Boot();
+        IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+        stats.AddStat(StatName.KILLS, 3f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Drone", LangObjs.KEY_NAME) } });
+        stats.AddStat(StatName.KILLS, 10f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Hunter", LangObjs.KEY_NAME) } });
+        context.injectionBinder.GetInstance<IUnlockMgr>().EvalGlobalUnlocks();
+
+        CodexMenu codex = CodexPage(Style());
+        PlaceOptions(PlayerID.ONE, codex);
+
+        MenuButtonElement[] mobs = codex.transform.Find("Mobs").GetComponentsInChildren<MenuButtonElement>(true);
+        Assert.Equal(5, mobs.Length);
+        HUDElement drone = mobs.Select(m => m.GetComponentInChildren<HUDElement>()).First(h => h != null && h.transform.Find("Name").GetComponent<Text>().text.Contains("Drone"));
+        Assert.Equal((3f, 10f), (drone.val, drone.max));
+        MenuButtonElement hunter = Assert.Single(mobs, m => m.interactable);
+        Assert.Contains("Hunter", hunter.GetComponentInChildren<Text>().text);
+    }
+
+    // The dev menu as the level scene holds it: its log button template and the grid the log buttons go in.
+    static DevMenu PlaceDevMenu()
+    {
+        GameObject go = new GameObject("DevMenu");
+        go.SetActive(false);
+        go.transform.SetParent(Scene);
+        Button logBtn = new GameObject("LogBtn").AddComponent<Button>();
+        new GameObject("Text").AddComponent<Text>().transform.SetParent(logBtn.transform);
+        DevMenu menu = go.AddComponent<DevMenu>().Set("_playerID", PlayerID.ONE).Set("_invBtn", logBtn)
+            .Set("_logs", new GameObject("Logs").AddComponent<GridLayoutGroup>());
+        go.SetActive(true);
+        Engine.Run(1);
+        return menu;
+    }
+
+    [Fact]
+    public void EachDevMenuButtonDoesWhatItsNameSays()
+    {
+        MainContext context = Boot();
+        DevMenu dev = PlaceDevMenu();
+        IUnlockMgr unlocks = context.injectionBinder.GetInstance<IUnlockMgr>();
+        var buttons = new Dictionary<string, UnlockCat> { { "BP", UnlockCat.BLUEPRINT }, { "CP", UnlockCat.CAMPAIGN }, { "CL", UnlockCat.CLASS },
+            { "DT", UnlockCat.DATA }, { "MB", UnlockCat.MOB }, { "PK", UnlockCat.PERK }, { "TX", UnlockCat.TEXT }, { "MD", UnlockCat.MODULE } };
+        foreach (var b in buttons)
+        {
+            var all = b.Value == UnlockCat.MODULE ? context.injectionBinder.GetInstance<List<IUnlockablesMgr>>(UnlockCat.MODULE).SelectMany(m => m.unlockables)
+                : context.injectionBinder.GetInstance<IUnlockablesMgr>(b.Value).unlockables;
+            Assert.Contains(all, u => !unlocks.IsUnlocked(b.Value, u.guid));
+            typeof(DevMenu).GetMethod("UI_Unlock" + b.Key).Invoke(dev, null);
+            Assert.All(all, u => Assert.True(unlocks.IsUnlocked(b.Value, u.guid), b.Key + " " + u.name));
+        }
+
+        int before, kills;
+        bool ace, story;
+        SteamUserStats.GetStat("kills", out before);
+        dev.UI_AddKills();
+        Engine.Run(1);
+        Assert.True(SteamUserStats.GetStat("kills", out kills));
+        Assert.Equal((100, 100f), (kills - before, context.injectionBinder.GetInstance<IStatsMgr>().GetGlobalTotals(StatName.KILLS, PlayerID.ONE).total));
+        dev.UI_Achieve();
+        Assert.True(SteamUserStats.GetAchievement("Ace", out ace) && ace);
+        dev.UI_WipeSteam();
+        dev.UI_UnlockLogs();
+        SteamUserStats.GetStat("kills", out kills);
+        SteamUserStats.GetAchievement("Ace", out ace);
+        SteamUserStats.GetAchievement("WrittenByTheLosers", out story);
+        Assert.Equal((0, false, true), (kills, ace, story));
+    }
+
+    // The mixer snapshot of the sound manager that the start made, if it made one.
+    static float? MixerAtStart(MainContext context, string param)
+    {
+        IDictionary bindings = (IDictionary)typeof(InjectionBinder).GetField("bindings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(context.injectionBinder);
+        InjectionBinding b = ((IList<InjectionBinding>)bindings[(typeof(ISoundMgr), (object)null)]).Last();
+        if (!(bool)typeof(InjectionBinding).GetField("hasValue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b)) return null;
+        object mixer = typeof(SoundMgr).GetField("_mixer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(context.injectionBinder.GetInstance<ISoundMgr>());
+        FMOD.Studio.ParameterInstance p;
+        float v;
+        ((FMOD.Studio.EventInstance)mixer).getParameter(param, out p);
+        p.getValue(out v);
+        return v;
+    }
+
+    [Fact]
+    public void SavedVolumesReachTheMixerAtTheStartOfTheNextSession()
+    {
+        MainContext context = Boot();
+        context.injectionBinder.GetInstance<ISoundMgr>().volMusic = 0.25f;
+
+        context = Restart();
+
+        Assert.Equal(0.25f, MixerAtStart(context, "Music"));
+    }
+}
