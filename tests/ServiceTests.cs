@@ -8,12 +8,12 @@ public class ServiceTests : GameTest
     public void GamePrefsAreSavedAndLoadedBackInTheNextSession()
     {
         MainContext context = Boot();
-        context.injectionBinder.GetInstance<IGamePrefsMgr>().shake = ScreenShakeSetting.OFF;
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().shake = ScreenShakeSetting.HIGH;
         context.injectionBinder.GetInstance<IGamePrefsMgr>().campaignDifficulty = 2;
 
         context = Restart();
 
-        Assert.Equal(ScreenShakeSetting.OFF, context.injectionBinder.GetInstance<ISetting<ScreenShakeSetting>>(SGame.eSCREEN_SHAKE).val);
+        Assert.Equal(ScreenShakeSetting.HIGH, context.injectionBinder.GetInstance<ISetting<ScreenShakeSetting>>(SGame.eSCREEN_SHAKE).val);
         Assert.Equal(2, context.injectionBinder.GetInstance<IGamePrefsMgr>().campaignDifficulty);
     }
 
@@ -62,13 +62,15 @@ public class ServiceTests : GameTest
 
         stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.MODULE_TYPE, "PRIMARY" } });
         stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.MODULE_TYPE, "SECONDARY" } });
+        stats.AddStat(StatName.KILLS, 1f, PlayerID.ONE);
         UnityEngine.Engine.Run(2);
 
         int kills = 0, primaryKills = 0;
         Assert.True(SteamUserStats.GetStat("kills", out kills) && SteamUserStats.GetStat("kills_primary", out primaryKills));
-        Assert.Equal(2, kills - killsBefore);
-        Assert.Equal(1, primaryKills - primaryKillsBefore);
-        Assert.Equal(2f, stats.GetGlobalTotals(StatName.KILLS, PlayerID.ONE).total);
+        // a filter drops only a stat whose tag differs: a stat without tags counts for it
+        Assert.Equal(3, kills - killsBefore);
+        Assert.Equal(2, primaryKills - primaryKillsBefore);
+        Assert.Equal(3f, stats.GetGlobalTotals(StatName.KILLS, PlayerID.ONE).total);
     }
 }
 
