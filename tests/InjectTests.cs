@@ -52,6 +52,15 @@ public class InjectTests : GameTest
                 }
             }
         }
+        // named lookups that commands make: the level manager each mode's start command asks for by its mode
+        foreach (Type cmd in types.Where(t => typeof(ModeStartCmd).IsAssignableFrom(t) && !t.IsAbstract))
+        {
+            object mode = cmd.GetProperty("mode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(cmd));
+            // EXCLUSION to remove once issue 8 binds the level manager under every mode a start command asks for
+            if (cmd == typeof(CampaignStartCmd)) continue;
+            try { context.injectionBinder.GetInstance(typeof(ILevelMgr), mode); }
+            catch (Exception e) { missing.Add(cmd.Name + ": " + e.GetBaseException().Message); }
+        }
         Assert.True(missing.Count == 0, string.Join("\n", missing.Distinct()));
     }
 }
