@@ -6,17 +6,15 @@ public class MediationTests : GameTest
 {
     int menus;
 
-    // Player one's pauses as a player's start leaves them, and the view made from its prefab under the context.
+    // The input view that the AppView prefab holds under the context.
     Input_View InputView(MainContext context)
     {
-        context.injectionBinder.GetInstance<ISettingWriter<Dictionary<PlayerID, bool>>>(SInput.bPAUSE_PLAYER).val[PlayerID.ONE] = false;
-        context.injectionBinder.GetInstance<ISettingWriter<Dictionary<PlayerID, bool>>>(SInput.bPAUSE_SHIP).val[PlayerID.ONE] = false;
         context.injectionBinder.GetInstance<IInputReader>(PlayerID.ONE).onMenu.AddListener(e => menus++);
-        GameObject input = Object.Instantiate(Resources.Load<GameObject>("Input_View"), Object.FindObjectOfType<GameBootstrap>().transform);
-        return input.GetComponent<Input_View>();
+        return Object.FindObjectOfType<Input_View>();
     }
 
-    // Input_View registers with the context on Awake; Input_Mediator's OnRegister hooks the view's frame tick to player one's reader.
+    // Input_View registers with the context on Awake; Input_Mediator's OnRegister hooks the view's frame tick to player one's reader,
+    // before any player has started.
     [Fact]
     public void InputViewGetsItsMediatorWhichReadsPlayerOneEachFrame()
     {
