@@ -176,9 +176,15 @@ public class MainContext : MVCSContext
 
         injectionBinder.Bind<IAutoAimer>().To<AutoAimer>().ToSingleton();
 
+#if UNITY_XBOXONE
+        commandBinder.Bind<SplashFadeSignal>().To<XB1_SplashFadeCmd>();
+        commandBinder.Bind<ReparentRebindingMenuSignal>().To<XB1_ReparentRebindingMenuCmd>();
+#else
         commandBinder.Bind<SplashFadeSignal>().To<SplashFadeCmd>();
         commandBinder.Bind<ReparentRebindingMenuSignal>().To<ReparentRebindingMenuCmd>();
-        injectionBinder.Bind<TELDANEX.ComfortCalibrator.ComfortCalibratorStartSignal>().ToSingleton();
+#endif
+        commandBinder.Bind<TELDANEX.ComfortCalibrator.ComfortCalibratorStartSignal>().To<TELDANEX.ComfortCalibrator.ComfortCalibratorStartCmd>();
+        injectionBinder.Bind<ILevelMgr>().To<TELDANEX.ComfortCalibrator.ComfortCalibratorLevelMgr>().ToName(GameMode.COMFORT).ToSingleton();
 
         ModeSpecificBindings();
     }
@@ -187,8 +193,7 @@ public class MainContext : MVCSContext
     {
         base.postBindings();
 
-        ILevelMgr levelMgr = injectionBinder.GetInstance<ILevelMgr>();
-        injectionBinder.Bind<ILevelMgr>().ToName(levelMgr.mode).ToValue(levelMgr);
+        injectionBinder.Bind<ILevelMgr>().ToName(GameMode.CMP).ToValue(injectionBinder.GetInstance<ILevelMgr>());
         injectionBinder.GetInstance<List<IStatsListener>>().Add(injectionBinder.GetInstance<StatsSteamListener>());
 
         EagerInstantiation();
@@ -225,7 +230,12 @@ public class MainContext : MVCSContext
 
     protected void BindPlayerSettingDictionary<T>(object name = null)
     {
-        BindSetting<Dictionary<PlayerID, T>>(name, new Dictionary<PlayerID, T>(new PlayerIDComparer()));
+        Dictionary<PlayerID, T> values = new Dictionary<PlayerID, T>(new PlayerIDComparer());
+        if (name != null) // a named setting holds a value for every player; the unnamed one gathers the players present
+        {
+            foreach (PlayerID pid in Tools.EnumValues<PlayerID>()) values.Add(pid, default(T));
+        }
+        BindSetting<Dictionary<PlayerID, T>>(name, values);
     }
 
     protected void BindJsonModelConverter<T>()

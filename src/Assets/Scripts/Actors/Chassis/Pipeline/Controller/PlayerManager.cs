@@ -7,7 +7,7 @@ using strange.extensions.signal.impl;
 public class PlayerManager : ChassisManager, IPlayerManager
 {
     public PlayerManager() { }
-    const string
+    public const string
         SAVEPATH = "PlayerData/Save",
         PLAYERNAME = "Player",
         TUTMODEL = "TutorialPlayer",
@@ -86,7 +86,7 @@ public class PlayerManager : ChassisManager, IPlayerManager
         else if (mode == SaveMode.NEWGAMEPLUS) { }
         else if (mode == SaveMode.PREFAB)
         {
-            if (_tut.val) modelName = TUTMODEL;
+            if (_tut.val && modelName != COMFORTMODEL) modelName = TUTMODEL;
             if (modelName != null)
             {
                 IActor_View view = go.GetInterface<IActor_View>();
