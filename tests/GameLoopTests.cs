@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The game loop as the scenes hold it: the boot scene's main menu, the loading screen, the level scenes (each with its
+// GameBootstrap and a camera with its fades), the pause menu's restart and quit, the comfort calibrator.
+public class GameLoopTests : GameTest
+{
+    string level;
+    int levelNum = -99, unloaded;
+
+    public GameLoopTests() { SceneManager.sceneUnloaded += s => unloaded++; }
+
+    static T Set<T>(T c, params object[] fieldValues) where T : Component
+    {
+        for (int i = 0; i < fieldValues.Length; i += 2)
+        {
+            Type t = c.GetType();
+            while (t.GetField((string)fieldValues[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null) t = t.BaseType;
+            t.GetField((string)fieldValues[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).SetValue(c, fieldValues[i + 1]);
+        }
+        return c;
+    }
+
+    static GameObject Obj(string name, UnityEngine.Object parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent is GameObject g ? g.transform : ((Component)parent).transform, false);
+        return go;
+    }
+
+    // a level scene: its bootstrap with the camera and its fades; LoadLevelSignal is watched
+    MainContext Scene()
+    {
+        GameBootstrap boot = new GameObject("Bootstrap").AddComponent<GameBootstrap>();
+        Obj("Cam", boot).AddComponent<Camera>().gameObject.AddComponent<CameraWorldFade>();
+        Engine.Run(3);
+        MainContext context = (MainContext)boot.context;
+        context.injectionBinder.GetInstance<LoadLevelSignal>().AddListener((l, n) => { level = l; levelNum = n; });
+        return context;
+    }
+
+    // the boot scene: the menu rig below the bootstrap, with the menu camera, the settings and log menus and the main menu
+    GuiMainMenu MainMenu(MainContext context)
+    {
+        Transform boot = ((Component)context.contextView.GetComponent<GameBootstrap>()).transform;
+        GameObject rig = new GameObject("MenuRig");
+        rig.SetActive(false);
+        rig.transform.SetParent(boot, false);
+        Obj("Input", rig.transform).AddComponent<Input_View>();
+        Obj("MenuCam", rig.transform).AddComponent<CameraController>();
+        GuiBase settings = Obj("Settings", rig.transform).AddComponent<GuiBase>();
+        GuiBase log = Obj("Log", rig.transform).AddComponent<GuiBase>();
+        GameObject btn = Obj("ShipBtn", rig.transform);
+        btn.AddComponent<Button>();
+        Obj("Label", btn.transform).AddComponent<Text>().gameObject.AddComponent<LangText>();
+        GuiMainMenu menu = Obj("MainMenu", rig.transform).AddComponent<GuiMainMenu>();
+        GameObject main = Obj("Main", menu), campaign = Obj("Campaign", menu), tut = Obj("TutModal", menu);
+        campaign.SetActive(false);
+        tut.SetActive(false);
+        PlayerSelectView select = Set(campaign.AddComponent<PlayerSelectView>(), "_shipBtnParentRedux", Obj("Ships", campaign).transform,
+            "_shipInfoRedux", Obj("Info", campaign).AddComponent<Text>().gameObject.AddComponent<LangText>());
+        Set(menu, "settingsMenu", settings, "logMenu", log, "cont", Obj("Continue", main).AddComponent<UIInteractable>(),
+            "startCmp", Obj("New", main).AddComponent<UIInteractable>(), "campaign", campaign, "selectPlayerHelper", select,
+            "playerSelectBtnPrefab", btn.AddComponent<UIInteractable>(), "playerLockedBtnPrefab", btn.GetComponent<UIInteractable>(),
+            "tutModal", tut, "tutContinue", Obj("Go", tut).AddComponent<UIInteractable>(), "underModalGroup", main.AddComponent<CanvasGroup>(),
+            "mainGroup", main.GetComponent<CanvasGroup>(), "credits", Obj("Credits", menu), "creditsRedux", Obj("CreditsRedux", menu),
+            "notCredits", Obj("NotCredits", menu), "updateNewsPanel", Obj("News", menu));
+        rig.SetActive(true);
+        Engine.Run(2);
+        return menu;
+    }
+
+    void Click(GuiMainMenu menu, string ship)
+    {
+        Transform ships = menu.GetComponentInChildren<PlayerSelectView>(true).shipBtnParent;
+        Button btn = ships.GetComponentsInChildren<Button>(true).First(b => b.GetComponentInChildren<Text>(true).text == ship);
+        btn.onClick.Invoke();
+    }
+
+    static Text Shown(string path) { return GameObject.Find("LoadingScreen(Clone)").transform.Find(path).GetComponent<Text>(); }
+
+    // runs frames until the scene has changed, and returns the loading screen's texts as it showed them
+    string[] LoadingAndLoad()
+    {
+        string[] texts = null;
+        for (int i = 0, was = unloaded; i < 400 && unloaded == was; i++)
+        {
+            Engine.Run(1);
+            if (texts == null && GameObject.Find("LoadingScreen(Clone)") != null && Shown("Canvas/Load").text != "")
+                texts = new[] { Shown("Canvas/Load").text, Shown("Canvas/Name").text, Shown("Canvas/Tip").text };
+        }
+        return texts;
+    }
+
+    MainContext StartCampaign(string ship)
+    {
+        Scene().injectionBinder.GetInstance<CampaignStartSignal>().Dispatch(new Dictionary<PlayerID, PlayerSpawnData>
+        {
+            { PlayerID.ONE, new PlayerSpawnData { name = ship, mode = SaveMode.PREFAB, level = 0 } }
+        }, false);
+        LoadingAndLoad();
+        return Scene();
+    }
+
+    [Theory]
+    [InlineData("Vanguard")]
+    [InlineData("Striker")]
+    public void ClickingAShipStartsTheCampaignWithItInTheFirstLevel(string ship)
+    {
+        MainContext context = Scene();
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().tutorial = false;
+        GuiMainMenu menu = MainMenu(context);
+        Assert.False(menu.transform.Find("Main/Continue").gameObject.activeSelf);
+        int fades = 0;
+        context.injectionBinder.GetInstance<FadeSignal>().AddListener((s, e, r) => fades++);
+
+        menu.UI_Campaign();
+        Engine.Run(1);
+        Click(menu, ship);
+        string[] shown = LoadingAndLoad();
+
+        Assert.Equal(1, fades);
+        Assert.Equal(("Intro", 0), (level, levelNum));
+        Assert.Equal("Loading", shown[0]);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GuiMainMenu>());
+        Assert.Equal(ship, Scene().injectionBinder.GetInstance<ILevelMgr>().GetPlayerSpawnData(PlayerID.ONE).name);
+    }
+
+    [Fact]
+    public void ContinueStartsTheSavedRunAtItsNextMissionWithTheSaveKept()
+    {
+        MainContext context = Scene();
+        ISaveDataService save = context.injectionBinder.GetInstance<ISaveDataService>();
+        save.Save("{\"mission\": 1}");
+        GuiMainMenu menu = MainMenu(context);
+
+        Assert.True(menu.transform.Find("Main/Continue").gameObject.activeSelf);
+        menu.UI_Continue();
+        string[] shown = LoadingAndLoad();
+
+        Assert.Equal(("Crystal_A", 2), (level, levelNum));
+        Assert.Equal(new[] { "Sublevel 1", "Crystal Caves" }, shown.Take(2));
+        Assert.True(save.hasSave);
+    }
+
+    // the playlist of Data/Campaigns/CampaignFirst: Intro, Lava_A|Lava_B, Crystal_A, Reactor, then the win level
+    [Fact]
+    public void NextLevelWalksThePlaylistShowingEachLevelsNameAndATip()
+    {
+        MainContext context = StartCampaign("Player");
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        string[][] walk = { new[] { "Lava_A", "Lava_B" }, new[] { "Crystal_A" }, new[] { "Reactor" } };
+        for (int i = 0; i < walk.Length; i++)
+        {
+            context.injectionBinder.GetInstance<NextLevelSignal>().Dispatch();
+            string[] shown = LoadingAndLoad();
+
+            Assert.Contains(level, walk[i]);
+            Assert.Equal((i + 1, level), (levelNum, SceneManager.GetActiveScene().name));
+            Assert.Equal("Sublevel " + i, shown[0]);
+            Assert.Equal(context.injectionBinder.GetInstance<ILangMgr>().GetString("sublevels", level), shown[1]);
+            Assert.DoesNotContain("{", shown[2]);
+            context = Scene();
+        }
+        context.injectionBinder.GetInstance<NextLevelSignal>().Dispatch();
+        LoadingAndLoad();
+        Assert.Equal("Win", SceneManager.GetActiveScene().name);
+    }
+
+    // the pause menu's restart (GuiMenu.UI_RestartConfirm) starts the run again from its first level, with the same ship
+    [Fact]
+    public void RestartStartsTheRunAgainWithTheSameShip()
+    {
+        MainContext context = StartCampaign("Striker");
+
+        context.injectionBinder.GetInstance<ModeRestartSignal>().Dispatch(default(SignalDummy));
+        LoadingAndLoad();
+
+        Assert.Equal(1, levelNum);
+        Assert.Equal(level, SceneManager.GetActiveScene().name);
+        Assert.Equal("Striker", Scene().injectionBinder.GetInstance<ILevelMgr>().GetPlayerSpawnData(PlayerID.ONE).name);
+    }
+
+    [Fact]
+    public void QuitToMenuLoadsTheMenuScene()
+    {
+        MainContext context = StartCampaign("Player");
+
+        context.injectionBinder.GetInstance<QuitToMenuSignal>().Dispatch(true);
+        string[] shown = LoadingAndLoad();
+
+        Assert.Equal(("", -1), (level, levelNum));
+        Assert.Equal("Loading", shown[0]);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    // Escape reaches the main menu before any player has spawned: it closes the settings menu opened from the main menu
+    [Fact]
+    public void EscapeClosesTheMainMenusSettings()
+    {
+        GuiMainMenu menu = MainMenu(Scene());
+        GuiBase settings = menu.transform.parent.Find("Settings").GetComponent<GuiBase>();
+
+        menu.UI_Settings();
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false); // the players' buttons outlive a test
+        Engine.Run(2);
+        Assert.True(settings.isOpen);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, true);
+        Engine.Run(2);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false);
+
+        Assert.False(settings.isOpen);
+        Assert.DoesNotContain("KeyNotFoundException", log);
+    }
+
+    [Fact]
+    public void TheComfortCalibratorStartsFromTheMainMenuWithoutWipingTheSave()
+    {
+        MainContext context = Scene();
+        ISaveDataService save = context.injectionBinder.GetInstance<ISaveDataService>();
+        save.Save("{\"mission\": 1}");
+        GuiMainMenu menu = MainMenu(context);
+
+        menu.UI_StartComfortCalibrator();
+        LoadingAndLoad();
+
+        Assert.Equal("ComfortCalibrator", SceneManager.GetActiveScene().name);
+        Assert.True(save.hasSave);
+    }
+}
