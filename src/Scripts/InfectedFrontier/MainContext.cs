@@ -230,12 +230,16 @@ public class MainContext : MVCSContext
 
     protected void BindPlayerSettingDictionary<T>(object name = null)
     {
-        Dictionary<PlayerID, T> values = new Dictionary<PlayerID, T>(new PlayerIDComparer());
-        if (name != null) // a named setting holds a value for every player; the unnamed one gathers the players present
+        Dictionary<PlayerID, T> perPlayer = new Dictionary<PlayerID, T>(new PlayerIDComparer());
+        // a setting has a value for each player; a dictionary of players' mediators starts empty
+        if (typeof(T).IsValueType)
         {
-            foreach (PlayerID pid in Tools.EnumValues<PlayerID>()) values.Add(pid, default(T));
+            foreach (PlayerID pid in System.Enum.GetValues(typeof(PlayerID)))
+            {
+                perPlayer.Add(pid, default(T));
+            }
         }
-        BindSetting<Dictionary<PlayerID, T>>(name, values);
+        BindSetting<Dictionary<PlayerID, T>>(name, perPlayer);
     }
 
     protected void BindJsonModelConverter<T>()
