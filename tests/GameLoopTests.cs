@@ -234,4 +234,27 @@ public class GameLoopTests : GameTest
         Assert.Equal("ComfortCalibrator", SceneManager.GetActiveScene().name);
         Assert.True(save.hasSave);
     }
+
+    // the calibrator's scene: its bootstrap (with the input view) and a player spawner, started as SL0Wrapper.PostGenerate
+    // starts the spawners and the players; with the tutorial preference on (the default) the ship is still the calibrator's own
+    [Fact]
+    public void TheCalibratorsBootstrapSpawnsTheCalibratorShipWhichFlies()
+    {
+        var boot = new GameObject("Bootstrap").AddComponent<TELDANEX.ComfortCalibrator.ComfortCalibratorBootstrap>();
+        Obj("Input", boot).AddComponent<Input_View>();
+        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
+        Engine.Run(3);
+        Coroutiner.StartCoroutine(Spawner.StartSpawn());
+        Engine.Run(3);
+
+        Player_View ship = UnityEngine.Object.FindObjectOfType<Player_View>();
+        Assert.Equal("ComfortCalibrator", ((Chassis_Model)ship.GetComponent<Player_Mediator>().chassisModel).actorName);
+        ship.GetComponent<Player_Mediator>().PostGenerate();
+        Engine.Run(120);
+        Vector3 start = ship.transform.position;
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 1f);
+        Engine.Run(60);
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
+        Assert.True(Vector3.Distance(start, ship.transform.position) > 1f);
+    }
 }
