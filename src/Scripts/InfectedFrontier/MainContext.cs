@@ -176,9 +176,15 @@ public class MainContext : MVCSContext
 
         injectionBinder.Bind<IAutoAimer>().To<AutoAimer>().ToSingleton();
 
+#if UNITY_XBOXONE
+        commandBinder.Bind<SplashFadeSignal>().To<XB1_SplashFadeCmd>();
+        commandBinder.Bind<ReparentRebindingMenuSignal>().To<XB1_ReparentRebindingMenuCmd>();
+#else
         commandBinder.Bind<SplashFadeSignal>().To<SplashFadeCmd>();
         commandBinder.Bind<ReparentRebindingMenuSignal>().To<ReparentRebindingMenuCmd>();
-        injectionBinder.Bind<TELDANEX.ComfortCalibrator.ComfortCalibratorStartSignal>().ToSingleton();
+#endif
+        commandBinder.Bind<TELDANEX.ComfortCalibrator.ComfortCalibratorStartSignal>().To<TELDANEX.ComfortCalibrator.ComfortCalibratorStartCmd>();
+        injectionBinder.Bind<ILevelMgr>().To<TELDANEX.ComfortCalibrator.ComfortCalibratorLevelMgr>().ToName(GameMode.COMFORT).ToSingleton();
 
         ModeSpecificBindings();
     }
@@ -187,8 +193,7 @@ public class MainContext : MVCSContext
     {
         base.postBindings();
 
-        ILevelMgr levelMgr = injectionBinder.GetInstance<ILevelMgr>();
-        injectionBinder.Bind<ILevelMgr>().ToName(levelMgr.mode).ToValue(levelMgr);
+        injectionBinder.Bind<ILevelMgr>().ToName(GameMode.CMP).ToValue(injectionBinder.GetInstance<ILevelMgr>());
         injectionBinder.GetInstance<List<IStatsListener>>().Add(injectionBinder.GetInstance<StatsSteamListener>());
 
         EagerInstantiation();
