@@ -56,8 +56,6 @@ public class InjectTests : GameTest
         foreach (Type cmd in types.Where(t => typeof(ModeStartCmd).IsAssignableFrom(t) && !t.IsAbstract))
         {
             object mode = cmd.GetProperty("mode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(cmd));
-            // EXCLUSION to remove once issue 8 binds the level manager under every mode a start command asks for
-            if (cmd == typeof(CampaignStartCmd)) continue;
             try { context.injectionBinder.GetInstance(typeof(ILevelMgr), mode); }
             catch (Exception e) { missing.Add(cmd.Name + ": " + e.GetBaseException().Message); }
         }

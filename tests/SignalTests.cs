@@ -78,9 +78,7 @@ public class SignalTests : GameTest
             System.IO.SearchOption.AllDirectories).Select(System.IO.File.ReadAllText));
         foreach (var signal in types.SelectMany(t => t.GetMembers(all)).Where(m => m.GetCustomAttribute<InjectAttribute>() != null)
             .GroupBy(m => m is PropertyInfo p ? p.PropertyType : (m as FieldInfo)?.FieldType)
-            .Where(g => typeof(BaseSignal).IsAssignableFrom(g.Key) && !bindings.Contains(g.Key))
-            // EXCLUSION to remove once issue 8 binds ComfortCalibratorStartSignal to its start command
-            .Where(g => g.Key != typeof(TELDANEX.ComfortCalibrator.ComfortCalibratorStartSignal)))
+            .Where(g => typeof(BaseSignal).IsAssignableFrom(g.Key) && !bindings.Contains(g.Key)))
         {
             if (!signal.Any(m => System.Text.RegularExpressions.Regex.IsMatch(code, @"\b" + m.Name + @"\s*\.\s*(AddListener|AddOnce)\b")))
                 faults.Add(signal.Key.Name + " is handled by nothing");
