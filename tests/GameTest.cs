@@ -31,7 +31,8 @@ public abstract class GameTest : IDisposable
         "CampaignMgr._difficulty", "CampaignMgr._difficultySet", "Projectile_View._pool", "Projectile_View._poolSizes",
         "Projectile_View._prePoolSizes", "Projectile_View._prePoolQueue", "Projectile_View._prePoolStack", "Projectile_View._prePoolCoroutine",
         "AmmoPickup.__pool", "AmmoPickup._healthPool", "DamagePopper._pool", "DamagePopper._poolSize", "DamagePopper._fillLoop",
-        "DamageZone._pool", "PoolablePrefab._pool", "HUDSensorBlip._pool", "ExplosionSplashFX._pool",
+        "DamageZone._pool", "PoolablePrefab._pool", "HUDSensorBlip._pool", "ExplosionSplashFX._pool", "HUDWepDisplay._meshCache",
+        "ItemViewer._meshCache",
     };
 
     // a new session: an empty engine, the game's statics as a new run has them, and the Steam API may be started again

@@ -249,6 +249,7 @@ public class ModuleHull_Mediator : Module_Mediator<IModuleHull_Model, ModuleHull
 
     public void AddWeapon(IModuleWeapon_Mediator weapon)
     {
+        weapon.onShuntCollisionLayer.AddListener(ShuntCollisionLayer);
     }
 
     protected void ShuntCollisionLayer(bool shunt = true)

@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The player's ship from its prefab and class model, spawned and started as a level does it.
+public class ShipTests : GameTest
+{
+    MainContext context;
+
+    T Get<T>(object name = null)
+    {
+        return name == null ? context.injectionBinder.GetInstance<T>() : context.injectionBinder.GetInstance<T>(name);
+    }
+
+    Player_Mediator Spawn(PlayerID id, SaveMode mode, string shipClass, Vector3 at, float yaw = 0f)
+    {
+        Transform point = new GameObject("Spawn" + id).transform;
+        point.position = at;
+        point.rotation = Quaternion.Euler(0f, yaw, 0f);
+        Get<SpawnPlayerSignal>().Dispatch(point, id, new PlayerSpawnData { mode = mode, name = shipClass });
+        Engine.Run(5);
+        return Object.FindObjectsOfType<Player_Mediator>().First(m => m.playerID == id);
+    }
+
+    // boots, spawns player one's ship and starts the level: the spawners run and the start fade gives the ship its input
+    Player_Mediator StartLevel(SaveMode mode = SaveMode.PREFAB, string shipClass = "Striker")
+    {
+        context = Boot();
+        Get<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
+        Player_Mediator ship = Spawn(PlayerID.ONE, mode, shipClass, Vector3.zero);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(150);
+        return ship;
+    }
+
+    static string[] Equipped(IInventory inv)
+    {
+        return new string[] { inv.activeHull.actorName, inv.activeEngine.actorName, inv.activePrimary.actorName, inv.activeSecondary.actorName };
+    }
+
+    [Fact]
+    public void EachClassSpawnsWithItsModulesEquippedOnTheirHardpointsAndItsItemHeld()
+    {
+        Player_Mediator striker = StartLevel(SaveMode.PREFAB, "Striker");
+        Assert.Equal(new[] { "HullLight", "EngineAfterburner", "Autocannon", "DartLauncher" }, Equipped(striker.inventory));
+        Assert.Contains(striker.inventory.modules, m => m.actorName == "RepairKit" && m.currentSlot < 0);
+        Assert.True(striker.inventory.activePrimary.gameObject.activeInHierarchy);
+        Assert.Equal(striker.inventory.activeHull.maxHealth, striker.chassisModel.health);
+
+        Object.Destroy(striker.gameObject);
+        Engine.Run(1);
+        Player_Mediator bastion = Spawn(PlayerID.ONE, SaveMode.PREFAB, "Bastion", Vector3.zero);
+        Assert.Equal(new[] { "HullHeavy", "EngineBoost", "PlasmaRifle", "SwarmMissiles" }, Equipped(bastion.inventory));
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
+    public void ASavedShipComesBackWithItsModulesInTheNextSessionAndAnUnknownClassIsRefused()
+    {
+        Player_Mediator ship = StartLevel(SaveMode.PREFAB, "Bastion");
+        Get<SavePlayerSignal>().Dispatch(ship);
+        context = Restart();
+        Get<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
+
+        Player_Mediator saved = Spawn(PlayerID.ONE, SaveMode.SAVE, null, Vector3.zero);
+
+        Assert.Equal(new[] { "HullHeavy", "EngineBoost", "PlasmaRifle", "SwarmMissiles" }, Equipped(saved.inventory));
+        KeyNotFoundException refused = Assert.Throws<KeyNotFoundException>(() =>
+            Get<SpawnPlayerSignal>().Dispatch(new GameObject().transform, PlayerID.ONE, new PlayerSpawnData { mode = SaveMode.PREFAB, name = "Zeppelin" }));
+        Assert.Equal("Actor name not found: Zeppelin", refused.Message);
+    }
+
+    [Fact]
+    public void HeldAxesMoveAndTurnTheShipAndBoostPushesHarder()
+    {
+        Player_Mediator ship = StartLevel();
+        Rigidbody body = ship.GetComponent<Rigidbody>();
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Engine.Run(60);
+        float cruise = body.velocity.z;
+        Rewired.ReInput.SetButton(0, "Boost", true);
+        Engine.Run(60);
+        float boosted = body.velocity.z;
+        Rewired.ReInput.SetButton(0, "Boost", false);
+        Rewired.ReInput.SetAxis(0, "MoveZ", 0f);
+        Rewired.ReInput.SetAxis(0, "Pitch", 1f);
+        Rewired.ReInput.SetAxis(0, "Roll", 1f);
+        Engine.Run(30);
+
+        Assert.True(cruise > 10f);
+        Assert.True(boosted > 1.5f * cruise);
+        Assert.True(Vector3.Angle(Vector3.forward, ship.transform.forward) > 30f || Vector3.Angle(Vector3.up, ship.transform.up) > 30f);
+        Assert.True(body.angularVelocity.x < 0f && body.angularVelocity.z < 0f);
+    }
+
+    // a second ship, spawned once the first has started, stands 30 m ahead as the target
+    [Theory]
+    [InlineData("Striker")]
+    [InlineData("Bastion")]
+    public void FireUsesAmmoShownOnTheHudAndPooledProjectilesHitTheTargetAsTheWeaponSays(string shipClass)
+    {
+        Player_Mediator ship = StartLevel(SaveMode.PREFAB, shipClass);
+        Player_Mediator target = Spawn(PlayerID.TWO, SaveMode.PREFAB, "Vanguard", new Vector3(0f, 0f, 30f), 180f);
+        IModuleWeapon_Mediator primary = ship.inventory.activePrimary, secondary = ship.inventory.activeSecondary;
+        List<float> hits = new List<float>();
+        target.inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(d.damage));
+        List<AmmoEvent> spent = new List<AmmoEvent>();
+        ship.chassisModel.onUpdateAmmo.AddListener((a, pid, by) => spent.Add(a));
+        Text hudAmmo = ship.transform.Find("Hud/AmmoBarLeft/Val").GetComponent<Text>();
+
+        Rewired.ReInput.SetButton(0, "Fire1", true);
+        Engine.Run(60);
+        Rewired.ReInput.SetButton(0, "Fire1", false);
+        Engine.Run(90);
+
+        List<AmmoEvent> primaryShots = spent.FindAll(a => a.ammoType == primary.ammoType && a.newAmmo < a.oldAmmo);
+        Assert.InRange(primaryShots.Count, 0.75f * primary.fireRate, primary.fireRate + 1);
+        Assert.Equal(Mathf.Round(primaryShots.Last().newAmmo).ToString(), hudAmmo.text);
+        Assert.Equal(primaryShots.Count, hits.Count);
+        Assert.All(hits, h => Assert.Equal(primary.damage, h, 2));
+        Assert.True(target.chassisModel.health < target.chassisModel.maxHealth);
+        Assert.True(Object.FindObjectsOfType<Projectile_View>().Length < primaryShots.Count);
+
+        Rewired.ReInput.SetButton(0, "Fire2", true);
+        Engine.Run(30);
+        Rewired.ReInput.SetButton(0, "Fire2", false);
+        Engine.Run(30);
+        Assert.Contains(spent, a => a.ammoType == secondary.ammoType && a.newAmmo < a.oldAmmo);
+    }
+
+    [Fact]
+    public void LavaWearsTheHullDownAndTheShipDiesOnce()
+    {
+        Player_Mediator ship = StartLevel();
+        List<IPlayer_Mediator> deaths = new List<IPlayer_Mediator>();
+        Get<KillPlayerSignal>().AddListener((dead, damage) => deaths.Add(dead));
+        GameObject lava = new GameObject("Lava", typeof(SphereCollider), typeof(DamageZone));
+        lava.GetComponent<SphereCollider>().isTrigger = true;
+        lava.GetComponent<SphereCollider>().radius = 40f;
+        lava.transform.position = new Vector3(0f, 0f, 60f);
+        float full = ship.chassisModel.health;
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Engine.Run(40);
+        Rewired.ReInput.SetAxis(0, "MoveZ", 0f);
+        Engine.Run(60);
+        float hurt = ship.chassisModel.health;
+        Engine.Run(3000);
+
+        Assert.True(hurt < full);
+        Assert.False(ship.isAlive);
+        Assert.Equal(0f, ship.chassisModel.health);
+        Assert.Equal(new IPlayer_Mediator[] { ship }, deaths);
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
+    public void TheHudShowsTheShipsWeaponsItsAmmoAndHealthAndMessagesToItsPlayer()
+    {
+        Player_Mediator ship = StartLevel();
+        Transform hud = ship.transform.Find("Hud");
+
+        Get<IMsgMgr>().Narrowcast(PlayerID.ONE, "messages", "pickup_key", new[] { "", "blue key" });
+        Engine.Run(1);
+
+        string Shown(string path) { return hud.Find(path).GetComponent<Text>().text; }
+        Assert.Equal("Autocannon", Shown("WepLeft/Name"));
+        Assert.StartsWith("Bullets", Shown("WepLeft/Ammo"));
+        Assert.Equal("Dart Launcher", Shown("WepRight/Name"));
+        Assert.Equal("1000", Shown("AmmoBarLeft/Val"));
+        Assert.Equal("50", Shown("AmmoBarRight/Val"));
+        Assert.Equal(Mathf.Round(ship.chassisModel.health).ToString(), Shown("HealthBar/Val"));
+        Assert.Contains(hud.Find("Messages").GetComponentsInChildren<Text>(), t => t.text == "Picked up the blue key");
+    }
+}
