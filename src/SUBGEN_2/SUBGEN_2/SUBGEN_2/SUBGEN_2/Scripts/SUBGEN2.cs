@@ -1222,6 +1222,7 @@ public class SUBGEN2 : MonoBehaviour
 
     for( int i = 0; i < rooms.Length; ++i )
     {
+      rooms[i].Init();
       _roomNodeMap.Add( rooms[i], new RoomNode( rooms[i] ) );
     }
     yield return null;
