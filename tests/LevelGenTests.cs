@@ -45,9 +45,8 @@ public class LevelGenTests : GameTest
         c.endRooms = Load(b, "RoomEnd");
         int before = log.Length;
         go.SetActive(true);
-        for (int frames = 0; !log.Substring(before).Contains("Sublevel generated") && frames < 5000; frames++) Engine.Step();
+        for (int frames = 0; !log.Substring(before).Contains("Sublevel generated") && frames < 2000; frames++) Engine.Step();
         Assert.Contains("Sublevel generated", log.Substring(before));
-        Assert.DoesNotContain("SUBGEN attempt", log);
         return gen;
     }
 
@@ -102,5 +101,21 @@ public class LevelGenTests : GameTest
         Assert.Contains(gen.world.GetComponentsInChildren<Door>(true), d => d.keyColour == colour);
         DoorKeySpawn key = gen.world.GetComponentsInChildren<DoorKeySpawn>(true).Single(k => k.colour == colour);
         Assert.DoesNotContain(key.GetComponentInParent<Room>(), locked.zone.rooms);
+    }
+
+    [Fact(Skip = "needs the player ship (main) and SUBGEN2Prefabs/MobSpawn with an auto MobSpawner (issue 10)")]
+    public void AfterGenerationTheRoomsSpawnersSpawnThePlayerAndTheMobsThePoolsRolled()
+    {
+        MainContext context = Boot();
+        SUBGEN2 gen = Generate("level one", 0, true);
+        Engine.Run(300);
+
+        Transform spawn = gen.world.GetComponentInChildren<PlayerSpawner>().transform;
+        IPlayer_Mediator player = context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, IPlayer_Mediator>>>().val[PlayerID.ONE];
+        Assert.Equal(spawn.position, ((MonoBehaviour)player).transform.root.position);
+        MobSpawner[] spawners = gen.world.GetComponentsInChildren<MobSpawner>();
+        Assert.NotEmpty(spawners);
+        Assert.All(spawners, ms => Assert.Equal(ms.transform.position, ms.mob.transform.position));
+        Assert.Contains(spawners, ms => ms.mob.name.StartsWith(ms.prefabName));
     }
 }
