@@ -103,16 +103,25 @@ public class LevelGenTests : GameTest
         Assert.DoesNotContain(key.GetComponentInParent<Room>(), locked.zone.rooms);
     }
 
-    [Fact(Skip = "needs the player ship (main) and SUBGEN2Prefabs/MobSpawn with an auto MobSpawner (issue 10)")]
-    public void AfterGenerationTheRoomsSpawnersSpawnThePlayerAndTheMobsThePoolsRolled()
+    [Fact]
+    public void AfterGenerationTheStartRoomsSpawnerSpawnsThePlayer()
     {
         MainContext context = Boot();
-        SUBGEN2 gen = Generate("level one", 0, true);
-        Engine.Run(300);
+        SUBGEN2 gen = Generate("level one");
+        Engine.Run(10);
 
         Transform spawn = gen.world.GetComponentInChildren<PlayerSpawner>().transform;
         IPlayer_Mediator player = context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, IPlayer_Mediator>>>().val[PlayerID.ONE];
-        Assert.Equal(spawn.position, ((MonoBehaviour)player).transform.root.position);
+        Assert.Equal(spawn.position, ((MonoBehaviour)player).transform.position);
+    }
+
+    [Fact(Skip = "needs SUBGEN2Prefabs/MobSpawn with an auto MobSpawner and the mob prefabs (issue 10)")]
+    public void AfterGenerationTheRoomsSpawnersSpawnTheMobsThePoolsRolled()
+    {
+        Boot();
+        SUBGEN2 gen = Generate("level one", 0, true);
+        Engine.Run(300);
+
         MobSpawner[] spawners = gen.world.GetComponentsInChildren<MobSpawner>();
         Assert.NotEmpty(spawners);
         Assert.All(spawners, ms => Assert.Equal(ms.transform.position, ms.mob.transform.position));
