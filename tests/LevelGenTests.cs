@@ -124,7 +124,7 @@ public class LevelGenTests : GameTest
 
         MobSpawner[] spawners = gen.world.GetComponentsInChildren<MobSpawner>();
         Assert.NotEmpty(spawners);
-        Assert.All(spawners, ms => Assert.Equal(ms.transform.position, ms.mob.transform.position));
-        Assert.Contains(spawners, ms => ms.mob.name.StartsWith(ms.prefabName));
+        Assert.All(spawners, ms => Assert.Equal(ms.room, ms.mob.room));
+        Assert.All(spawners, ms => Assert.StartsWith(ms.prefabName, ms.mob.name));
     }
 }
