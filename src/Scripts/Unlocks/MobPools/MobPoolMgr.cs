@@ -28,7 +28,7 @@ public class MobPoolMgr : PoolMgrBase<MobPool, MobPoolData, ChassisType>, IMobPo
         //  This huge loop is used to try and generate a pool with enough given instances
         for ( int iter = 0; iter < MAX_ROLL_ATTEMPTS; iter++ ) {
             temp = Roll( p, minTypes, maxTypes, instances, flatness );
-            if ( temp.Count >= instances - MAX_INSTANCE_SHORTFALL ) {
+            if ( temp.Count > 0 && temp.Count >= instances - MAX_INSTANCE_SHORTFALL ) {
                 return ( temp );
             }
         }

@@ -125,6 +125,12 @@ public class AIChassis_Mediator : Chassis_Mediator<IAIChassis_Model,AIChassis_Vi
 		base.PostSetupInput ();
 
 		_output = input as IAIInput;
+
+		AIDriver driver = GetComponent<AIDriver> ();
+		if (driver != null) {
+			driver.Inject (injectionBinder);
+			driver.SetOutput (_output);
+		}
 	}
 
 	void Start ()
