@@ -11,7 +11,7 @@ public class ActorCollider : View {
 	private Collider[] children {
 		get {
 			if (_children == null) {
-				_children = gameObject.GetComponentsInChildren<Collider>();
+				_children = gameObject.GetComponentsInChildren<Collider>(true);
 			}
 			return _children; }
 	}
