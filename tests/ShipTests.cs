@@ -25,10 +25,12 @@ public class ShipTests : GameTest
     }
 
     // boots, spawns player one's ship and starts the level: the spawners run and the start fade gives the ship its input
-    Player_Mediator StartLevel(SaveMode mode = SaveMode.PREFAB, string shipClass = "Striker")
+    Player_Mediator StartLevel(SaveMode mode = SaveMode.PREFAB, string shipClass = "Striker", System.Action placeLevel = null)
     {
         context = Boot();
+        Random.InitState(1);
         Get<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
+        placeLevel?.Invoke();
         Player_Mediator ship = Spawn(PlayerID.ONE, mode, shipClass, Vector3.zero);
         SL0Wrapper.OnPostGenerate();
         Engine.Run(150);
@@ -96,14 +98,22 @@ public class ShipTests : GameTest
         Assert.True(body.angularVelocity.x < 0f && body.angularVelocity.z < 0f);
     }
 
-    // a second ship, spawned once the first has started, stands 30 m ahead as the target
+    // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
     [Theory]
     [InlineData("Striker")]
     [InlineData("Bastion")]
     public void FireUsesAmmoShownOnTheHudAndPooledProjectilesHitTheTargetAsTheWeaponSays(string shipClass)
     {
-        Player_Mediator ship = StartLevel(SaveMode.PREFAB, shipClass);
-        Player_Mediator target = Spawn(PlayerID.TWO, SaveMode.PREFAB, "Vanguard", new Vector3(0f, 0f, 30f), 180f);
+        MobSpawner spawner = null;
+        Player_Mediator ship = StartLevel(SaveMode.PREFAB, shipClass, () =>
+        {
+            spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
+            spawner.chassisType = ChassisType.TURRET;
+            spawner.prefabName = "Turret";
+            spawner.transform.position = new Vector3(0f, 0f, 30f);
+            Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
+        });
+        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
         IModuleWeapon_Mediator primary = ship.inventory.activePrimary, secondary = ship.inventory.activeSecondary;
         List<float> hits = new List<float>();
         target.inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(d.damage));
@@ -122,7 +132,7 @@ public class ShipTests : GameTest
         Assert.Equal(primaryShots.Count, hits.Count);
         Assert.All(hits, h => Assert.Equal(primary.damage, h, 2));
         Assert.True(target.chassisModel.health < target.chassisModel.maxHealth);
-        Assert.True(Object.FindObjectsOfType<Projectile_View>().Length < primaryShots.Count);
+        Assert.True(Object.FindObjectsOfType<Projectile_View>().Count(p => p.playerID == PlayerID.ONE) < primaryShots.Count);
 
         Rewired.ReInput.SetButton(0, "Fire2", true);
         Engine.Run(30);
