@@ -108,7 +108,7 @@ public class DamagePopper : MonoBehaviour {
 
 	/* ACCESSORS */
 	private float _attackTime { get { return (_lifetime - _holdTime); } }
-	private Text txt { get { if (_txt == null) _txt = GetComponentInChildren<Text>(); return _txt; } }
+	private Text txt { get { if (_txt == null) _txt = GetComponentInChildren<Text>(true); return _txt; } }
 	private RectTransform rt { get { if (_rt == null) _rt = GetComponent<RectTransform>(); return _rt; } }
 	private Interpolate.EaseFunction ease { get { if (_ease == null) _ease = Interpolate.Ease(_easeType); return _ease; } }
 }
