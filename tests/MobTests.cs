@@ -10,6 +10,7 @@ public class MobTests : GameTest
     void Level()
     {
         ctx = Boot();
+        Random.InitState(7);
         new GameObject("World");
         // the generator after it has built the level
         SUBGEN2 subgen = new GameObject("SUBGEN2").AddComponent<SUBGEN2>();
