@@ -115,7 +115,7 @@ public class LevelGenTests : GameTest
         Assert.Equal(spawn.position, ((MonoBehaviour)player).transform.position);
     }
 
-    [Fact(Skip = "needs SUBGEN2Prefabs/MobSpawn to keep MobSpawner.auto true (issue 10 sets it false), as the level spawns by it")]
+    [Fact]
     public void AfterGenerationTheRoomsSpawnersSpawnTheMobsThePoolsRolled()
     {
         Boot();
