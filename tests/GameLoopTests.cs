@@ -209,7 +209,6 @@ public class GameLoopTests : GameTest
         GuiBase settings = menu.transform.parent.Find("Settings").GetComponent<GuiBase>();
 
         menu.UI_Settings();
-        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false); // the players' buttons outlive a test
         Engine.Run(2);
         Assert.True(settings.isOpen);
         Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, true);
@@ -217,7 +216,7 @@ public class GameLoopTests : GameTest
         Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false);
 
         Assert.False(settings.isOpen);
-        Assert.DoesNotContain("KeyNotFoundException", log);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]

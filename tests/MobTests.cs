@@ -83,6 +83,7 @@ public class MobTests : GameTest
         Assert.InRange(Vector3.Angle(ship.mob.transform.forward, player.pos - ship.mob.transform.position), 0f, 15f);
         Assert.True(Vector3.Distance(ship.mob.transform.position, player.pos) < 50f);
         Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
     }
 
     [Fact]
@@ -116,6 +117,8 @@ public class MobTests : GameTest
         Assert.Equal(Quaternion.Euler(0f, 130f, 0f).eulerAngles, turret.mob.transform.rotation.eulerAngles);
         Assert.InRange(Vector3.Angle(mob.weaponMesh.forward, player.pos - mob.weaponMesh.position), 0f, 10f);
         Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        Engine.Run(120);
+        Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
 
         while (!mob.isDead)
         {
