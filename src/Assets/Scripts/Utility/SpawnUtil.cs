@@ -68,7 +68,7 @@ public static class SpawnUtil {
 	}
 
 	public static GameObject SpawnHealth (Vector3 position, bool chassisDrop = false) {
-		GameObject drop = _iMgr.Spawn("HealthPack");
+		GameObject drop = _iMgr.Spawn("RepairKit");
 		drop.transform.position = position;
 		return ItemPickup.Drop(drop);
 	}
