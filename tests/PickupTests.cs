@@ -95,4 +95,77 @@ public class PickupTests : GameTest
         Assert.Contains(ship.inventory.modules, m => ((Component)m).name.StartsWith("HullHeavy"));
         Assert.Contains(ship.inventory.modules, m => ((Component)m).name.StartsWith("RepairKit"));
     }
+
+    static void Click(Component ui)
+    {
+        ui.GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        Engine.Run(2);
+    }
+
+    IModule_Mediator Module(string name)
+    {
+        return ship.inventory.modules.Single(m => ((Component)m).name.StartsWith(name));
+    }
+
+    ModuleTile Tile(Component menu, IModule_Mediator mod)
+    {
+        return menu.GetComponentsInChildren<ModuleTile>(true).Single(t => t.module == mod);
+    }
+
+    // the ship picks up a blaster (into the free primary hardpoint) and a heavy hull (into the hold), uses its repair kit,
+    // then in the inventory menu dequips the blaster, equips it over the autocannon, drops the autocannon and swaps the hull
+    [Fact]
+    public void APickedUpModuleTakesAFreeSlotAndTheInventoryMenuEquipsDequipsDropsAndSwapsTheHullAndAnItemIsUsed()
+    {
+        Ship();
+        AddModuleSignal add = ctx.injectionBinder.GetInstance<AddModuleSignal>();
+        add.Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
+        add.Dispatch(ship, new ModuleData { name = "HullHeavy", mT = ModuleType.HULL, slot = -1 });
+        Engine.Run(5);
+        IModule_Mediator blaster = Module("Blaster"), cannon = Module("Autocannon"), heavy = Module("HullHeavy"), light = Module("HullLight");
+        Assert.Equal(1, blaster.currentSlot);
+        Assert.Equal(-1, heavy.currentSlot);
+
+        GuiInventory gui = ship.GetComponentInChildren<GuiInventory>(true);
+        Transform menu = gui.transform;
+        model.AddHealth(-40f);
+        float health = model.health;
+        Press(InputReader.INAMES.ITEM);
+        Engine.Run(60);
+        Assert.True(model.health > health);
+        Assert.Equal("0", menu.Find("RepairKitCount").GetComponent<UnityEngine.UI.Text>().text);
+
+        Press(InputReader.INAMES.INVENTORY);
+        Assert.True(gui.isOpen);
+        Transform prims = menu.Find("PrimsParent");
+        Assert.Same(blaster, prims.GetComponentsInChildren<ModuleTile>(true)[1].module);
+        Click(prims.GetComponentsInChildren<ModuleTile>(true)[1]);
+        Click(menu.Find("Dequip"));
+        Assert.Equal(-1, blaster.currentSlot);
+        Assert.Null(prims.GetComponentsInChildren<ModuleTile>(true)[1].module);
+
+        Click(Tile(menu.Find("InvGrid"), blaster));
+        Click(menu.Find("Equip"));
+        Click(menu.Find("Prim1Sel"));
+        Assert.Equal(0, blaster.currentSlot);
+        Assert.Same(blaster, prims.GetComponentsInChildren<ModuleTile>(true)[0].module);
+        Assert.Equal(-1, cannon.currentSlot);
+
+        Click(Tile(menu.Find("InvGrid"), cannon));
+        Click(menu.Find("Drop"));
+        Assert.DoesNotContain(cannon, ship.inventory.modules);
+        Assert.Contains(Object.FindObjectsOfType<ItemPickup>(), p => p.module == cannon);
+
+        Click(Tile(menu.Find("InvGrid"), heavy));
+        Click(menu.Find("Equip"));
+        Assert.Same(heavy, ship.inventory.activeHull);
+        Assert.Same(heavy, Tile(menu.Find("EngHullParent"), heavy).module);
+        Assert.Equal(-1, light.currentSlot);
+        Tile(menu.Find("InvGrid"), light);
+        Transform seats = ((Component)heavy).transform.Find("Hardpoints");
+        Assert.NotNull(seats.Find("Primaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
+        Assert.NotNull(seats.Find("Secondaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
+        Assert.NotNull(seats.Find("Engine/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
+        Assert.Empty(((Component)light).transform.Find("Hardpoints").GetComponentsInChildren<ModuleMesh>(true));
+    }
 }
