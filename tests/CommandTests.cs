@@ -5,23 +5,31 @@ using Xunit;
 
 public class CommandTests : GameTest
 {
-    // CraftDummySignal is bound .Pooled(): the command made for the first craft runs again for the second, with its values.
+    // CraftDummySignal is bound .Pooled(): the command made for the first craft runs again for the second, with its values;
+    // each time it makes the blueprint's module with the parts' factors averaged
     [Fact]
     public void PooledCraftCommandIsReusedWithTheValuesOfEachDispatch()
     {
         MainContext context = Boot();
         IBlueprint rifle = context.injectionBinder.GetInstance<IBlueprintManager>().unlockables.Cast<IBlueprint>().First(b => b.resultName == "PlasmaRifle");
+        IModuleManager prims = context.injectionBinder.GetInstance<IModuleManager>(ModuleType.PRIMARY);
+        GameObject blaster = prims.Spawn("Blaster"), cannon = prims.Spawn("Autocannon");
+        Engine.Run(1);
+        var parts = new List<IModule_Mediator> { blaster.GetComponent<IModule_Mediator>(), cannon.GetComponent<IModule_Mediator>() };
+        float dmgA = blaster.GetComponent<ModuleFactors>().factors[ModuleFactor.DAMAGE], dmgB = cannon.GetComponent<ModuleFactors>().factors[ModuleFactor.DAMAGE];
         CraftDummyParent first = new GameObject("First").AddComponent<CraftDummyParent>();
         CraftDummyParent second = new GameObject("Second").AddComponent<CraftDummyParent>();
         CraftDummySignal craft = context.injectionBinder.GetInstance<CraftDummySignal>();
 
-        craft.Dispatch(first, new List<IModule_Mediator>(), rifle);
-        craft.Dispatch(second, new List<IModule_Mediator>(), rifle);
+        craft.Dispatch(first, parts, rifle);
+        craft.Dispatch(second, parts.GetRange(0, 1), rifle);
         Engine.Run(1);
 
         Assert.Equal(1, first.transform.childCount);
         Assert.Equal(1, second.transform.childCount);
-        Assert.StartsWith("PlasmaRifle", second.transform.GetChild(0).name);
+        Assert.StartsWith("PlasmaRifle", first.GetComponentInChildren<WeaponPrimary_View>().name);
+        Assert.Equal((dmgA + dmgB) / 2f, first.GetComponentInChildren<ModuleFactors>().factors[ModuleFactor.DAMAGE], 5);
+        Assert.Equal(dmgA, second.GetComponentInChildren<ModuleFactors>().factors[ModuleFactor.DAMAGE], 5);
     }
 
     static CameraWorldFade WorldFadeCamera()

@@ -168,4 +168,29 @@ public class PickupTests : GameTest
         Assert.NotNull(seats.Find("Engine/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.Empty(((Component)light).transform.Find("Hardpoints").GetComponentsInChildren<ModuleMesh>(true));
     }
+
+    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts)
+    [Fact]
+    public void CraftingWithABlueprintsPartsMakesItsModuleForItsNaniteCostAndWithoutEnoughNanitesNothing()
+    {
+        Ship();
+        ctx.injectionBinder.GetInstance<AddModuleSignal>().Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
+        Engine.Run(5);
+        IBlueprint rifle = ctx.injectionBinder.GetInstance<IBlueprintManager>().unlockables.Cast<IBlueprint>().Single(b => b.resultName == "PlasmaRifle");
+        var parts = new List<IModule_Mediator> { Module("Blaster"), Module("Autocannon") };
+        CraftSignal craft = ctx.injectionBinder.GetInstance<CraftSignal>();
+
+        model.AddAmmo(AmmoType.NANITES, 240f);
+        craft.Dispatch(ship.inventory, parts, rifle);
+        Engine.Run(5);
+        Assert.DoesNotContain(ship.inventory.modules, m => ((Component)m).name.StartsWith("PlasmaRifle"));
+        Assert.Equal(240f, ammo[AmmoType.NANITES]);
+
+        model.AddAmmo(AmmoType.NANITES, 60f);
+        craft.Dispatch(ship.inventory, parts, rifle);
+        Engine.Run(5);
+        Assert.Equal(50f, ammo[AmmoType.NANITES]);
+        Assert.NotNull(Module("PlasmaRifle"));
+        Assert.Empty(parts.Intersect(ship.inventory.modules));
+    }
 }
