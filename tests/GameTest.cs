@@ -25,26 +25,29 @@ public abstract class GameTest : IDisposable
     }
 
     // what a new run of the program starts without: registries, pools and caches of the game, and the input devices' state
+    // ("null:" ones a new run has unset, built when first asked for)
     static readonly string[] statics =
     {
         "Spawner._all", "Visnode._all", "CameraFade._all", "LevelMgr._playerData", "ActorManager._cachedModels", "ActorManager._cachedViews",
         "CampaignMgr._difficulty", "CampaignMgr._difficultySet", "Projectile_View._pool", "Projectile_View._poolSizes",
         "Projectile_View._prePoolSizes", "Projectile_View._prePoolQueue", "Projectile_View._prePoolStack", "Projectile_View._prePoolCoroutine",
-        "AmmoPickup.__pool", "AmmoPickup._healthPool", "DamagePopper._pool", "DamagePopper._poolSize", "DamagePopper._fillLoop",
+        "AmmoPickup._healthPool", "DamagePopper._pool", "DamagePopper._poolSize", "DamagePopper._fillLoop",
         "DamageZone._pool", "PoolablePrefab._pool", "HUDSensorBlip._pool", "ExplosionSplashFX._pool",
+        "null:AmmoPickup.__pool", "null:ItemPickup._dropPrefabs",
     };
 
     // a new session: an empty engine, the game's statics as a new run has them, and the Steam API may be started again
     static void NewSession()
     {
         Engine.Reset();
-        foreach (string s in statics)
+        foreach (string entry in statics)
         {
+            string s = entry.Replace("null:", "");
             int dot = s.LastIndexOf('.');
             FieldInfo f = Type.GetType(s.Substring(0, dot) + ", Game").GetField(s.Substring(dot + 1), BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
             object v = f.GetValue(null);
             MethodInfo clear = v == null ? null : v.GetType().GetMethod("Clear", Type.EmptyTypes);
-            if (clear != null) clear.Invoke(v, null);
+            if (clear != null && s == entry) clear.Invoke(v, null);
             else f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
         }
         ((System.Collections.IDictionary)typeof(Rewired.ReInput.PlayerHelper).GetField("_players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Rewired.ReInput.players)).Clear();
