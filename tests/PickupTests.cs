@@ -193,4 +193,26 @@ public class PickupTests : GameTest
         Assert.NotNull(Module("PlasmaRifle"));
         Assert.Empty(parts.Intersect(ship.inventory.modules));
     }
+
+    // the in-game perk menu offers perks; choosing one applies its prefab's factors: PerkArmour 1.25 health, PerkThrust 1.2 speed
+    [Fact]
+    public void ThePerkMenuOffersPerksAndChoosingArmourAndThrustRaisesTheShipsHealthAndSpeed()
+    {
+        Ship();
+        float health = model.maxHealth, speed = ship.inventory.activeEngine.speed;
+        GuiPerksMenu menu = ship.GetComponentInChildren<GuiPerksMenu>(true);
+        foreach (string perk in new[] { "PerkArmour", "PerkThrust" })
+        {
+            ship.SelectPerks();
+            Engine.Run(2);
+            Assert.True(menu.isOpen);
+            PerkMenuItem[] offered = menu.GetComponentsInChildren<PerkMenuItem>();
+            Assert.NotEmpty(offered);
+            Click(offered.Single(i => i.transform.Find("Name").GetComponent<LangText>().obj == perk));
+            Engine.Run(30);
+            Assert.False(menu.isOpen);
+        }
+        Assert.Equal(health * 1.25f, model.maxHealth, 3);
+        Assert.Equal(speed * 1.2f, ship.inventory.activeEngine.speed, 3);
+    }
 }

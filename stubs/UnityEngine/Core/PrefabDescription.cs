@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             foreach (var m in e.EnumerateObject())
             {
-                if (m.Name == "type") continue;
+                if (m.Name == "type" && target is Component) continue;
                 if (!SetMember(target, m.Name, m.Value, root))
                     throw new InvalidOperationException(Path.GetFileName(file) + ": " + target.GetType().Name + " has no field " + m.Name);
             }
