@@ -215,4 +215,34 @@ public class PickupTests : GameTest
         Assert.Equal(health * 1.25f, model.maxHealth, 3);
         Assert.Equal(speed * 1.2f, ship.inventory.activeEngine.speed, 3);
     }
+
+    // a blue door (as a locked zone's exit holds it) stays shut until the blue key, spawned where the level put it, is picked up
+    [Fact]
+    public void ALockedDoorOpensOnceItsKeyIsPickedUp()
+    {
+        Ship();
+        GameObject door = Object.Instantiate(Resources.Load<GameObject>("Industrial/Door"));
+        door.transform.position = ship.transform.position + ship.transform.forward * 12f;
+        Transform leaf = door.transform.Find("Panel/Leaf");
+        door.GetComponentInChildren<Door>().keyColour = DoorKeyColour.BLUE;
+        Engine.Run(2);
+        Assert.NotNull(door.transform.Find("Map/Padlock(Clone)"));
+        FlyTo(door, 4f);
+        Engine.Run(70);
+        Assert.Equal(0f, leaf.localPosition.y);
+
+        DoorKeySpawn spawn = new GameObject("KeySpawn").AddComponent<DoorKeySpawn>();
+        spawn.colour = DoorKeyColour.BLUE;
+        spawn.transform.position = ship.transform.position + ship.transform.forward * 30f;
+        Engine.Run(2);
+        FlyTo(spawn.gameObject, 1f);
+        Engine.Run(5);
+        Assert.True(spawn.key == null);
+        Assert.True(ctx.injectionBinder.GetInstance<ISetting<Dictionary<DoorKeyColour, bool>>>().val[DoorKeyColour.BLUE]);
+
+        door.transform.position = ship.transform.position + ship.transform.forward * 12f;
+        FlyTo(door, 4f);
+        Engine.Run(70);
+        Assert.Equal(10f, leaf.localPosition.y, 3);
+    }
 }
