@@ -245,4 +245,37 @@ public class PickupTests : GameTest
         Engine.Run(70);
         Assert.Equal(10f, leaf.localPosition.y, 3);
     }
+
+    // the end room's exit portal places itself near where the level put it; flying into it fades out and wins the level
+    [Fact]
+    public void FlyingIntoTheExitPortalWinsTheLevel()
+    {
+        Ship();
+        IPlayer_Mediator winner = null;
+        ctx.injectionBinder.GetInstance<WinLevelSignal>().AddListener(p => winner = p);
+        Portal portal = new GameObject("Portal").AddComponent<Portal>();
+        Engine.Run(2);
+        ship.transform.position = portal.transform.position - ship.transform.forward * 20f;
+        FlyTo(portal.gameObject, 3f);
+        Engine.Run(180);
+        Assert.Same(ship, winner);
+    }
+
+    // a loot crate, shot open (used), drops its pool's pickups from its drop point
+    [Fact]
+    public void ALootBoxDropsItsPoolWhenOpened()
+    {
+        Ship();
+        LootBox box = Object.Instantiate(Resources.Load<GameObject>("Industrial/LootCrate")).GetComponent<LootBox>();
+        box.pool = DropPoolName.A_HIGH;
+        box.transform.position = ship.transform.position + ship.transform.forward * 30f;
+        Engine.Run(2);
+        int before = Object.FindObjectsOfType<Pickup>().Length;
+        FlyTo(box.gameObject, 4f);
+        Engine.Run(2);
+        Press(InputReader.INAMES.USE);
+        Engine.Run(120);
+        Assert.False(box.canUse);
+        Assert.True(Object.FindObjectsOfType<Pickup>().Length > before);
+    }
 }
