@@ -89,7 +89,7 @@ public class LevelGenTests : GameTest
         Assert.NotEqual(first, other);
     }
 
-    [Fact(Skip = "needs Map/Padlock (issue 11): a locked door's padlock")]
+    [Fact]
     public void ALockedZoneHasItsDoorOfItsColourAndItsKeyOutsideIt()
     {
         Boot();

@@ -1,0 +1,281 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Pickups, the inventory, crafting, perks, doors and keys, teleporters, the exit portal, loot boxes and event rooms,
+// with the player's ship spawned and started as a level does.
+public class PickupTests : GameTest
+{
+    MainContext ctx;
+    Player_Mediator ship;
+    Player_Model model { get { return (Player_Model)ship.chassisModel; } }
+    readonly Dictionary<AmmoType, float> ammo = new Dictionary<AmmoType, float>();
+
+    void Ship()
+    {
+        ctx = Boot();
+        ctx.injectionBinder.GetInstance<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
+        Transform spawn = new GameObject("Spawn").transform;
+        ctx.injectionBinder.GetInstance<SpawnPlayerSignal>().Dispatch(spawn, PlayerID.ONE, new PlayerSpawnData { mode = SaveMode.PREFAB, name = "Striker" });
+        Engine.Run(5);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(200);
+        ship = Object.FindObjectOfType<Player_Mediator>();
+        model.onUpdateAmmo.AddListener((a, p, m) => ammo[a.ammoType] = a.newAmmo);
+        model.RefreshAmmo();
+    }
+
+    // flies the ship forward for the given frames
+    void Fly(int frames)
+    {
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 1f);
+        Engine.Run(frames);
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
+    }
+
+    // flies the ship forward until it is within reach of the target
+    void FlyTo(GameObject target, float reach)
+    {
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 1f);
+        for (int i = 0; i < 300 && Vector3.Distance(ship.transform.position, target.transform.position) > reach; i++) Engine.Step();
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
+    }
+
+    void Press(string action)
+    {
+        Rewired.ReInput.SetButton(0, action, true);
+        Engine.Run(2);
+        Rewired.ReInput.SetButton(0, action, false);
+        Engine.Run(2);
+    }
+
+    // drops from the level's drop pools until one of the given spawner type comes, placed ahead of the ship
+    GameObject Drop(DropPool.DropType type, string name, int num, float ahead)
+    {
+        GameObject go = ctx.injectionBinder.GetInstance<IDropSpawner>(type).Drop(name, num)[0];
+        go.transform.position = ship.transform.position + ship.transform.forward * ahead;
+        return go;
+    }
+
+    [Fact]
+    public void FlyingIntoAmmoNanitesAHealthShardAndModulesAddsThemAndAFullStoreLeavesThePickup()
+    {
+        Ship();
+        model.AddHealth(-40f);
+        model.AddAmmo(AmmoType.ENERGY, 1000f);
+        GameObject bullets = Drop(DropPool.DropType.AMMO, "BULLET", 50, 4f);
+        GameObject energy = Drop(DropPool.DropType.AMMO, "ENERGY", 10, 7f);
+        GameObject nanites = Drop(DropPool.DropType.NANITES, "NANITES", 10, 10f);
+        GameObject shard = Drop(DropPool.DropType.HP, "HP", 5, 13f);
+        Engine.Run(40);
+        float health = model.health, bulletsHad = ammo[AmmoType.BULLET];
+        int held = ship.inventory.modules.Count;
+        Fly(60);
+        Assert.False(bullets.activeSelf);
+        Assert.Equal(bulletsHad + 50f, ammo[AmmoType.BULLET]);
+        Assert.True(energy.activeSelf);
+        Assert.False(nanites.activeSelf);
+        Assert.Equal(10, model.totalNanites);
+        Assert.False(shard.activeSelf);
+        Assert.True(model.health > health);
+        GameObject hull = Drop(DropPool.DropType.HULL, "HullHeavy", 1, 20f);
+        Transform kitSpot = new GameObject("HealthSpot").transform;
+        kitSpot.position = ship.transform.position + ship.transform.forward * 40f;
+        kitSpot.gameObject.AddComponent<TEMPDropHealthOnStart>();
+        Engine.Run(2);
+        FlyTo(hull, 2f);
+        Press(InputReader.INAMES.USE);
+        GameObject kit = kitSpot.GetChild(0).gameObject;
+        FlyTo(kit, 2f);
+        Press(InputReader.INAMES.USE);
+        Engine.Run(5);
+        Assert.True(hull == null && kit == null);
+        Assert.Equal(held + 2, ship.inventory.modules.Count);
+        Assert.Contains(ship.inventory.modules, m => ((Component)m).name.StartsWith("HullHeavy"));
+        Assert.Contains(ship.inventory.modules, m => ((Component)m).name.StartsWith("RepairKit"));
+    }
+
+    static void Click(Component ui)
+    {
+        ui.GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();
+        Engine.Run(2);
+    }
+
+    IModule_Mediator Module(string name)
+    {
+        return ship.inventory.modules.Single(m => ((Component)m).name.StartsWith(name));
+    }
+
+    ModuleTile Tile(Component menu, IModule_Mediator mod)
+    {
+        return menu.GetComponentsInChildren<ModuleTile>(true).Single(t => t.module == mod);
+    }
+
+    // the ship picks up a blaster (into the free primary hardpoint) and a heavy hull (into the hold), uses its repair kit,
+    // then in the inventory menu dequips the blaster, equips it over the autocannon, drops the autocannon and swaps the hull
+    [Fact]
+    public void APickedUpModuleTakesAFreeSlotAndTheInventoryMenuEquipsDequipsDropsAndSwapsTheHullAndAnItemIsUsed()
+    {
+        Ship();
+        AddModuleSignal add = ctx.injectionBinder.GetInstance<AddModuleSignal>();
+        add.Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
+        add.Dispatch(ship, new ModuleData { name = "HullHeavy", mT = ModuleType.HULL, slot = -1 });
+        Engine.Run(5);
+        IModule_Mediator blaster = Module("Blaster"), cannon = Module("Autocannon"), heavy = Module("HullHeavy"), light = Module("HullLight");
+        Assert.Equal(1, blaster.currentSlot);
+        Assert.Equal(-1, heavy.currentSlot);
+
+        GuiInventory gui = ship.GetComponentInChildren<GuiInventory>(true);
+        Transform menu = gui.transform;
+        model.AddHealth(-40f);
+        float health = model.health;
+        Press(InputReader.INAMES.ITEM);
+        Engine.Run(60);
+        Assert.True(model.health > health);
+        Assert.Equal("0", menu.Find("RepairKitCount").GetComponent<UnityEngine.UI.Text>().text);
+
+        Press(InputReader.INAMES.INVENTORY);
+        Assert.True(gui.isOpen);
+        Transform prims = menu.Find("PrimsParent");
+        Assert.Same(blaster, prims.GetComponentsInChildren<ModuleTile>(true)[1].module);
+        Click(prims.GetComponentsInChildren<ModuleTile>(true)[1]);
+        Click(menu.Find("Dequip"));
+        Assert.Equal(-1, blaster.currentSlot);
+        Assert.Null(prims.GetComponentsInChildren<ModuleTile>(true)[1].module);
+
+        Click(Tile(menu.Find("InvGrid"), blaster));
+        Click(menu.Find("Equip"));
+        Click(menu.Find("Prim1Sel"));
+        Assert.Equal(0, blaster.currentSlot);
+        Assert.Same(blaster, prims.GetComponentsInChildren<ModuleTile>(true)[0].module);
+        Assert.Equal(-1, cannon.currentSlot);
+
+        Click(Tile(menu.Find("InvGrid"), cannon));
+        Click(menu.Find("Drop"));
+        Assert.DoesNotContain(cannon, ship.inventory.modules);
+        Assert.Contains(Object.FindObjectsOfType<ItemPickup>(), p => p.module == cannon);
+
+        Click(Tile(menu.Find("InvGrid"), heavy));
+        Click(menu.Find("Equip"));
+        Assert.Same(heavy, ship.inventory.activeHull);
+        Assert.Same(heavy, Tile(menu.Find("EngHullParent"), heavy).module);
+        Assert.Equal(-1, light.currentSlot);
+        Tile(menu.Find("InvGrid"), light);
+        Transform seats = ((Component)heavy).transform.Find("Hardpoints");
+        Assert.NotNull(seats.Find("Primaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
+        Assert.NotNull(seats.Find("Secondaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
+        Assert.NotNull(seats.Find("Engine/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
+        Assert.Empty(((Component)light).transform.Find("Hardpoints").GetComponentsInChildren<ModuleMesh>(true));
+    }
+
+    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts)
+    [Fact]
+    public void CraftingWithABlueprintsPartsMakesItsModuleForItsNaniteCostAndWithoutEnoughNanitesNothing()
+    {
+        Ship();
+        ctx.injectionBinder.GetInstance<AddModuleSignal>().Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
+        Engine.Run(5);
+        IBlueprint rifle = ctx.injectionBinder.GetInstance<IBlueprintManager>().unlockables.Cast<IBlueprint>().Single(b => b.resultName == "PlasmaRifle");
+        var parts = new List<IModule_Mediator> { Module("Blaster"), Module("Autocannon") };
+        CraftSignal craft = ctx.injectionBinder.GetInstance<CraftSignal>();
+
+        model.AddAmmo(AmmoType.NANITES, 240f);
+        craft.Dispatch(ship.inventory, parts, rifle);
+        Engine.Run(5);
+        Assert.DoesNotContain(ship.inventory.modules, m => ((Component)m).name.StartsWith("PlasmaRifle"));
+        Assert.Equal(240f, ammo[AmmoType.NANITES]);
+
+        model.AddAmmo(AmmoType.NANITES, 60f);
+        craft.Dispatch(ship.inventory, parts, rifle);
+        Engine.Run(5);
+        Assert.Equal(50f, ammo[AmmoType.NANITES]);
+        Assert.NotNull(Module("PlasmaRifle"));
+        Assert.Empty(parts.Intersect(ship.inventory.modules));
+    }
+
+    // the in-game perk menu offers perks; choosing one applies its prefab's factors: PerkArmour 1.25 health, PerkThrust 1.2 speed
+    [Fact]
+    public void ThePerkMenuOffersPerksAndChoosingArmourAndThrustRaisesTheShipsHealthAndSpeed()
+    {
+        Ship();
+        float health = model.maxHealth, speed = ship.inventory.activeEngine.speed;
+        GuiPerksMenu menu = ship.GetComponentInChildren<GuiPerksMenu>(true);
+        foreach (string perk in new[] { "PerkArmour", "PerkThrust" })
+        {
+            ship.SelectPerks();
+            Engine.Run(2);
+            Assert.True(menu.isOpen);
+            PerkMenuItem[] offered = menu.GetComponentsInChildren<PerkMenuItem>();
+            Assert.NotEmpty(offered);
+            Click(offered.Single(i => i.transform.Find("Name").GetComponent<LangText>().obj == perk));
+            Engine.Run(30);
+            Assert.False(menu.isOpen);
+        }
+        Assert.Equal(health * 1.25f, model.maxHealth, 3);
+        Assert.Equal(speed * 1.2f, ship.inventory.activeEngine.speed, 3);
+    }
+
+    // a blue door (as a locked zone's exit holds it) stays shut until the blue key, spawned where the level put it, is picked up
+    [Fact]
+    public void ALockedDoorOpensOnceItsKeyIsPickedUp()
+    {
+        Ship();
+        GameObject door = Object.Instantiate(Resources.Load<GameObject>("Industrial/Door"));
+        door.transform.position = ship.transform.position + ship.transform.forward * 12f;
+        Transform leaf = door.transform.Find("Panel/Leaf");
+        door.GetComponentInChildren<Door>().keyColour = DoorKeyColour.BLUE;
+        Engine.Run(2);
+        Assert.NotNull(door.transform.Find("Map/Padlock(Clone)"));
+        FlyTo(door, 4f);
+        Engine.Run(70);
+        Assert.Equal(0f, leaf.localPosition.y);
+
+        DoorKeySpawn spawn = new GameObject("KeySpawn").AddComponent<DoorKeySpawn>();
+        spawn.colour = DoorKeyColour.BLUE;
+        spawn.transform.position = ship.transform.position + ship.transform.forward * 30f;
+        Engine.Run(2);
+        FlyTo(spawn.gameObject, 1f);
+        Engine.Run(5);
+        Assert.True(spawn.key == null);
+        Assert.True(ctx.injectionBinder.GetInstance<ISetting<Dictionary<DoorKeyColour, bool>>>().val[DoorKeyColour.BLUE]);
+
+        door.transform.position = ship.transform.position + ship.transform.forward * 12f;
+        FlyTo(door, 4f);
+        Engine.Run(70);
+        Assert.Equal(10f, leaf.localPosition.y, 3);
+    }
+
+    // the end room's exit portal places itself near where the level put it; flying into it fades out and wins the level
+    [Fact]
+    public void FlyingIntoTheExitPortalWinsTheLevel()
+    {
+        Ship();
+        IPlayer_Mediator winner = null;
+        ctx.injectionBinder.GetInstance<WinLevelSignal>().AddListener(p => winner = p);
+        Portal portal = new GameObject("Portal").AddComponent<Portal>();
+        Engine.Run(2);
+        ship.transform.position = portal.transform.position - ship.transform.forward * 20f;
+        FlyTo(portal.gameObject, 3f);
+        Engine.Run(180);
+        Assert.Same(ship, winner);
+    }
+
+    // a loot crate, shot open (used), drops its pool's pickups from its drop point
+    [Fact]
+    public void ALootBoxDropsItsPoolWhenOpened()
+    {
+        Ship();
+        LootBox box = Object.Instantiate(Resources.Load<GameObject>("Industrial/LootCrate")).GetComponent<LootBox>();
+        box.pool = DropPoolName.A_HIGH;
+        box.transform.position = ship.transform.position + ship.transform.forward * 30f;
+        Engine.Run(2);
+        int before = Object.FindObjectsOfType<Pickup>().Length;
+        FlyTo(box.gameObject, 4f);
+        Engine.Run(2);
+        Press(InputReader.INAMES.USE);
+        Engine.Run(120);
+        Assert.False(box.canUse);
+        Assert.True(Object.FindObjectsOfType<Pickup>().Length > before);
+    }
+}
