@@ -139,7 +139,8 @@ public class MenuTests : GameTest
         GameObject list = UI("Mobs", go.transform);
         list.AddComponent<ScrollBarMgr>().Set("_bar", UI("Bar", go.transform).AddComponent<Scrollbar>()).Set("_scrollRect", list.GetComponent<RectTransform>());
         return go.AddComponent<CodexMenu>().Set("style", style).Set("_mobBtnList", list.transform).Set("_meshParent", UI("Stand", go.transform).transform)
-            .Set("_meshBase", UI("Base", go.transform)).Set("_meshLayer", "UI");
+            .Set("_meshBase", UI("Base", go.transform)).Set("_meshLayer", "UI").Set("_shortName", Label("Name", go.transform))
+            .Set("_longName", Label("Short", go.transform)).Set("_info", Label("Info", go.transform));
     }
 
     [Fact]
@@ -160,6 +161,11 @@ public class MenuTests : GameTest
         Assert.Equal((3f, 10f), (drone.val, drone.max));
         MenuButtonElement hunter = Assert.Single(mobs, m => m.interactable);
         Assert.Contains("Hunter", hunter.GetComponentInChildren<Text>().text);
+
+        hunter.GetComponentInChildren<Button>().onClick.Invoke();
+        Engine.Run(3);
+        Assert.NotNull(codex.transform.Find("Stand").GetComponentInChildren<ModuleMesh>());
+        Assert.Contains("Hunter", codex.transform.Find("Name").GetComponent<Text>().text);
     }
 
     // The dev menu as the level scene holds it: its log button template and the grid the log buttons go in.
