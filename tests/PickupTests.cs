@@ -278,4 +278,30 @@ public class PickupTests : GameTest
         Assert.False(box.canUse);
         Assert.True(Object.FindObjectsOfType<Pickup>().Length > before);
     }
+
+    // a teleporter opens the map and moves it to its target room (at its teleport speed); Confirm fades out, puts the ship
+    // at the room's teleport target, closes the map and fades in, and the teleporter can be used again
+    [Fact]
+    public void ATeleporterMovesTheShipToItsTargetRoom()
+    {
+        Ship();
+        // the generator after it has built the level, and a room it placed and set up
+        new GameObject("SUBGEN2").AddComponent<SUBGEN2>().enabled = false;
+        Room room = Object.Instantiate(Resources.Load<GameObject>("Industrial/RoomCube")).GetComponent<Room>();
+        room.transform.position = new Vector3(0f, 0f, 300f);
+        room.Init();
+        Teleporter tp = Object.Instantiate(Resources.Load<GameObject>("Industrial/Teleporter")).GetComponent<Teleporter>();
+        tp.targetRoom = room;
+        tp.transform.position = ship.transform.position + ship.transform.forward * 20f;
+        Engine.Run(2);
+        FlyTo(tp.gameObject, 2f);
+        Press(InputReader.INAMES.USE);
+        Engine.Run(300);
+        Assert.False(tp.canUse);
+        Press(InputReader.INAMES.UI_CONFIRM);
+        Engine.Run(180);
+        Assert.True(Vector3.Distance(room.GetTeleportTarget(), ship.transform.position) < 1f);
+        Assert.False(ship.GetComponentInChildren<MapCam>(true).gameObject.activeSelf);
+        Assert.True(tp.canUse);
+    }
 }
