@@ -106,7 +106,7 @@ public class MobTests : GameTest
     }
 
     [Fact]
-    public void ATurretTurnsItsHullAndGunToThePlayerFiresAndWhenRammedToDeathExplodesAndIsDestroyed()
+    public void ATurretTurnsItsHullAndGunToThePlayerFiresAndWhenRammedToDeathExplodesDropsItsLootAndIsDestroyed()
     {
         Level();
         MobSpawner turret = Spawner(ChassisType.TURRET, "Turret", new Vector3(0f, 10f, 40f), 130f);
@@ -120,6 +120,7 @@ public class MobTests : GameTest
         Engine.Run(120);
         Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
 
+        int pickups = Count<Pickup>();
         while (!mob.isDead)
         {
             mob.inventory.activeHull.Damage(player.inventory.activeEngine as IDamager, mob.transform.position, null);
@@ -127,6 +128,8 @@ public class MobTests : GameTest
         Engine.Run(150);
         Assert.True(turret.mob == null);
         Assert.NotEmpty(Object.FindObjectsOfType<KillAfterTime>());
+        Assert.True(Count<Pickup>() > pickups);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
