@@ -304,4 +304,55 @@ public class PickupTests : GameTest
         Assert.False(ship.GetComponentInChildren<MapCam>(true).gameObject.activeSelf);
         Assert.True(tp.canUse);
     }
+
+    // an event room as the generator leaves it (its locked crate, a waiting spawner, a trigger at its entrance): shooting the
+    // crate locks the room, shields the crate and calls the mob in through a portal; killing it unlocks the crate, which
+    // then drops its pool when opened
+    [Fact]
+    public void AnEventRoomSpawnsItsMobWhenItsCrateIsShotAndOnceItIsKilledTheCrateDropsItsPool()
+    {
+        Ship();
+        new GameObject("SUBGEN2").AddComponent<SUBGEN2>().enabled = false;
+        Vector3 ahead = ship.transform.forward;
+        Room room = Object.Instantiate(Resources.Load<GameObject>("Industrial/EventRoomLarge")).GetComponent<Room>();
+        room.transform.position = ship.transform.position + ahead * 40f;
+        room.isEventRoom = true;
+        room.Init();
+        Object.Instantiate(Resources.Load<GameObject>("RoomMetaTrigger"), room.transform.position - ahead * 18f, ship.transform.rotation).GetComponent<RoomTrigger>().room = room;
+        LootBoxLocked crate = Object.Instantiate(Resources.Load<GameObject>("Industrial/EventRoomCrate")).GetComponent<LootBoxLocked>();
+        crate.transform.position = room.transform.position;
+        crate.room = room;
+        crate.pool = DropPoolName.A_HIGH;
+        room.eventCrate = crate.gameObject;
+        MobSpawner spawner = new GameObject("MobSpawn").AddComponent<MobSpawner>();
+        spawner.transform.position = room.transform.position + Vector3.up * 8f;
+        spawner.chassisType = ChassisType.TURRET;
+        spawner.prefabName = "Turret";
+        spawner.auto = false;
+        spawner.room = room;
+        room.eventMobs.Add(spawner);
+        Engine.Run(2);
+        FlyTo(crate.gameObject, 17f);
+        Rewired.ReInput.SetButton(0, "Fire1", true);
+        Engine.Run(10);
+        Rewired.ReInput.SetButton(0, "Fire1", false);
+        Engine.Run(150);
+        Door door = room.GetComponentInChildren<Door>();
+        Assert.True(crate.GetComponentInChildren<EnemyShieldShell>().shieldEnabled && door.permaLock);
+        Assert.NotEmpty(Object.FindObjectsOfType<EnemyPortal>());
+        AIChassis_Mediator mob = spawner.mob.GetComponent<AIChassis_Mediator>();
+        Assert.Same(room, mob.chassisModel.room);
+        Assert.False(crate.canUse);
+
+        while (!mob.isDead) mob.inventory.activeHull.Damage(ship.inventory.activeEngine as IDamager, mob.transform.position, null);
+        Engine.Run(150);
+        Assert.False(crate.GetComponentInChildren<EnemyShieldShell>().shieldEnabled || door.permaLock);
+        int pickups = Object.FindObjectsOfType<Pickup>().Length;
+        ship.transform.position = crate.transform.position - ahead * 20f;
+        FlyTo(crate.gameObject, 4f);
+        Engine.Run(2);
+        Press(InputReader.INAMES.USE);
+        Engine.Run(120);
+        Assert.True(Object.FindObjectsOfType<Pickup>().Length > pickups);
+    }
 }
