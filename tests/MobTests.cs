@@ -87,7 +87,7 @@ public class MobTests : GameTest
     }
 
     [Fact]
-    public void AGroundMobSitsOnTheFloorTurnsItsBodyToThePlayerAndFires()
+    public void AGroundMobSitsOnTheFloorTurnsItsBodyToThePlayerAndFiresAtIt()
     {
         Level();
         GameObject floor = new GameObject("Floor");
@@ -95,6 +95,7 @@ public class MobTests : GameTest
         floor.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
         floor.transform.position = new Vector3(0f, -10f, 40f);
         MobSpawner ground = Spawner(ChassisType.GROUND, "Crawler", new Vector3(0f, -8f, 40f), 90f);
+        GameObject.Find("PlayerSpawn").transform.position = new Vector3(0f, -8f, 0f);
         IPlayer_Mediator player = Generate();
         Engine.Run(180);
 
@@ -103,6 +104,8 @@ public class MobTests : GameTest
         toPlayer.y = 0f;
         Assert.InRange(Vector3.Angle(ground.mob.transform.forward, toPlayer), 0f, 20f);
         Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        Engine.Run(120);
+        Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
     }
 
     [Fact]
