@@ -86,6 +86,32 @@ public class MobTests : GameTest
         Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
     }
 
+    // a stunning hit from the player's gun holds the mob's fire for its stun time, then it fires again
+    [Fact]
+    public void AStunnedShipHoldsItsFireForItsStunThenGoesOn()
+    {
+        Level();
+        MobSpawner ship = Spawner(ChassisType.SHIP, "Sentinel", new Vector3(0f, 0f, 60f), 180f);
+        Generate();
+        Engine.Run(150);
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_STUN_CHANCE).val = 100f;
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_STUN_TIME_MIN).val = 100f;
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_STUN_TIME_MAX).val = 100f;
+        List<float> shots = new List<float>();
+        Mob(ship).inventory.activePrimary.onFire.AddListener((state, shake) => shots.Add(Time.time));
+        List<MobHitData> hits = new List<MobHitData>();
+        Mob(ship).inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(((IAIInterface)Mob(ship)).hits[0]));
+
+        Rewired.ReInput.SetButton(0, "Fire1", true);
+        while (hits.Count == 0 && Time.time < 20f) Engine.Run(1);
+        Rewired.ReInput.SetButton(0, "Fire1", false);
+        Engine.Run(900);
+
+        MobHitData stun = hits[0];
+        Assert.DoesNotContain(shots, t => t > stun.time + 0.5f && t < stun.time + stun.stunTimeMin);
+        Assert.Contains(shots, t => t >= stun.time + stun.stunTimeMin && t <= stun.time + stun.stunTimeMax + 1f);
+    }
+
     [Fact]
     public void AGroundMobSitsOnTheFloorTurnsItsBodyToThePlayerAndFiresAtIt()
     {
