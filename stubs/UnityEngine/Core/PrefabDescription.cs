@@ -53,7 +53,7 @@ namespace UnityEngine
                 foreach (var c in comps.EnumerateArray())
                 {
                     string typeName = c.GetProperty("type").GetString();
-                    var type = ComponentType(typeName);
+                    var type = Resources.FindComponentType(typeName, typeof(Component));
                     if (type == null) throw new InvalidOperationException("Prefab " + go.name + ": no component type " + typeName);
                     // one that a RequireComponent already added stands for the entry
                     Component comp = null;
@@ -70,32 +70,6 @@ namespace UnityEngine
             if (e.TryGetProperty("children", out var children))
                 foreach (var ch in children.EnumerateArray()) Node(ch, "GameObject", t, values);
             return go;
-        }
-
-        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-
-        static Type ComponentType(string name)
-        {
-            if (types.TryGetValue(name, out var known)) return known;
-            return types[name] = FindComponentType(name);
-        }
-
-        static Type FindComponentType(string name)
-        {
-            Type best = null;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); }
-                catch (ReflectionTypeLoadException ex) { types = ex.Types; }
-                foreach (var t in types)
-                {
-                    if (t == null || t.IsAbstract || !typeof(Component).IsAssignableFrom(t) || (t.Name != name && t.FullName != name)) continue;
-                    if (t.FullName == name || t.Namespace == null) return t;
-                    best = best ?? t;
-                }
-            }
-            return best;
         }
 
         static void SetMembers(object target, JsonElement e, GameObject root, string file)

@@ -96,7 +96,7 @@ namespace UnityEngine
         static int indexedAssemblies;
 
         // the Component type of that simple name: one of the asked type first, then one in the global namespace
-        static Type FindComponentType(string name, Type asked)
+        internal static Type FindComponentType(string name, Type asked)
         {
             var asms = AppDomain.CurrentDomain.GetAssemblies();
             if (componentTypes == null || asms.Length != indexedAssemblies)
