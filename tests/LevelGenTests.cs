@@ -80,6 +80,8 @@ public class LevelGenTests : GameTest
     {
         Boot();
         string first = Layout(Generate("level one"));
+        // the seed's number is fixed, not the process's string hash, so another run of the program builds it too
+        Assert.Equal(-1657769014, SL0Wrapper.subgenSeed);
         Restart();
         string again = Layout(Generate("level one"));
         Restart();
@@ -113,6 +115,24 @@ public class LevelGenTests : GameTest
         Transform spawn = gen.world.GetComponentInChildren<PlayerSpawner>().transform;
         IPlayer_Mediator player = context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, IPlayer_Mediator>>>().val[PlayerID.ONE];
         Assert.Equal(spawn.position, ((MonoBehaviour)player).transform.position);
+    }
+
+    [Fact]
+    public void EnteringARoomSetsTheCamerasAndTheMusicsBiomeToTheRooms()
+    {
+        MainContext context = Boot();
+        SUBGEN2 gen = Generate("level one");
+        Engine.Run(10);
+        IPlayer_Mediator player = context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, IPlayer_Mediator>>>().val[PlayerID.ONE];
+        RoomTrigger door = gen.world.GetComponentsInChildren<RoomTrigger>().First(t => !t.room.isClusterCorridor && !t.room.GetComponentInChildren<PlayerSpawner>());
+        ((MonoBehaviour)player).transform.position = door.transform.position;
+        Engine.Run(2);
+
+        Assert.Equal(Biome.INDUSTRIAL, door.room.biome);
+        Assert.Equal(Biome.INDUSTRIAL, context.injectionBinder.GetInstance<IMusicMgr>().biome);
+        CameraController cam = Object.FindObjectOfType<CameraController>();
+        Color fog = (Color)typeof(CameraController).GetField("_fogColTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cam);
+        Assert.Equal(context.injectionBinder.GetInstance<ISetting<Dictionary<Biome, Color>>>().val[Biome.INDUSTRIAL], fog);
     }
 
     [Fact]

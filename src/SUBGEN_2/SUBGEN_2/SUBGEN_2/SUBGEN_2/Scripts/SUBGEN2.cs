@@ -304,7 +304,7 @@ public class SUBGEN2 : MonoBehaviour
     // Set up seed
     if( config.randomizeSeed )
       config.seed = Guid.NewGuid().GetHashCode().ToString();
-    SL0Wrapper.subgenSeed = config.seed.GetHashCode();
+    SL0Wrapper.subgenSeed = config.seed.Aggregate( 0, ( hash, ch ) => hash * 31 + ch );
 
     // Set up randomization
     Rand.SetSeed( SL0Wrapper.subgenSeed );
