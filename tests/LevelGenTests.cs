@@ -11,7 +11,8 @@ public class LevelGenTests : GameTest
         return names.Select(n => Resources.Load<GameObject>(b.biomePrefabPath + n)).ToArray();
     }
 
-    SUBGEN2 Generate(string seed, int zones = 0, bool mobs = false)
+    // the level's mob tiers (L_A for Lava_A, C_A for Crystal_A) and its event room pools; a failed attempt fails the test
+    SUBGEN2 Generate(string seed, int zones = 0, string tiers = "L_A")
     {
         var go = new GameObject("SUBGEN");
         go.SetActive(false);
@@ -29,7 +30,8 @@ public class LevelGenTests : GameTest
         b.lootCrates = Load(b, "LootCrate");
         b.eventRoomCrates = Load(b, "EventRoomCrate");
         b.eventRoomsLarge = Load(b, "EventRoomLarge");
-        b.mobTiers = mobs ? new[] { new MobSpawnTier { minScore = 0f, maxScore = 1f, mobPool = MobPoolName.I_A_LOW } } : new MobSpawnTier[0];
+        b.mobTiers = new[] { "LOW", "MED", "HIGH" }.Select((t, i) => new MobSpawnTier { minScore = i / 3f, maxScore = (i + 1) / 3f,
+            mobPool = (MobPoolName)System.Enum.Parse(typeof(MobPoolName), tiers + "_" + t) }).ToArray();
         SUBGEN2 gen = go.AddComponent<SUBGEN2>();
         gen.world = new GameObject("World");
         gen._collisionLayers = LayerMask.GetMask("Environment", "StaticProps");
@@ -43,10 +45,14 @@ public class LevelGenTests : GameTest
         c.startRooms = Load(b, "RoomStart");
         c.tutorialRooms = Load(b, "RoomTutorial");
         c.endRooms = Load(b, "RoomEnd");
+        c.eventMobPool = MobPoolName.EVENT1;
+        c.eventMinibossMobPool = MobPoolName.EVENT1_MB;
+        c.eventLootPool = DropPoolName.MED_LOCKCHEST;
         int before = log.Length;
         go.SetActive(true);
         for (int frames = 0; !log.Substring(before).Contains("Sublevel generated") && frames < 2000; frames++) Engine.Step();
         Assert.Contains("Sublevel generated", log.Substring(before));
+        Assert.DoesNotContain("SUBGEN attempt", log.Substring(before));
         return gen;
     }
 
@@ -135,16 +141,23 @@ public class LevelGenTests : GameTest
         Assert.Equal(context.injectionBinder.GetInstance<ISetting<Dictionary<Biome, Color>>>().val[Biome.INDUSTRIAL], fog);
     }
 
-    [Fact]
-    public void AfterGenerationTheRoomsSpawnersSpawnTheMobsThePoolsRolled()
+    // Lava_A's and Crystal_A's tiers: the rooms' spawners spawn the mobs the pools rolled; an event room holds its event mobs
+    // and its miniboss at its own pathnodes, waiting for its crate
+    [Theory]
+    [InlineData("L_A")]
+    [InlineData("C_A")]
+    public void AfterGenerationTheRoomsSpawnersSpawnTheMobsThePoolsRolled(string tiers)
     {
         Boot();
-        SUBGEN2 gen = Generate("level one", 0, true);
+        SUBGEN2 gen = Generate("level one", 0, tiers);
         Engine.Run(300);
 
-        MobSpawner[] spawners = gen.world.GetComponentsInChildren<MobSpawner>();
+        MobSpawner[] spawners = gen.world.GetComponentsInChildren<MobSpawner>().Where(ms => ms.auto).ToArray();
         Assert.NotEmpty(spawners);
         Assert.All(spawners, ms => Assert.Equal(ms.room, ms.mob.room));
         Assert.All(spawners, ms => Assert.StartsWith(ms.prefabName, ms.mob.name));
+        Room eventRoom = gen.rooms.First(r => r.isEventRoom);
+        Assert.InRange(eventRoom.eventMobs.Count, 4, 7);
+        Assert.All(eventRoom.eventMobs, ms => Assert.Contains(eventRoom.pathnodes, n => Vector3.Distance(n.transform.position, ms.transform.position) < 0.01f));
     }
 }

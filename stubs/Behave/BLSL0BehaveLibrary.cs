@@ -107,7 +107,10 @@ public static class BLSL0BehaveLibrary
                 break;
             case TreeType.Boss:
                 root = Sel(Seq(A(ActionType.IsDead), A(ActionType.DeadManualMobs, "", 200f), A(ActionType.PersistShake, "", 0f),
-                        A(ActionType.StopShooting), A(ActionType.StopThrusting), dying, A(ActionType.ClearBlackboard)),
+                        A(ActionType.StopShooting), A(ActionType.StopThrusting),
+                        Sel(Seq(A(ActionType.Wait, "dying", 1.5f), A(ActionType.Splode, "", 0.5f), A(ActionType.CleanUpDead),
+                                A(ActionType.ClearBlackboard)),
+                            A(ActionType.AnimateDead, "10", 5f))),
                     stunned,
                     Seq(A(ActionType.IsPermBool, "armored", 0f), A(ActionType.PutPermBool, "armored", 1f),
                         A(ActionType.DebugAction, "Boss: armour, shields and generators"),
