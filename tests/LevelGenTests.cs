@@ -127,4 +127,26 @@ public class LevelGenTests : GameTest
         Assert.All(spawners, ms => Assert.Equal(ms.room, ms.mob.room));
         Assert.All(spawners, ms => Assert.StartsWith(ms.prefabName, ms.mob.name));
     }
+
+    // the player's ship, flown into the start room's back wall, stops at it; turned to the room's exit, it flies out through
+    // the exit's door into the corridor
+    [Fact]
+    public void AShipThrustingIntoTheStartRoomsWallStopsAtItAndLeavesThroughTheExit()
+    {
+        MainContext context = Boot();
+        context.injectionBinder.GetInstance<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
+        SUBGEN2 gen = Generate("level one");
+        Engine.Run(150);
+        Transform ship = ((MonoBehaviour)context.injectionBinder.GetInstance<ISetting<Dictionary<PlayerID, IPlayer_Mediator>>>().val[PlayerID.ONE]).transform;
+        Transform start = gen.rooms.Single(r => r.GetComponentInChildren<PlayerSpawner>() != null).transform;
+
+        ship.rotation = Quaternion.LookRotation(-start.forward);
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 1f);
+        Engine.Run(120);
+        Assert.InRange(start.InverseTransformPoint(ship.position).z, -7.6f, -7.4f);
+        ship.rotation = Quaternion.LookRotation(start.forward);
+        Engine.Run(180);
+        Assert.True(start.InverseTransformPoint(ship.position).z > 20f);
+        Assert.DoesNotContain("Exception", log);
+    }
 }

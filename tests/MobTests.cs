@@ -112,26 +112,37 @@ public class MobTests : GameTest
         Assert.Contains(shots, t => t >= stun.time + stun.stunTimeMin && t <= stun.time + stun.stunTimeMax + 1f);
     }
 
+    // on a wide floor the crawler stays on it for 10 s, turns its body to the player at its height 30 units away and hits it
+    // (a crawler sunk through the floor fires under the player)
     [Fact]
     public void AGroundMobSitsOnTheFloorTurnsItsBodyToThePlayerAndFiresAtIt()
     {
         Level();
         GameObject floor = new GameObject("Floor");
         floor.layer = LayerMask.NameToLayer("Environment");
-        floor.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
-        floor.transform.position = new Vector3(0f, -10f, 40f);
-        MobSpawner ground = Spawner(ChassisType.GROUND, "Crawler", new Vector3(0f, -8f, 40f), 90f);
-        GameObject.Find("PlayerSpawn").transform.position = new Vector3(0f, -8f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(300f, 1f, 300f);
+        floor.transform.position = new Vector3(0f, -20f, 0f);
+        MobSpawner ground = Spawner(ChassisType.GROUND, "Crawler", new Vector3(0f, -18f, 0f), 90f);
+        GameObject.Find("PlayerSpawn").transform.position = new Vector3(30f, -18f, 0f);
         IPlayer_Mediator player = Generate();
-        Engine.Run(180);
+        float health = player.chassisModel.health, lowest = ground.mob.transform.position.y;
+        for (int i = 0; i < 600; i++)
+        {
+            Engine.Step();
+            lowest = Mathf.Min(lowest, ground.mob.transform.position.y);
+            if (i == 120)
+            {
+                Vector3 toPlayer = player.pos - ground.mob.transform.position;
+                toPlayer.y = 0f;
+                Assert.InRange(Vector3.Angle(ground.mob.transform.forward, toPlayer), 0f, 20f);
+                Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+            }
+        }
 
+        Assert.True(lowest > -19.5f);
         Assert.InRange(Vector3.Angle(ground.mob.transform.up, Vector3.up), 0f, 5f);
-        Vector3 toPlayer = player.pos - ground.mob.transform.position;
-        toPlayer.y = 0f;
-        Assert.InRange(Vector3.Angle(ground.mob.transform.forward, toPlayer), 0f, 20f);
-        Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
-        Engine.Run(120);
-        Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
+        Assert.True(player.chassisModel.health < health);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]

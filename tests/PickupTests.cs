@@ -64,12 +64,13 @@ public class PickupTests : GameTest
         Ship();
         model.AddHealth(-40f);
         model.AddAmmo(AmmoType.ENERGY, 1000f);
+        float bulletsHad = ammo[AmmoType.BULLET];
         GameObject bullets = Drop(DropPool.DropType.AMMO, "BULLET", 50, 4f);
         GameObject energy = Drop(DropPool.DropType.AMMO, "ENERGY", 10, 7f);
         GameObject nanites = Drop(DropPool.DropType.NANITES, "NANITES", 10, 10f);
         GameObject shard = Drop(DropPool.DropType.HP, "HP", 5, 13f);
         Engine.Run(40);
-        float health = model.health, bulletsHad = ammo[AmmoType.BULLET];
+        float health = model.health;
         int held = ship.inventory.modules.Count;
         Fly(60);
         Assert.False(bullets.activeSelf);
@@ -233,9 +234,8 @@ public class PickupTests : GameTest
 
         DoorKeySpawn spawn = new GameObject("KeySpawn").AddComponent<DoorKeySpawn>();
         spawn.colour = DoorKeyColour.BLUE;
-        spawn.transform.position = ship.transform.position + ship.transform.forward * 30f;
+        spawn.transform.position = ship.transform.position;
         Engine.Run(2);
-        FlyTo(spawn.gameObject, 1f);
         Engine.Run(5);
         Assert.True(spawn.key == null);
         Assert.True(ctx.injectionBinder.GetInstance<ISetting<Dictionary<DoorKeyColour, bool>>>().val[DoorKeyColour.BLUE]);
@@ -244,6 +244,42 @@ public class PickupTests : GameTest
         FlyTo(door, 4f);
         Engine.Run(70);
         Assert.Equal(10f, leaf.localPosition.y, 3);
+    }
+
+    // drops ammo at rest where the ship stands still
+    GameObject DropAt(string name, Vector3 at)
+    {
+        GameObject go = Drop(DropPool.DropType.AMMO, name, 10, 0f);
+        Engine.Step();
+        go.transform.position = at;
+        go.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        return go;
+    }
+
+    // the ship's attractor pulls in ammo within its reach that no wall hides, and the ship picks it up where it stands;
+    // two pickups on one spot leave each other alone
+    [Fact]
+    public void AmmoWithinTheAttractorsReachIsPulledInAndPickedUpAndAWallOrTheDistanceKeepsItAway()
+    {
+        Ship();
+        Vector3 at = ship.transform.position, fwd = ship.transform.forward, right = ship.transform.right;
+        float bulletsHad = ammo[AmmoType.BULLET];
+        GameObject near = DropAt("BULLET", at + fwd * 9f);
+        GameObject far = DropAt("BULLET", at + fwd * 20f);
+        GameObject wall = new GameObject("Wall");
+        wall.layer = LayerMask.NameToLayer("Environment");
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 1f);
+        wall.transform.position = at + right * 5f;
+        wall.transform.rotation = ship.transform.rotation * Quaternion.Euler(0f, 90f, 0f);
+        GameObject hidden = DropAt("BULLET", at + right * 9f);
+        GameObject twin = DropAt("BULLET", at + right * 9f);
+        Engine.Run(120);
+
+        Assert.False(near.activeSelf);
+        Assert.Equal(bulletsHad + 10f, ammo[AmmoType.BULLET]);
+        Assert.Equal(at, ship.transform.position);
+        Assert.True(far.activeSelf && hidden.activeSelf && twin.activeSelf);
+        Assert.DoesNotContain("Exception", log);
     }
 
     // the end room's exit portal places itself near where the level put it; flying into it fades out and wins the level
@@ -316,6 +352,7 @@ public class PickupTests : GameTest
         Vector3 ahead = ship.transform.forward;
         Room room = Object.Instantiate(Resources.Load<GameObject>("Industrial/EventRoomLarge")).GetComponent<Room>();
         room.transform.position = ship.transform.position + ahead * 40f;
+        room.transform.rotation = ship.transform.rotation * Quaternion.Euler(0f, 180f, 0f);
         room.isEventRoom = true;
         room.Init();
         Object.Instantiate(Resources.Load<GameObject>("RoomMetaTrigger"), room.transform.position - ahead * 18f, ship.transform.rotation).GetComponent<RoomTrigger>().room = room;

@@ -6,13 +6,13 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        // Unity's built-in layers, then the layers src/ names, from 8 up
+        // Unity's built-in layers, then the layers src/ names, from 8 up, and the layers of the pickups and of the player's own triggers
         static readonly string[] s_Names =
         {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "Environment", "StaticProps", "Props", "PlayerShields", "EnemyShields", "IgnorePickups", "DoorTrigger", "Transparent",
             "Map", "Pathnode", "Enemies", "Player", "PlayerProjectiles", "PlayerProjectilesSolid", "EnemyProjectiles", "EnemyProjectilesSolid",
-            "Shunt",
+            "Shunt", "Pickups", "PickupBodies", "PickupAttractor", "PlayerTrigger",
         };
 
         int m_Mask;

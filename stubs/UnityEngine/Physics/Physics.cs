@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine: Physics (queries against the scene's colliders, and the per-step simulation), RaycastHit
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -109,6 +111,33 @@ namespace UnityEngine
             return n;
         }
 
+        // ---- the layer collision matrix: the project's physics settings, src/ProjectSettings/LayerCollisionMatrix.json ----
+        // (a layer that it lists collides only with the layers listed for it)
+        static int[] s_Matrix;
+
+        static int[] Matrix
+        {
+            get
+            {
+                if (s_Matrix != null) return s_Matrix;
+                var m = new int[32];
+                for (int i = 0; i < 32; i++) m[i] = AllLayers;
+                string file = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "LayerCollisionMatrix.json");
+                if (File.Exists(file))
+                    using (var doc = JsonDocument.Parse(File.ReadAllText(file)))
+                        foreach (JsonProperty layer in doc.RootElement.GetProperty("collidesOnlyWith").EnumerateObject())
+                        {
+                            int l = LayerMask.NameToLayer(layer.Name), with = 0;
+                            foreach (JsonElement other in layer.Value.EnumerateArray()) with |= LayerMask.GetMask(other.GetString());
+                            for (int k = 0; k < 32; k++)
+                                if ((with & (1 << k)) == 0) { m[l] &= ~(1 << k); m[k] &= ~(1 << l); }
+                        }
+                return s_Matrix = m;
+            }
+        }
+
+        static bool LayersCollide(Collider a, Collider b) => (Matrix[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0;
+
         // ---- simulation ----
         // overlapping pairs of the last step, and whether each is a trigger contact
         static Dictionary<(Collider, Collider), bool> s_Contacts = new Dictionary<(Collider, Collider), bool>();
@@ -145,8 +174,9 @@ namespace UnityEngine
                     Collider a = colliders[i], b = colliders[j];
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && ra.isKinematic && (rb == null || rb.isKinematic)) continue;
-                    if (s_Ignored.Contains((a, b))) continue;
+                    if (s_Ignored.Contains((a, b)) || !LayersCollide(a, b)) continue;
                     if (!Shape.Overlap(shapes[i], shapes[j], out Vector3 point)) continue;
+                    if (!trigger) Separate(ra, rb, shapes, i, j);
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now[key] = trigger;
                     bool had = s_Contacts.TryGetValue(key, out bool old) && old == trigger;
@@ -162,6 +192,28 @@ namespace UnityEngine
                 bool trigger = msg.StartsWith("OnTrigger");
                 Send(a, msg, trigger ? b : (object)new Collision(a, b, point));
                 Send(b, msg, trigger ? a : (object)new Collision(b, a, point));
+            }
+        }
+
+        // Moves the non-kinematic sides of a contact out of each other along its normal (by their masses) and takes away
+        // their velocity into it. A hollow collider's wall is open where it lies inside another hollow one (a doorway).
+        static void Separate(Rigidbody ra, Rigidbody rb, Shape[] shapes, int i, int j)
+        {
+            bool moveA = !ra.isKinematic, moveB = (object)rb != null && !rb.isKinematic;
+            if (!moveA && !moveB || !Shape.Penetration(shapes[i], shapes[j], out Vector3 n, out float depth, out Vector3 wall)) return;
+            if (shapes[i].hollow || shapes[j].hollow)
+                for (int k = 0; k < shapes.Length; k++)
+                    if (k != i && k != j && shapes[k].hollow && shapes[k].Inside(wall, 0.05f)) return;
+            float wa = moveA && moveB ? rb.mass / (ra.mass + rb.mass) : 1f;
+            if (moveA)
+            {
+                ra.transform.position += n * (depth * wa);
+                ra.velocity -= n * Math.Min(0f, Vector3.Dot(ra.velocity, n));
+            }
+            if (moveB)
+            {
+                rb.transform.position -= n * (depth * (moveA ? 1f - wa : 1f));
+                rb.velocity -= n * Math.Max(0f, Vector3.Dot(rb.velocity, n));
             }
         }
 

@@ -28,11 +28,11 @@ namespace UnityEngine
             }
         }
 
-        public bool Inside(Vector3 p)
+        public bool Inside(Vector3 p, float margin = 0f)
         {
-            if (!box) return (p - Segment(p)).sqrMagnitude <= r * r;
+            if (!box) return (p - Segment(p)).magnitude <= r + margin;
             Vector3 l = ToLocal(p);
-            return Math.Abs(l.x) <= e.x && Math.Abs(l.y) <= e.y && Math.Abs(l.z) <= e.z;
+            return Math.Abs(l.x) <= e.x + margin && Math.Abs(l.y) <= e.y + margin && Math.Abs(l.z) <= e.z + margin;
         }
 
         Vector3 Segment(Vector3 p) => ClosestOnSegment(a, b, p);
@@ -189,6 +189,47 @@ namespace UnityEngine
         }
         static float RayBox(Vector3 o, Vector3 d, Vector3 e) => Slab(o, d, e, out float t0, out _) && t0 >= 0f ? t0 : float.PositiveInfinity;
         static float RayBoxExit(Vector3 o, Vector3 d, Vector3 e) => Slab(o, d, e, out _, out float t1) && t1 >= 0f ? t1 : float.PositiveInfinity;
+
+        // How deep a sphere (or capsule) and another shape overlap: n is the way out for s1, wall the contact on the surface of the box (or of s2)
+        public static bool Penetration(Shape s1, Shape s2, out Vector3 n, out float depth, out Vector3 wall)
+        {
+            n = wall = Vector3.zero;
+            depth = 0f;
+            if (s1.box)
+            {
+                if (s2.box || !Penetration(s2, s1, out n, out depth, out wall)) return false;
+                n = -n;
+                return true;
+            }
+            Vector3 c = s2.box ? s1.Segment(s2.c) : s1.Segment(s2.Segment(s1.c));
+            if (!s2.box)
+            {
+                Vector3 p = s2.Segment(c), d = c - p;
+                float dist = d.magnitude;
+                n = dist > 1e-6f ? d / dist : Vector3.up;
+                depth = s1.r + s2.r - dist;
+                wall = p + n * s2.r;
+            }
+            else if (!s2.hollow && s2.Inside(c))
+            {
+                Vector3 l = s2.ToLocal(c), axis = Vector3.zero;
+                int i = s2.Face(l);
+                axis[i] = l[i] >= 0f ? 1f : -1f;
+                n = s2.q * axis;
+                depth = s1.r + s2.e[i] - Math.Abs(l[i]);
+                wall = c + n * (s2.e[i] - Math.Abs(l[i]));
+            }
+            else
+            {
+                wall = s2.Closest(c);
+                Vector3 d = c - wall;
+                float dist = d.magnitude;
+                if (dist < 1e-6f) return false;
+                n = d / dist;
+                depth = s1.r - dist;
+            }
+            return depth > 0f;
+        }
 
         // Whether two shapes overlap; point is a point of both (or the nearest pair's middle)
         public static bool Overlap(Shape s1, Shape s2, out Vector3 point)
