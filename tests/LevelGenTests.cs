@@ -182,4 +182,67 @@ public class LevelGenTests : GameTest
         Assert.True(start.InverseTransformPoint(ship.position).z > 20f);
         Assert.DoesNotContain("Exception", log);
     }
+
+    // the campaign's first level as the scene holds it: the player spawned at the start room flies into the end room, whose
+    // reactor is shown on the map; shot to death it explodes, drops its loot and leaves the exit portal, and flying into the
+    // portal wins the level and, once its stats are done, loads the campaign's next level
+    [Fact]
+    public void ThePlayerDestroysTheEndRoomsReactorAndFliesThroughItsPortalToTheNextLevel()
+    {
+        // a scene's bootstrap, with the camera and its fades
+        MainContext Scene()
+        {
+            GameBootstrap boot = new GameObject("Bootstrap").AddComponent<GameBootstrap>();
+            new GameObject("Cam").AddComponent<Camera>().gameObject.AddComponent<CameraWorldFade>().transform.SetParent(boot.transform, false);
+            Engine.Run(3);
+            return (MainContext)boot.context;
+        }
+        MainContext context = Scene();
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().tutorial = false;
+        int unloaded = 0;
+        UnityEngine.SceneManagement.SceneManager.sceneUnloaded += s => unloaded++;
+        context.injectionBinder.GetInstance<CampaignStartSignal>().Dispatch(new Dictionary<PlayerID, PlayerSpawnData>
+            { { PlayerID.ONE, new PlayerSpawnData { name = "Striker", mode = SaveMode.PREFAB, level = 0 } } }, false);
+        for (int i = 0; i < 400 && unloaded == 0; i++) Engine.Step();
+        Scene();
+        Random.InitState(7);
+        SUBGEN2 gen = Generate("level one");
+        Engine.Run(60);
+
+        Player_Mediator ship = Object.FindObjectOfType<Player_Mediator>();
+        Room end = gen.rooms.Single(r => r.isReactorRoom);
+        MobSpawner reactor = end.GetComponentsInChildren<MobSpawner>().Single(ms => ms.name == "Reactor");
+        Transform door = end.zAlignedExit.exit.transform;
+        ship.transform.position = door.position - door.forward * 3f;
+        ship.transform.rotation = Quaternion.LookRotation(reactor.transform.position - ship.transform.position);
+        Engine.Run(2);
+        Assert.Same(reactor.gameObject, end.reactor);
+        Assert.True(reactor.mob.transform.Find("Map").gameObject.activeSelf);
+
+        int pickups = Object.FindObjectsOfType<Pickup>().Length;
+        Rewired.ReInput.SetButton(0, "Fire1", true);
+        Rewired.ReInput.SetButton(0, "Fire2", true);
+        for (int i = 0; i < 1800 && reactor.mob != null; i++)
+        {
+            ship.transform.rotation = Quaternion.LookRotation(reactor.transform.position - ship.transform.position);
+            Engine.Step();
+        }
+        Rewired.ReInput.SetButton(0, "Fire1", false);
+        Rewired.ReInput.SetButton(0, "Fire2", false);
+        Assert.True(reactor.mob == null);
+        Assert.NotEmpty(Object.FindObjectsOfType<KillAfterTime>());
+        Assert.True(Object.FindObjectsOfType<Pickup>().Length > pickups);
+        Portal portal = Object.FindObjectOfType<Portal>();
+
+        ship.transform.rotation = Quaternion.LookRotation(portal.transform.position - ship.transform.position);
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 1f);
+        for (int i = 0; i < 300 && Vector3.Distance(ship.transform.position, portal.transform.position) > 2f; i++) Engine.Step();
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
+        Engine.Run(180);
+        ship.GetComponentInChildren<GuiInGameStats>().UI_Done();
+        for (int i = 0; i < 400 && unloaded == 1; i++) Engine.Step();
+
+        Assert.Contains(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, new[] { "Lava_A", "Lava_B" });
+        Assert.DoesNotContain("Exception", log);
+    }
 }

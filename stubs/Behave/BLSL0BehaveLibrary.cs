@@ -32,7 +32,8 @@ public static class BLSL0BehaveLibrary
         Dropper,
         Boss,
         Portal,
-        Driven
+        Driven,
+        Reactor
     }
 
     public static Tree InstantiateTree(TreeType type, IAgent agent)
@@ -40,6 +41,11 @@ public static class BLSL0BehaveLibrary
         Node dying = Sel(Seq(A(ActionType.Wait, "dying", 1.5f), A(ActionType.Splode, "", 0.5f), A(ActionType.CleanUpDead)),
             A(ActionType.AnimateDead, "10", 5f));
         Node dead = Seq(A(ActionType.IsDead), A(ActionType.StopShooting), A(ActionType.StopThrusting), dying);
+        Node bossDead = Seq(A(ActionType.IsDead), A(ActionType.DeadManualMobs, "", 200f), A(ActionType.PersistShake, "", 0f),
+            A(ActionType.StopShooting), A(ActionType.StopThrusting),
+            Sel(Seq(A(ActionType.Wait, "dying", 1.5f), A(ActionType.Splode, "", 0.5f), A(ActionType.CleanUpDead),
+                    A(ActionType.ClearBlackboard)),
+                A(ActionType.AnimateDead, "10", 5f)));
         Node stunned = Seq(A(ActionType.IsStunned, "stun"), A(ActionType.StopShooting), A(ActionType.StopThrusting),
             A(ActionType.StopRotating), Sel(Seq(A(ActionType.Wait, "stun", 1f), A(ActionType.RemoveField, "stun")),
                 A(ActionType.Success)));
@@ -106,12 +112,7 @@ public static class BLSL0BehaveLibrary
                     Seq(A(ActionType.StopThrusting), A(ActionType.StopRotating)));
                 break;
             case TreeType.Boss:
-                root = Sel(Seq(A(ActionType.IsDead), A(ActionType.DeadManualMobs, "", 200f), A(ActionType.PersistShake, "", 0f),
-                        A(ActionType.StopShooting), A(ActionType.StopThrusting),
-                        Sel(Seq(A(ActionType.Wait, "dying", 1.5f), A(ActionType.Splode, "", 0.5f), A(ActionType.CleanUpDead),
-                                A(ActionType.ClearBlackboard)),
-                            A(ActionType.AnimateDead, "10", 5f))),
-                    stunned,
+                root = Sel(bossDead, stunned,
                     Seq(A(ActionType.IsPermBool, "armored", 0f), A(ActionType.PutPermBool, "armored", 1f),
                         A(ActionType.DebugAction, "Boss: armour, shields and generators"),
                         A(ActionType.Invincible, "", 1f), A(ActionType.ToggleShields, "", 1f),
@@ -135,6 +136,13 @@ public static class BLSL0BehaveLibrary
                         Sel(Seq(A(ActionType.TargetInAngle, "target", 20f), A(ActionType.FlashLamp), A(ActionType.StartShooting)),
                             A(ActionType.StopShooting))),
                     Seq(A(ActionType.SetAlert), A(ActionType.StopShooting), A(ActionType.StopRotating)));
+                break;
+            case TreeType.Reactor:
+                root = Sel(bossDead,
+                    Seq(A(ActionType.PollPlayer, "", 250f), A(ActionType.CanSeePlayer), A(ActionType.SetAlert, "", 1f),
+                        A(ActionType.InverseNormalizeHealthToField, "spin", 720f), A(ActionType.RollHull, "spin", 1f),
+                        A(ActionType.ReactorSound, "spin", 720f), A(ActionType.PersistShake, "", 0.1f)),
+                    Seq(A(ActionType.SetAlert), A(ActionType.StopRotating)));
                 break;
             case TreeType.Portal:
                 root = Sel(dead,
