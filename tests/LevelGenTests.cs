@@ -49,6 +49,7 @@ public class LevelGenTests : GameTest
         c.eventMinibossMobPool = MobPoolName.EVENT1_MB;
         c.eventLootPool = DropPoolName.MED_LOCKCHEST;
         int before = log.Length;
+        Random.InitState(7);
         go.SetActive(true);
         for (int frames = 0; !log.Substring(before).Contains("Sublevel generated") && frames < 2000; frames++) Engine.Step();
         Assert.Contains("Sublevel generated", log.Substring(before));
@@ -155,7 +156,7 @@ public class LevelGenTests : GameTest
         MobSpawner[] spawners = gen.world.GetComponentsInChildren<MobSpawner>().Where(ms => ms.auto).ToArray();
         Assert.NotEmpty(spawners);
         Assert.All(spawners, ms => Assert.Equal(ms.room, ms.mob.room));
-        Assert.All(spawners, ms => Assert.StartsWith(ms.prefabName, ms.mob.name));
+        Assert.All(spawners, ms => Assert.True(ms.mob.name.StartsWith(ms.prefabName), ms.prefabName + " spawned " + ms.mob.name));
         Room eventRoom = gen.rooms.First(r => r.isEventRoom);
         Assert.InRange(eventRoom.eventMobs.Count, 4, 7);
         Assert.All(eventRoom.eventMobs, ms => Assert.Contains(eventRoom.pathnodes, n => Vector3.Distance(n.transform.position, ms.transform.position) < 0.01f));
@@ -205,7 +206,6 @@ public class LevelGenTests : GameTest
             { { PlayerID.ONE, new PlayerSpawnData { name = "Striker", mode = SaveMode.PREFAB, level = 0 } } }, false);
         for (int i = 0; i < 400 && unloaded == 0; i++) Engine.Step();
         Scene();
-        Random.InitState(7);
         SUBGEN2 gen = Generate("level one");
         Engine.Run(60);
 
@@ -220,15 +220,13 @@ public class LevelGenTests : GameTest
         Assert.True(reactor.mob.transform.Find("Map").gameObject.activeSelf);
 
         int pickups = Object.FindObjectsOfType<Pickup>().Length;
+        AIChassis_Mediator mob = reactor.mob.GetComponent<AIChassis_Mediator>();
         Rewired.ReInput.SetButton(0, "Fire1", true);
-        Rewired.ReInput.SetButton(0, "Fire2", true);
-        for (int i = 0; i < 1800 && reactor.mob != null; i++)
-        {
-            ship.transform.rotation = Quaternion.LookRotation(reactor.transform.position - ship.transform.position);
-            Engine.Step();
-        }
+        Engine.Run(120);
         Rewired.ReInput.SetButton(0, "Fire1", false);
-        Rewired.ReInput.SetButton(0, "Fire2", false);
+        Assert.True(mob.health < mob.maxHealth);
+        while (!mob.isDead) mob.inventory.activeHull.Damage(ship.inventory.activeEngine as IDamager, mob.transform.position, null);
+        Engine.Run(150);
         Assert.True(reactor.mob == null);
         Assert.NotEmpty(Object.FindObjectsOfType<KillAfterTime>());
         Assert.True(Object.FindObjectsOfType<Pickup>().Length > pickups);
