@@ -256,4 +256,39 @@ public class GameLoopTests : GameTest
         Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
         Assert.True(Vector3.Distance(start, ship.transform.position) > 1f);
     }
+
+    // the campaign's last level won through its exit portal: the run's stats show "Run Won", and once they are done the
+    // unlocks that the run earned are drawn as their tiles
+    [Fact]
+    public void WinningTheCampaignsLastLevelShowsRunWonAndDrawsItsUnlocks()
+    {
+        MainContext context = Scene();
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().tutorial = false;
+        context.injectionBinder.GetInstance<CampaignStartSignal>().Dispatch(new Dictionary<PlayerID, PlayerSpawnData>
+        {
+            { PlayerID.ONE, new PlayerSpawnData { name = "Striker", mode = SaveMode.PREFAB, level = 3 } }
+        }, false);
+        LoadingAndLoad();
+        Assert.Equal("Reactor", SceneManager.GetActiveScene().name);
+        context = Scene();
+        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
+        Coroutiner.StartCoroutine(Spawner.StartSpawn());
+        Engine.Run(5);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(60);
+        Player_Mediator ship = UnityEngine.Object.FindObjectOfType<Player_Mediator>();
+
+        Portal portal = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
+        Engine.Run(2);
+        ship.transform.position = portal.transform.position;
+        Engine.Run(240);
+        Assert.Equal("Run Won", ship.transform.Find("ShipMenu/Stats/Title").GetComponent<Text>().text);
+        ship.GetComponentInChildren<GuiInGameStats>().UI_Done();
+        Engine.Run(30);
+
+        Transform tiles = ship.GetComponentInChildren<GuiEndRunScreen>().transform.Find("UnlockTilesList");
+        Assert.NotEqual(0, tiles.childCount);
+        Assert.All(tiles.GetComponentsInChildren<UnlockTile>(), t => Assert.NotEqual("", t.transform.Find("Info").GetComponent<Text>().text));
+        Assert.DoesNotContain("Exception", log);
+    }
 }

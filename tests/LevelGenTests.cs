@@ -57,6 +57,29 @@ public class LevelGenTests : GameTest
         return gen;
     }
 
+    int unloaded;
+
+    // a scene's bootstrap, with the camera and its fades
+    static MainContext Scene()
+    {
+        GameBootstrap boot = new GameObject("Bootstrap").AddComponent<GameBootstrap>();
+        new GameObject("Cam").AddComponent<Camera>().gameObject.AddComponent<CameraWorldFade>().transform.SetParent(boot.transform, false);
+        Engine.Run(3);
+        return (MainContext)boot.context;
+    }
+
+    // the campaign started with the Striker: its first level's scene, with the generator still to place
+    MainContext CampaignLevel()
+    {
+        MainContext context = Scene();
+        context.injectionBinder.GetInstance<IGamePrefsMgr>().tutorial = false;
+        UnityEngine.SceneManagement.SceneManager.sceneUnloaded += s => unloaded++;
+        context.injectionBinder.GetInstance<CampaignStartSignal>().Dispatch(new Dictionary<PlayerID, PlayerSpawnData>
+            { { PlayerID.ONE, new PlayerSpawnData { name = "Striker", mode = SaveMode.PREFAB, level = 0 } } }, false);
+        for (int i = 0; i < 400 && unloaded == 0; i++) Engine.Step();
+        return Scene();
+    }
+
     static string Layout(SUBGEN2 gen)
     {
         return string.Join(";", gen.rooms.Select(r => r.name + r.transform.position.ToString("F1")));
@@ -142,6 +165,32 @@ public class LevelGenTests : GameTest
         Assert.Equal(context.injectionBinder.GetInstance<ISetting<Dictionary<Biome, Color>>>().val[Biome.INDUSTRIAL], fog);
     }
 
+    // the level's text log: flying into it and using it opens it in the ship's log viewer, with its header and its text,
+    // and unlocks the next log
+    [Fact]
+    public void FlyingIntoALevelsTextLogShowsItInTheLogViewerAndUnlocksTheNext()
+    {
+        MainContext context = CampaignLevel();
+        SUBGEN2 gen = Generate("level one");
+        Engine.Run(10);
+
+        Player_Mediator ship = Object.FindObjectOfType<Player_Mediator>();
+        TextLogSpawn spawn = gen.world.GetComponentInChildren<TextLogSpawn>();
+        Assert.Equal("Log01", spawn.log.name.Replace("(Clone)", ""));
+        ship.transform.position = spawn.transform.position;
+        Engine.Run(2);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.USE, true);
+        Engine.Run(2);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.USE, false);
+        Engine.Run(30);
+
+        Transform viewer = ship.transform.Find("ShipMenu/Log");
+        Assert.StartsWith("The reactor core is stable for now. Tech. Milo Rusk", viewer.Find("Content").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("From: Dr. Ines Hale", viewer.Find("HSender").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(context.injectionBinder.GetInstance<IUnlockMgr>().IsUnlocked(UnlockCat.TEXT, "9a6188ee-65cf-573a-b4f5-7a78f6131263"));
+        Assert.DoesNotContain("Exception", log);
+    }
+
     // Lava_A's and Crystal_A's tiers: the rooms' spawners spawn the mobs the pools rolled; an event room holds its event mobs
     // and its miniboss at its own pathnodes, waiting for its crate
     [Theory]
@@ -185,27 +234,12 @@ public class LevelGenTests : GameTest
     }
 
     // the campaign's first level as the scene holds it: the player spawned at the start room flies into the end room, whose
-    // reactor is shown on the map; shot to death it explodes, drops its loot and leaves the exit portal, and flying into the
-    // portal wins the level and, once its stats are done, loads the campaign's next level
+    // reactor is shown on the map; shot, then finished off, it explodes, drops its loot and leaves the exit portal, and flying
+    // into the portal wins the level and, once its stats are done, loads the campaign's next level
     [Fact]
     public void ThePlayerDestroysTheEndRoomsReactorAndFliesThroughItsPortalToTheNextLevel()
     {
-        // a scene's bootstrap, with the camera and its fades
-        MainContext Scene()
-        {
-            GameBootstrap boot = new GameObject("Bootstrap").AddComponent<GameBootstrap>();
-            new GameObject("Cam").AddComponent<Camera>().gameObject.AddComponent<CameraWorldFade>().transform.SetParent(boot.transform, false);
-            Engine.Run(3);
-            return (MainContext)boot.context;
-        }
-        MainContext context = Scene();
-        context.injectionBinder.GetInstance<IGamePrefsMgr>().tutorial = false;
-        int unloaded = 0;
-        UnityEngine.SceneManagement.SceneManager.sceneUnloaded += s => unloaded++;
-        context.injectionBinder.GetInstance<CampaignStartSignal>().Dispatch(new Dictionary<PlayerID, PlayerSpawnData>
-            { { PlayerID.ONE, new PlayerSpawnData { name = "Striker", mode = SaveMode.PREFAB, level = 0 } } }, false);
-        for (int i = 0; i < 400 && unloaded == 0; i++) Engine.Step();
-        Scene();
+        CampaignLevel();
         SUBGEN2 gen = Generate("level one");
         Engine.Run(60);
 

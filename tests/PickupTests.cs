@@ -289,7 +289,7 @@ public class PickupTests : GameTest
         Ship();
         IPlayer_Mediator winner = null;
         ctx.injectionBinder.GetInstance<WinLevelSignal>().AddListener(p => winner = p);
-        Portal portal = new GameObject("Portal").AddComponent<Portal>();
+        Portal portal = Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
         Engine.Run(2);
         ship.transform.position = portal.transform.position - ship.transform.forward * 20f;
         FlyTo(portal.gameObject, 3f);
