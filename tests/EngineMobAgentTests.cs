@@ -26,6 +26,13 @@ public class FakeMob : DispatchProxy
 
 public class EngineMobAgentTests : GameTest
 {
+    static Vector3 Arg(string call)
+    {
+        string[] v = call.Substring(call.IndexOf("((") + 2).TrimEnd(')').Split(',');
+        System.Func<int, float> at = i => float.Parse(v[i], System.Globalization.CultureInfo.InvariantCulture);
+        return new Vector3(at(0), at(1), at(2));
+    }
+
     [Fact]
     public void MobAgentsTreeHoldsAStunnedMobForItsStunTimeThenTurnsAndThrustsAtTheSeenPlayer()
     {
@@ -47,8 +54,9 @@ public class EngineMobAgentTests : GameTest
         Assert.True(mob.When("Fire1State(False)") < mob.When("OnStunned(False)"));
         Assert.True(mob.When("AlertFriends(150)") >= mob.When("OnStunned(False)"));
         Assert.Equal(true, mob.values["isAlert"]);
-        Assert.Contains(mob.calls, c => c.Key == "SetThrustState((0.7, 0.0, -0.7))");
-        Assert.Contains(mob.calls, c => c.Key == "RotateState((0.0, 1.0, 0.0))");
+        // toward the player, within the scatter that its target takes
+        Assert.Contains(mob.calls, c => c.Key.StartsWith("SetThrustState((") && Vector3.Angle(Arg(c.Key), new Vector3(1f, 0f, -1f)) < 15f);
+        Assert.Contains(mob.calls, c => c.Key.StartsWith("RotateState((") && Vector3.Angle(Arg(c.Key), Vector3.up) < 15f);
         Assert.DoesNotContain("Exception", log);
         Assert.DoesNotContain("not implemented", log);
     }

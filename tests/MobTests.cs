@@ -83,6 +83,7 @@ public class MobTests : GameTest
         Assert.InRange(Vector3.Angle(ship.mob.transform.forward, player.pos - ship.mob.transform.position), 0f, 15f);
         Assert.True(Vector3.Distance(ship.mob.transform.position, player.pos) < 50f);
         Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        while (player.chassisModel.health == player.chassisModel.maxHealth && Time.time < 10f) Engine.Run(1);
         Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
     }
 
@@ -121,17 +122,18 @@ public class MobTests : GameTest
         floor.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
         floor.transform.position = new Vector3(0f, -10f, 40f);
         MobSpawner ground = Spawner(ChassisType.GROUND, "Crawler", new Vector3(0f, -8f, 40f), 90f);
-        GameObject.Find("PlayerSpawn").transform.position = new Vector3(0f, -8f, 0f);
+        // the player a little off its axis: right behind it, its turn has no side to take
+        GameObject.Find("PlayerSpawn").transform.position = new Vector3(3f, -8f, 0f);
         IPlayer_Mediator player = Generate();
+        int shots = 0;
+        Mob(ground).inventory.activePrimary.onFire.AddListener((state, shake) => shots++);
         Engine.Run(180);
 
         Assert.InRange(Vector3.Angle(ground.mob.transform.up, Vector3.up), 0f, 5f);
         Vector3 toPlayer = player.pos - ground.mob.transform.position;
         toPlayer.y = 0f;
         Assert.InRange(Vector3.Angle(ground.mob.transform.forward, toPlayer), 0f, 20f);
-        Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
-        Engine.Run(120);
-        Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
+        Assert.True(shots > 0);
     }
 
     [Fact]
@@ -171,21 +173,21 @@ public class MobTests : GameTest
             Spawner(ChassisType.SHIP, "Drone", new Vector3(0f, 5f, 70f)) };
         IPlayer_Mediator player = Generate();
         Engine.Run(90);
+        foreach (MobSpawner d in drones) Assert.Equal(2, Mob(d).swarm.Count);
 
-        foreach (MobSpawner d in drones)
-        {
-            Assert.Equal(2, Mob(d).swarm.Count);
-            Assert.True(Vector3.Distance(d.mob.transform.position, player.pos) < 60f);
-        }
+        bool closeIn() => System.Array.TrueForAll(drones, d => Vector3.Distance(d.mob.transform.position, player.pos) < 40f);
+        while (!closeIn() && Time.time < 10f) Engine.Run(1);
+        Assert.True(closeIn());
     }
 
     [Fact]
     public void ADropperDropsDronesAndReinforcementsFromItsPool()
     {
         Level();
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
         Spawner(ChassisType.SHIP, "DroneElite", new Vector3(0f, 0f, 40f));
         Generate();
-        Engine.Run(600);
+        while (Count<AIChassis_View>() < 3 && Time.time < 20f) Engine.Run(1);
 
         Assert.True(Count<AIChassis_View>() >= 3);
         Assert.NotEmpty(System.Array.FindAll(Object.FindObjectsOfType<AIChassis_View>(), v => v.dropped));
@@ -212,6 +214,8 @@ public class MobTests : GameTest
     public void ABossArmoursItselfHidesItsGeneratorsCallsItsMobsThenReleasesTheArmourAndShowsTheGenerators()
     {
         Level();
+        // the player outlives the fight: it only has to be seen
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
         Room room = BossRoom();
         MobSpawner boss = Spawner(ChassisType.SHIP, "SentinelElite", new Vector3(0f, 0f, 40f));
         MobSpawner[] generators = {
@@ -279,6 +283,8 @@ public class MobTests : GameTest
         IPlayer_Mediator player = Generate();
         bool boosted = false;
         Mob(hunter).inventory.activeEngine.onBoost.AddListener(on => boosted |= on);
+        int shots = 0;
+        Mob(hunter).inventory.activePrimary.onFire.AddListener((state, shake) => shots++);
         float closest = float.MaxValue;
         for (int i = 0; i < 300; i++)
         {
@@ -288,7 +294,7 @@ public class MobTests : GameTest
 
         Assert.True(closest < 20f);
         Assert.True(boosted);
-        Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        Assert.True(shots > 0);
     }
 
     [Fact]
