@@ -16,7 +16,7 @@ public class CommandTests : GameTest
         GameObject blaster = prims.Spawn("Blaster"), cannon = prims.Spawn("Autocannon");
         Engine.Run(1);
         var parts = new List<IModule_Mediator> { blaster.GetComponent<IModule_Mediator>(), cannon.GetComponent<IModule_Mediator>() };
-        float dmgA = blaster.GetComponent<ModuleFactors>().factors[ModuleFactor.DAMAGE], dmgB = cannon.GetComponent<ModuleFactors>().factors[ModuleFactor.DAMAGE];
+        float dmgA = blaster.GetComponentInChildren<ModuleFactors>().factors[ModuleFactor.DAMAGE], dmgB = cannon.GetComponentInChildren<ModuleFactors>().factors[ModuleFactor.DAMAGE];
         CraftDummyParent first = new GameObject("First").AddComponent<CraftDummyParent>();
         CraftDummyParent second = new GameObject("Second").AddComponent<CraftDummyParent>();
         CraftDummySignal craft = context.injectionBinder.GetInstance<CraftDummySignal>();

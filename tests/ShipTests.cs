@@ -50,11 +50,16 @@ public class ShipTests : GameTest
         Assert.Contains(striker.inventory.modules, m => m.actorName == "RepairKit" && m.currentSlot < 0);
         Assert.True(striker.inventory.activePrimary.gameObject.activeInHierarchy);
         Assert.Equal(striker.inventory.activeHull.maxHealth, striker.chassisModel.health);
+        // the class model's factors (0.5 of each range), not rolled ones
+        Assert.Equal(110f, striker.inventory.activeHull.maxHealth, 3);
+        Assert.Equal(6.6f, striker.inventory.activePrimary.damage, 3);
+        Assert.Equal(52.5f, striker.inventory.activeEngine.speed, 3);
 
         Object.Destroy(striker.gameObject);
         Engine.Run(1);
         Player_Mediator bastion = Spawn(PlayerID.ONE, SaveMode.PREFAB, "Bastion", Vector3.zero);
         Assert.Equal(new[] { "HullHeavy", "EngineBoost", "PlasmaRifle", "SwarmMissiles" }, Equipped(bastion.inventory));
+        Assert.Equal(220f, bastion.inventory.activeHull.maxHealth, 3);
         Assert.DoesNotContain("Exception", log);
     }
 
@@ -62,6 +67,8 @@ public class ShipTests : GameTest
     public void ASavedShipComesBackWithItsModulesInTheNextSessionAndAnUnknownClassIsRefused()
     {
         Player_Mediator ship = StartLevel(SaveMode.PREFAB, "Bastion");
+        var health = ship.inventory.activeHull.factors;
+        health[ModuleFactor.HEALTH] = new ModuleFactorData { baseVal = health[ModuleFactor.HEALTH].baseVal, range = health[ModuleFactor.HEALTH].range, factor = 1f };
         Get<SavePlayerSignal>().Dispatch(ship);
         context = Restart();
         Get<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
@@ -69,6 +76,7 @@ public class ShipTests : GameTest
         Player_Mediator saved = Spawn(PlayerID.ONE, SaveMode.SAVE, null, Vector3.zero);
 
         Assert.Equal(new[] { "HullHeavy", "EngineBoost", "PlasmaRifle", "SwarmMissiles" }, Equipped(saved.inventory));
+        Assert.Equal(240f, saved.inventory.activeHull.maxHealth, 3);
         KeyNotFoundException refused = Assert.Throws<KeyNotFoundException>(() =>
             Get<SpawnPlayerSignal>().Dispatch(new GameObject().transform, PlayerID.ONE, new PlayerSpawnData { mode = SaveMode.PREFAB, name = "Zeppelin" }));
         Assert.Equal("Actor name not found: Zeppelin", refused.Message);
