@@ -106,6 +106,30 @@ public class ShipTests : GameTest
         Assert.True(body.angularVelocity.x < 0f && body.angularVelocity.z < 0f);
     }
 
+    [Fact]
+    public void HeldBoostHeatsTheEngineUntilItOverheatsAndTheHudsHeatBarFollows()
+    {
+        Player_Mediator ship = StartLevel();
+        List<bool> overheats = new List<bool>();
+        ship.inventory.activeEngine.onOverheat.AddListener(overheats.Add);
+        HUDElement bar = ship.transform.Find("Hud/BoostOverheatBar").GetComponent<HUDElement>();
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Rewired.ReInput.SetButton(0, "Boost", true);
+        Engine.Run(60);
+        float warm = bar.val;
+        while (overheats.Count == 0 && Time.time < 30f) Engine.Run(1);
+
+        Assert.True(warm > 0f);
+        Assert.Equal(new[] { true }, overheats);
+        Assert.True(bar.val > warm);
+        Assert.True(ship.transform.Find("Hud/BoostOverheatWarn").gameObject.activeSelf);
+        Rewired.ReInput.SetButton(0, "Boost", false);
+        Engine.Run(120);
+        Assert.Equal(new[] { true, false }, overheats);
+        Assert.True(bar.val < warm);
+    }
+
     // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
     [Theory]
     [InlineData("Striker")]
