@@ -173,6 +173,33 @@ public class ShipTests : GameTest
         Assert.Contains(spent, a => a.ammoType == secondary.ammoType && a.newAmmo < a.oldAmmo);
     }
 
+    // the turret 7 degrees off the nose, inside the weapon's auto-aim cone but wide of a straight shot
+    [Fact]
+    public void SwarmMissilesAimAtATargetOffTheNoseAndHitIt()
+    {
+        MobSpawner spawner = null;
+        Player_Mediator ship = StartLevel(SaveMode.PREFAB, "Bastion", () =>
+        {
+            spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
+            spawner.chassisType = ChassisType.TURRET;
+            spawner.prefabName = "Turret";
+            spawner.transform.position = Quaternion.Euler(0f, 7f, 0f) * new Vector3(0f, 0f, 30f);
+            Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
+        });
+        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        List<float> hits = new List<float>();
+        target.inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(d.damage));
+
+        Rewired.ReInput.SetButton(0, "Fire2", true);
+        Engine.Run(30);
+        Rewired.ReInput.SetButton(0, "Fire2", false);
+        Engine.Run(120);
+
+        Assert.NotEmpty(hits);
+        Assert.All(hits, h => Assert.Equal(ship.inventory.activeSecondary.damage, h, 2));
+        Assert.DoesNotContain("Exception", log);
+    }
+
     [Fact]
     public void LavaWearsTheHullDownAndTheShipDiesOnce()
     {
