@@ -130,6 +130,47 @@ public class ShipTests : GameTest
         Assert.True(bar.val < warm);
     }
 
+    // the cockpit's World camera: boost widens its view, a biome grades it, the settings and the debug toggles switch its effects
+    [Fact]
+    public void TheWorldCameraWidensOnBoostTakesTheBiomesGradeAndSwitchesItsEffects()
+    {
+        Player_Mediator ship = StartLevel();
+        Camera world = ship.transform.Find("CameraRig/Mount/World").GetComponent<Camera>();
+        Assert.Equal(60f, world.fieldOfView);
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Rewired.ReInput.SetButton(0, "Boost", true);
+        Engine.Run(20);
+        Assert.Equal(66f, world.fieldOfView, 2);
+        Rewired.ReInput.SetButton(0, "Boost", false);
+        Engine.Run(30);
+        Assert.Equal(60f, world.fieldOfView, 2);
+
+        ship.GetComponentInChildren<CameraController>().SetBiome(Biome.LAVA);
+        Engine.Run(150);
+        var grades = (List<MoodMachine.MoodInstance>)typeof(MoodMachine).GetField("instances", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(world.GetComponent<MoodMachine>());
+        Assert.Contains(grades, g => g.mood.name == "LavaGrade" && g.intensity > 0.99f);
+
+        ISettingWriter<AntialiasingMode> aa = Get<ISettingWriter<AntialiasingMode>>(SPerf.eANTIALIASING);
+        (bool, bool) Switched() { return (world.GetComponent<Smaa.SMAA>().enabled, world.GetComponent<UnityStandardAssets.ImageEffects.Antialiasing>().enabled); }
+        aa.val = AntialiasingMode.SMAA;
+        Assert.Equal((true, false), Switched());
+        aa.val = AntialiasingMode.FXAA;
+        Assert.Equal((false, true), Switched());
+        aa.val = AntialiasingMode.OFF;
+        Assert.Equal((false, false), Switched());
+        Assert.False(world.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().enabled);
+
+        // (the pixel toggle: SignalTests)
+        CameraFilterPack_TV_Posterize posterise = world.GetComponent<CameraFilterPack_TV_Posterize>();
+        Assert.False(posterise.enabled);
+        Get<TogglePosteriseSignal>().Dispatch(default(SignalDummy));
+        Assert.True(posterise.enabled);
+        Get<TogglePosteriseSignal>().Dispatch(default(SignalDummy));
+        Assert.False(posterise.enabled);
+        Assert.DoesNotContain("Exception", log);
+    }
+
     // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
     [Theory]
     [InlineData("Striker")]

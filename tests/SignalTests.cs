@@ -22,13 +22,17 @@ public class SignalTests : GameTest
     public void TogglePixelSignalFlipsThePixelEffectOnEachDispatch()
     {
         MainContext context = Boot();
-        PixelImageEffect effect = new GameObject("Cam").AddComponent<Camera>().gameObject.AddComponent<PixelImageEffect>();
+        context.injectionBinder.GetInstance<SpawnPlayerSignal>().Dispatch(new GameObject("Spawn").transform, PlayerID.ONE, new PlayerSpawnData { mode = SaveMode.PREFAB, name = "Striker" });
+        Engine.Run(5);
+        // the ship's cockpit camera holds the effect, off until toggled
+        PixelImageEffect effect = UnityEngine.Object.FindObjectOfType<Player_Mediator>().transform.Find("CameraRig/Mount/World").GetComponent<PixelImageEffect>();
         TogglePixelSignal toggle = context.injectionBinder.GetInstance<TogglePixelSignal>();
 
-        toggle.Dispatch(default(SignalDummy));
         Assert.False(effect.enabled);
         toggle.Dispatch(default(SignalDummy));
         Assert.True(effect.enabled);
+        toggle.Dispatch(default(SignalDummy));
+        Assert.False(effect.enabled);
     }
 
     [Fact]
