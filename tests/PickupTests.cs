@@ -167,31 +167,37 @@ public class PickupTests : GameTest
         Assert.NotNull(seats.Find("Secondaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.NotNull(seats.Find("Engine/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.Empty(((Component)light).transform.Find("Hardpoints").GetComponentsInChildren<ModuleMesh>(true));
+        Assert.DoesNotContain("Exception", log);
     }
 
-    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts)
+    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts):
+    // the inventory menu pages to crafting, where its tile with too few nanites flashes the cost, and with enough confirms the craft
     [Fact]
-    public void CraftingWithABlueprintsPartsMakesItsModuleForItsNaniteCostAndWithoutEnoughNanitesNothing()
+    public void CraftingInTheInventoryMenuMakesTheBlueprintsModuleForItsNaniteCostAndWithoutEnoughNanitesFlashesTheCost()
     {
         Ship();
         ctx.injectionBinder.GetInstance<AddModuleSignal>().Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
         Engine.Run(5);
-        IBlueprint rifle = ctx.injectionBinder.GetInstance<IBlueprintManager>().unlockables.Cast<IBlueprint>().Single(b => b.resultName == "PlasmaRifle");
         var parts = new List<IModule_Mediator> { Module("Blaster"), Module("Autocannon") };
-        CraftSignal craft = ctx.injectionBinder.GetInstance<CraftSignal>();
-
+        Transform menu = ship.GetComponentInChildren<GuiInventory>(true).transform;
         model.AddAmmo(AmmoType.NANITES, 240f);
-        craft.Dispatch(ship.inventory, parts, rifle);
-        Engine.Run(5);
+        Press(InputReader.INAMES.INVENTORY);
+        Press(InputReader.INAMES.UI_NEXTPAGE);
+        CraftTile rifle = menu.Find("CraftTileList").GetComponentsInChildren<CraftTile>().Single(t => t.blueprint.resultName == "PlasmaRifle");
+
+        Click(rifle);
         Assert.DoesNotContain(ship.inventory.modules, m => ((Component)m).name.StartsWith("PlasmaRifle"));
         Assert.Equal(240f, ammo[AmmoType.NANITES]);
+        Assert.True(menu.Find("CraftCostList").GetComponent<CanvasGroup>().alpha < 1f);
 
         model.AddAmmo(AmmoType.NANITES, 60f);
-        craft.Dispatch(ship.inventory, parts, rifle);
+        Click(rifle);
+        Click(menu.Find("ConfirmCraftBtn"));
         Engine.Run(5);
         Assert.Equal(50f, ammo[AmmoType.NANITES]);
         Assert.NotNull(Module("PlasmaRifle"));
         Assert.Empty(parts.Intersect(ship.inventory.modules));
+        Assert.DoesNotContain("Exception", log);
     }
 
     // the in-game perk menu offers perks; choosing one applies its prefab's factors: PerkArmour 1.25 health, PerkThrust 1.2 speed
