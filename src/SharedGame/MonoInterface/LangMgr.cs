@@ -41,7 +41,8 @@ public class LangMgr : ILangMgr
         Dictionary<string, Dictionary<Language, string>> table;
         Dictionary<Language, string> texts;
         string text;
-        if (obj == null || key == null || !tables.TryGetValue(obj, out table) || !table.TryGetValue(key, out texts)
+        if (obj == null || string.IsNullOrWhiteSpace(key)) return string.Empty;
+        if (!tables.TryGetValue(obj, out table) || !table.TryGetValue(key, out texts)
             || !(texts.TryGetValue(_language, out text) || texts.TryGetValue(Language.EN, out text)))
         {
             return LangText.ToCompKey(obj, key);
