@@ -174,18 +174,46 @@ public class GameLoopTests : GameTest
         Assert.Equal("Win", SceneManager.GetActiveScene().name);
     }
 
-    // the pause menu's restart (GuiMenu.UI_RestartConfirm) starts the run again from its first level, with the same ship
+    // in a level, Escape opens the ship's pause menu on its option pages: the music volume and the controller layout changed
+    // there are kept, and the menu's restart and its confirm start the run again from its first level, with the same ship
     [Fact]
-    public void RestartStartsTheRunAgainWithTheSameShip()
+    public void ThePauseMenusOptionsAreKeptAndItsRestartStartsTheRunAgainWithTheSameShip()
     {
         MainContext context = StartCampaign("Striker");
+        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
+        Engine.Run(1);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(200);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, true);
+        Engine.Run(2);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false);
+        Engine.Run(2);
+        GuiMenu menu = UnityEngine.Object.FindObjectOfType<Player_View>().GetComponentInChildren<GuiMenu>(true);
+        Assert.True(menu.isOpen);
+        Transform tabs = menu.transform.Find("TabsParent");
+        Assert.Equal(4, tabs.childCount);
 
-        context.injectionBinder.GetInstance<ModeRestartSignal>().Dispatch(default(SignalDummy));
+        menu.transform.Find("Audio/Prefs").GetChild(2).GetComponentInChildren<Slider>().value = 0.25f;
+        for (int i = 1; i < 4; i++)
+        {
+            tabs.GetChild(i).GetComponent<Button>().onClick.Invoke();
+            Engine.Run(2);
+        }
+        Transform layouts = menu.transform.Find("Controls/Layouts").GetChild(0);
+        layouts.Find("Next").GetComponent<Button>().onClick.Invoke();
+        layouts.Find("Apply").GetComponent<Button>().onClick.Invoke();
+        Assert.All(menu.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
+        menu.UI_Restart();
+        menu.transform.Find("ConfirmBtn").GetComponent<Button>().onClick.Invoke();
         LoadingAndLoad();
 
         Assert.Equal(1, levelNum);
         Assert.Equal(level, SceneManager.GetActiveScene().name);
-        Assert.Equal("Striker", Scene().injectionBinder.GetInstance<ILevelMgr>().GetPlayerSpawnData(PlayerID.ONE).name);
+        context = Scene();
+        Assert.Equal("Striker", context.injectionBinder.GetInstance<ILevelMgr>().GetPlayerSpawnData(PlayerID.ONE).name);
+        Assert.Equal(0.25f, context.injectionBinder.GetInstance<ISoundMgr>().volMusic);
+        Assert.Equal("Southpaw", context.injectionBinder.GetInstance<IPlayerCtrlMgr>(PlayerID.ONE).ctrlLayoutName);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]

@@ -27,41 +27,15 @@ public class MenuTests : GameTest
         return go.AddComponent<LangText>();
     }
 
-    static UIInteractable Btn(string name, Transform parent)
-    {
-        GameObject go = UI(name, parent);
-        go.AddComponent<Button>();
-        Label("Value", go.transform);
-        return go.AddComponent<UIInteractable>();
-    }
-
     static T Element<T>(string name, Transform parent) where T : Component
     {
         return UI(name, parent).AddComponent<T>();
     }
 
-    // The menu style's element prefabs, as the scene's menus point at them.
+    // The project's menu style, as the scene's menus point at it.
     static MenuStyle Style()
     {
-        Transform assets = new GameObject("StyleAssets").transform;
-        MenuButtonElement btn = Element<MenuButtonElement>("Btn", assets);
-        Btn("Button", btn.transform);
-        Label("Label", btn.transform);
-        HUDElement progress = Element<HUDElement>("Progress", btn.transform);
-        progress.Set("_labelText", Label("Name", progress.transform));
-        progress.gameObject.SetActive(false);
-        MenuLabelElement label = Element<MenuLabelElement>("Label", assets);
-        Label("Text", label.transform);
-        MenuSliderElement slider = Element<MenuSliderElement>("Slider", assets);
-        Label("Label", slider.transform);
-        UI("Slider", slider.transform).AddComponent<Slider>();
-        MenuBidirectionalApplyElement bidir = Element<MenuBidirectionalApplyElement>("BidirA", assets);
-        bidir.Set("_applyBtn", Btn("Apply", bidir.transform));
-        typeof(MenuBidirectionalElement).GetField("_prevBtn", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bidir, Btn("Prev", bidir.transform));
-        typeof(MenuBidirectionalElement).GetField("_nextBtn", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bidir, Btn("Next", bidir.transform));
-        bidir.Set("_value", Label("Value", bidir.transform));
-        return new GameObject("Style").AddComponent<MenuStyle>().Set("_btn", btn).Set("_btnL", btn).Set("_btnS", btn).Set("_label", label)
-            .Set("_slider", slider).Set("_bidirA", bidir).Set("_divider", UI("Divider", assets));
+        return Resources.Load<MenuStyle>("GUI/MenuStyle");
     }
 
     static void SetBase<T>(object target, string field, object value)
@@ -75,9 +49,7 @@ public class MenuTests : GameTest
         GameObject go = UI("OptionsMenu", Scene);
         go.SetActive(false);
         GuiMenu menu = go.AddComponent<GuiMenu>();
-        MenuTabElement tab = Element<MenuTabElement>("Tab", null);
-        Btn("Button", tab.transform);
-        menu.Set("_tabPrefab", tab).Set("_tabsParent", UI("Tabs", go.transform).transform).Set("_restartBtn", UI("Restart", go.transform));
+        menu.Set("_tabPrefab", Resources.Load<MenuTabElement>("GUI/MenuTab")).Set("_tabsParent", UI("Tabs", go.transform).transform).Set("_restartBtn", UI("Restart", go.transform));
         SetBase<GuiBase>(menu, "_rootGroups", new CanvasGroup[0]);
         SetBase<GuiBase>(menu, "_toDeactivate", new GameObject[0]);
         SetBase<GuiBase>(menu, "_interactionGroups", new[] { go.AddComponent<CanvasGroup>() });
