@@ -115,13 +115,17 @@ public class MenuTests : GameTest
             .Set("_longName", Label("Short", go.transform)).Set("_info", Label("Info", go.transform));
     }
 
+    // The codex lists the ship, ground and turret mobs of Data/Codex; each unlocked one shows its model and its texts.
     [Fact]
     public void CodexListsTheMobsWithTheirKillProgressAndTheUnlockedOnesToChoose()
     {
         MainContext context = Boot();
+        ILangMgr lang = context.injectionBinder.GetInstance<ILangMgr>();
         IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+        string[] unlocked = { "Hunter", "Crawler", "Turret" };
         stats.AddStat(StatName.KILLS, 3f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Drone", LangObjs.KEY_NAME) } });
-        stats.AddStat(StatName.KILLS, 10f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Hunter", LangObjs.KEY_NAME) } });
+        foreach (string mob in unlocked)
+            stats.AddStat(StatName.KILLS, 10f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey(mob, LangObjs.KEY_NAME) } });
         context.injectionBinder.GetInstance<IUnlockMgr>().EvalGlobalUnlocks();
 
         CodexMenu codex = CodexPage(Style());
@@ -129,15 +133,19 @@ public class MenuTests : GameTest
 
         MenuButtonElement[] mobs = codex.transform.Find("Mobs").GetComponentsInChildren<MenuButtonElement>(true);
         Assert.Equal(5, mobs.Length);
-        HUDElement drone = mobs.Select(m => m.GetComponentInChildren<HUDElement>()).First(h => h != null && h.transform.Find("Name").GetComponent<Text>().text.Contains("Drone"));
+        HUDElement drone = mobs.Select(m => m.GetComponentInChildren<HUDElement>()).Single(h => h != null && h.transform.Find("Name").GetComponent<Text>().text == lang.GetString("Drone", LangObjs.KEY_NAME));
         Assert.Equal((3f, 10f), (drone.val, drone.max));
-        MenuButtonElement hunter = Assert.Single(mobs, m => m.interactable);
-        Assert.Contains("Hunter", hunter.GetComponentInChildren<Text>().text);
-
-        hunter.GetComponentInChildren<Button>().onClick.Invoke();
-        Engine.Run(3);
-        Assert.NotNull(codex.transform.Find("Stand").GetComponentInChildren<ModuleMesh>());
-        Assert.Contains("Hunter", codex.transform.Find("Name").GetComponent<Text>().text);
+        Assert.Equal(3, mobs.Count(m => m.interactable));
+        foreach (string mob in unlocked)
+        {
+            string name = lang.GetString(mob, LangObjs.KEY_NAME);
+            mobs.Single(m => m.interactable && m.GetComponentInChildren<Text>().text == name).GetComponentInChildren<Button>().onClick.Invoke();
+            Engine.Run(3);
+            Assert.NotNull(codex.transform.Find("Stand").GetComponentInChildren<ModuleMesh>());
+            Assert.Equal(name, codex.transform.Find("Name").GetComponent<Text>().text);
+        }
+        Assert.All(codex.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
+        Assert.DoesNotContain("Exception", log);
     }
 
     // The dev menu as the level scene holds it: its log button template and the grid the log buttons go in.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using strange.extensions.injector.api;
@@ -12,6 +13,12 @@ public class CodexMgr : NonActorUnlockMgrBase<CodexUnlock>, ICodexMgr {
 
     [Inject( ChassisType.SHIP )]
     public IChassisManager _shipMgr { get; set; }
+
+    [Inject( ChassisType.GROUND )]
+    public IChassisManager _groundMgr { get; set; }
+
+    [Inject( ChassisType.TURRET )]
+    public IChassisManager _turretMgr { get; set; }
 
     [Inject]
     public IPerkMgr _perkMgr { get; set; }
@@ -51,7 +58,10 @@ public class CodexMgr : NonActorUnlockMgrBase<CodexUnlock>, ICodexMgr {
         ICodexUnlock temp = (ICodexUnlock)unlockablesByGuid[ guid ];
         switch ( temp.codexType ) {
             case UnlockCat.MOB:
-                //  CHASSIS
+                //  CHASSIS, through the manager that lists it
+                foreach ( var m in new[] { _groundMgr, _turretMgr } ) {
+                    if ( m.actors.Any( a => a.name == temp.name ) ) return m.Spawn( temp.name );
+                }
                 return _shipMgr.Spawn( temp.name );
             case UnlockCat.PERK:
                 //  PERK
