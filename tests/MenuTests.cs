@@ -148,6 +148,54 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
+    // The stats page: its tabs, its screens with their filter menus, and the overview's rows (the project's stat element).
+    static StatsMenu StatsPage(MenuStyle style)
+    {
+        GameObject go = UI("Stats", null);
+        go.SetActive(false);
+        StatsMenu page = go.AddComponent<StatsMenu>().Set("style", style).Set("_tabsParent", UI("Tabs", go.transform).transform)
+            .Set("_noDataMessage", UI("NoData", go.transform));
+        foreach (string screen in new[] { "Overview", "Weapons", "Enemies", "Modules", "Ammo" })
+        {
+            GameObject s = UI(screen, go.transform);
+            page.Set("_screen" + screen, s);
+            if (screen != "Overview" && screen != "Ammo") page.Set("_menu" + screen, UI("Menu", s.transform).transform);
+        }
+        foreach (string row in new[] { "Runs", "KD", "Dmg", "Acc", "Nanites", "Crafting" })
+        {
+            HUDElement stat = Object.Instantiate(Resources.Load<HUDElement>("GUI/StatElement"));
+            stat.name = row;
+            stat.transform.SetParent(go.transform.Find("Overview"), false);
+            page.Set("_ov" + row, stat);
+        }
+        return page;
+    }
+
+    [Fact]
+    public void StatsPageShowsTheOverviewWithItsRatioNotesAndItsTabsAndFilters()
+    {
+        MainContext context = Boot();
+        IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+        var drone = new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Drone", LangObjs.KEY_NAME) } };
+        stats.AddStat(StatName.KILLS, 30f, PlayerID.ONE, drone);
+        stats.AddStat(StatName.DEATHS, 10f, PlayerID.ONE, drone);
+
+        StatsMenu page = StatsPage(Style());
+        PlaceOptions(PlayerID.ONE, page);
+
+        Assert.Equal("3 : 1", page.transform.Find("Overview/KD/Note").GetComponent<Text>().text);
+        Transform tabs = page.transform.Find("Tabs");
+        Assert.Equal(4, tabs.childCount);
+        foreach (Transform tab in tabs)
+        {
+            tab.GetComponentInChildren<Button>().onClick.Invoke();
+            Engine.Run(1);
+        }
+        Assert.True(page.transform.Find("Modules").gameObject.activeSelf);
+        Assert.All(page.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
+        Assert.DoesNotContain("Exception", log);
+    }
+
     // The dev menu as the level scene holds it: its log button template and the grid the log buttons go in.
     static DevMenu PlaceDevMenu()
     {
