@@ -229,6 +229,31 @@ public class GameLoopTests : GameTest
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 
+    // a scene's LevelMeta (as the level and menu scenes hold it) plays the scene's track, and returns the track that plays
+    static FMOD.Studio.EventInstance Music(MainContext context, string track)
+    {
+        Set(Obj("LevelMeta", context.contextView).AddComponent<LevelMeta>(), "_music", track);
+        Engine.Run(2);
+        return (FMOD.Studio.EventInstance)typeof(MusicMgr).GetField("_track", BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(context.injectionBinder.GetInstance<IMusicMgr>());
+    }
+
+    [Fact]
+    public void AfterQuittingToTheMenuOnlyTheMenusTrackPlays()
+    {
+        MainContext context = StartCampaign("Player");
+        FMOD.Studio.EventInstance level = Music(context, "event:/Music/Level");
+
+        context.injectionBinder.GetInstance<QuitToMenuSignal>().Dispatch(true);
+        LoadingAndLoad();
+        FMOD.Studio.EventInstance menu = Music(Scene(), "event:/Music/Menu");
+
+        FMOD.Studio.PLAYBACK_STATE was, now;
+        level.getPlaybackState(out was);
+        menu.getPlaybackState(out now);
+        Assert.Equal((FMOD.Studio.PLAYBACK_STATE.STOPPED, FMOD.Studio.PLAYBACK_STATE.PLAYING), (was, now));
+    }
+
     // Escape reaches the main menu before any player has spawned: it closes the settings menu opened from the main menu
     [Fact]
     public void EscapeClosesTheMainMenusSettings()

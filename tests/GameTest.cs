@@ -33,7 +33,7 @@ public abstract class GameTest : IDisposable
         "Projectile_View._prePoolSizes", "Projectile_View._prePoolQueue", "Projectile_View._prePoolStack", "Projectile_View._prePoolCoroutine",
         "AmmoPickup._healthPool", "DamagePopper._pool", "DamagePopper._poolSize", "DamagePopper._fillLoop",
         "DamageZone._pool", "PoolablePrefab._pool", "HUDSensorBlip._pool", "ExplosionSplashFX._pool", "HUDWepDisplay._meshCache",
-        "ItemViewer._meshCache", "null:AmmoPickup.__pool", "null:ItemPickup._dropPrefabs",
+        "ItemViewer._meshCache", "null:AmmoPickup.__pool", "null:ItemPickup._dropPrefabs", "MusicMgr._track", "MusicMgr._trackPath",
     };
 
     // a new session: an empty engine, the game's statics as a new run has them, and the Steam API may be started again

@@ -6,8 +6,9 @@ using FMOD.Studio;
 // corridor and how many enemies are alert (the combat intensity).
 public class MusicMgr : IMusicMgr
 {
-    private EventInstance _track;
-    private string _trackPath;
+    // one track across scenes: each scene's context makes its own manager
+    private static EventInstance _track;
+    private static string _trackPath;
     private Biome _biome = Biome.NONE;
     private bool _inCorridor;
     private int _enemiesAlert;
