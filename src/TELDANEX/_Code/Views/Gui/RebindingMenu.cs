@@ -1,3 +1,5 @@
+// Stand-in for Rewired's Control Mapper, the control-rebinding screen that comes with the Rewired input manager prefab:
+// it opens, closes and signals; the remapping screen itself is not rebuilt.
 using UnityEngine;
 using strange.extensions.signal.impl;
 
