@@ -197,6 +197,7 @@ public class PickupTests : GameTest
         Assert.Equal(50f, ammo[AmmoType.NANITES]);
         Assert.NotNull(Module("PlasmaRifle"));
         Assert.Empty(parts.Intersect(ship.inventory.modules));
+        Assert.All(menu.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => Assert.DoesNotContain("{", t.text));
         Assert.DoesNotContain("Exception", log);
     }
 
