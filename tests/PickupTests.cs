@@ -50,6 +50,16 @@ public class PickupTests : GameTest
         Engine.Run(2);
     }
 
+    // presses Use and waits for new pickups, which come out before the ship's attractor can pull them in
+    bool UseAndSeeDrops()
+    {
+        int before = Object.FindObjectsOfType<Pickup>().Length;
+        Press(InputReader.INAMES.USE);
+        for (int i = 0; i < 120; i++, Engine.Step())
+            if (Object.FindObjectsOfType<Pickup>().Length > before) return true;
+        return false;
+    }
+
     // drops from the level's drop pools until one of the given spawner type comes, placed ahead of the ship
     GameObject Drop(DropPool.DropType type, string name, int num, float ahead)
     {
@@ -313,13 +323,10 @@ public class PickupTests : GameTest
         box.pool = DropPoolName.A_HIGH;
         box.transform.position = ship.transform.position + ship.transform.forward * 30f;
         Engine.Run(2);
-        int before = Object.FindObjectsOfType<Pickup>().Length;
         FlyTo(box.gameObject, 4f);
         Engine.Run(2);
-        Press(InputReader.INAMES.USE);
-        Engine.Run(120);
+        Assert.True(UseAndSeeDrops());
         Assert.False(box.canUse);
-        Assert.True(Object.FindObjectsOfType<Pickup>().Length > before);
     }
 
     // a teleporter opens the map and moves it to its target room (at its teleport speed); Confirm fades out, puts the ship
@@ -391,12 +398,9 @@ public class PickupTests : GameTest
         while (!mob.isDead) mob.inventory.activeHull.Damage(ship.inventory.activeEngine as IDamager, mob.transform.position, null);
         Engine.Run(150);
         Assert.False(crate.GetComponentInChildren<EnemyShieldShell>().shieldEnabled || door.permaLock);
-        int pickups = Object.FindObjectsOfType<Pickup>().Length;
         ship.transform.position = crate.transform.position - ahead * 20f;
         FlyTo(crate.gameObject, 4f);
         Engine.Run(2);
-        Press(InputReader.INAMES.USE);
-        Engine.Run(120);
-        Assert.True(Object.FindObjectsOfType<Pickup>().Length > pickups);
+        Assert.True(UseAndSeeDrops());
     }
 }
