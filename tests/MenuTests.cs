@@ -27,41 +27,15 @@ public class MenuTests : GameTest
         return go.AddComponent<LangText>();
     }
 
-    static UIInteractable Btn(string name, Transform parent)
-    {
-        GameObject go = UI(name, parent);
-        go.AddComponent<Button>();
-        Label("Value", go.transform);
-        return go.AddComponent<UIInteractable>();
-    }
-
     static T Element<T>(string name, Transform parent) where T : Component
     {
         return UI(name, parent).AddComponent<T>();
     }
 
-    // The menu style's element prefabs, as the scene's menus point at them.
+    // The project's menu style, as the scene's menus point at it.
     static MenuStyle Style()
     {
-        Transform assets = new GameObject("StyleAssets").transform;
-        MenuButtonElement btn = Element<MenuButtonElement>("Btn", assets);
-        Btn("Button", btn.transform);
-        Label("Label", btn.transform);
-        HUDElement progress = Element<HUDElement>("Progress", btn.transform);
-        progress.Set("_labelText", Label("Name", progress.transform));
-        progress.gameObject.SetActive(false);
-        MenuLabelElement label = Element<MenuLabelElement>("Label", assets);
-        Label("Text", label.transform);
-        MenuSliderElement slider = Element<MenuSliderElement>("Slider", assets);
-        Label("Label", slider.transform);
-        UI("Slider", slider.transform).AddComponent<Slider>();
-        MenuBidirectionalApplyElement bidir = Element<MenuBidirectionalApplyElement>("BidirA", assets);
-        bidir.Set("_applyBtn", Btn("Apply", bidir.transform));
-        typeof(MenuBidirectionalElement).GetField("_prevBtn", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bidir, Btn("Prev", bidir.transform));
-        typeof(MenuBidirectionalElement).GetField("_nextBtn", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bidir, Btn("Next", bidir.transform));
-        bidir.Set("_value", Label("Value", bidir.transform));
-        return new GameObject("Style").AddComponent<MenuStyle>().Set("_btn", btn).Set("_btnL", btn).Set("_btnS", btn).Set("_label", label)
-            .Set("_slider", slider).Set("_bidirA", bidir).Set("_divider", UI("Divider", assets));
+        return Resources.Load<MenuStyle>("GUI/MenuStyle");
     }
 
     static void SetBase<T>(object target, string field, object value)
@@ -75,9 +49,7 @@ public class MenuTests : GameTest
         GameObject go = UI("OptionsMenu", Scene);
         go.SetActive(false);
         GuiMenu menu = go.AddComponent<GuiMenu>();
-        MenuTabElement tab = Element<MenuTabElement>("Tab", null);
-        Btn("Button", tab.transform);
-        menu.Set("_tabPrefab", tab).Set("_tabsParent", UI("Tabs", go.transform).transform).Set("_restartBtn", UI("Restart", go.transform));
+        menu.Set("_tabPrefab", Resources.Load<MenuTabElement>("GUI/MenuTab")).Set("_tabsParent", UI("Tabs", go.transform).transform).Set("_restartBtn", UI("Restart", go.transform));
         SetBase<GuiBase>(menu, "_rootGroups", new CanvasGroup[0]);
         SetBase<GuiBase>(menu, "_toDeactivate", new GameObject[0]);
         SetBase<GuiBase>(menu, "_interactionGroups", new[] { go.AddComponent<CanvasGroup>() });
@@ -143,13 +115,17 @@ public class MenuTests : GameTest
             .Set("_longName", Label("Short", go.transform)).Set("_info", Label("Info", go.transform));
     }
 
+    // The codex lists the ship, ground and turret mobs of Data/Codex; each unlocked one shows its model and its texts.
     [Fact]
     public void CodexListsTheMobsWithTheirKillProgressAndTheUnlockedOnesToChoose()
     {
         MainContext context = Boot();
+        ILangMgr lang = context.injectionBinder.GetInstance<ILangMgr>();
         IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+        string[] unlocked = { "Hunter", "Crawler", "Turret" };
         stats.AddStat(StatName.KILLS, 3f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Drone", LangObjs.KEY_NAME) } });
-        stats.AddStat(StatName.KILLS, 10f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Hunter", LangObjs.KEY_NAME) } });
+        foreach (string mob in unlocked)
+            stats.AddStat(StatName.KILLS, 10f, PlayerID.ONE, new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey(mob, LangObjs.KEY_NAME) } });
         context.injectionBinder.GetInstance<IUnlockMgr>().EvalGlobalUnlocks();
 
         CodexMenu codex = CodexPage(Style());
@@ -157,15 +133,67 @@ public class MenuTests : GameTest
 
         MenuButtonElement[] mobs = codex.transform.Find("Mobs").GetComponentsInChildren<MenuButtonElement>(true);
         Assert.Equal(5, mobs.Length);
-        HUDElement drone = mobs.Select(m => m.GetComponentInChildren<HUDElement>()).First(h => h != null && h.transform.Find("Name").GetComponent<Text>().text.Contains("Drone"));
+        HUDElement drone = mobs.Select(m => m.GetComponentInChildren<HUDElement>()).Single(h => h != null && h.transform.Find("Name").GetComponent<Text>().text == lang.GetString("Drone", LangObjs.KEY_NAME));
         Assert.Equal((3f, 10f), (drone.val, drone.max));
-        MenuButtonElement hunter = Assert.Single(mobs, m => m.interactable);
-        Assert.Contains("Hunter", hunter.GetComponentInChildren<Text>().text);
+        Assert.Equal(3, mobs.Count(m => m.interactable));
+        foreach (string mob in unlocked)
+        {
+            string name = lang.GetString(mob, LangObjs.KEY_NAME);
+            mobs.Single(m => m.interactable && m.GetComponentInChildren<Text>().text == name).GetComponentInChildren<Button>().onClick.Invoke();
+            Engine.Run(3);
+            Assert.NotNull(codex.transform.Find("Stand").GetComponentInChildren<ModuleMesh>());
+            Assert.Equal(name, codex.transform.Find("Name").GetComponent<Text>().text);
+        }
+        Assert.All(codex.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
+        Assert.DoesNotContain("Exception", log);
+    }
 
-        hunter.GetComponentInChildren<Button>().onClick.Invoke();
-        Engine.Run(3);
-        Assert.NotNull(codex.transform.Find("Stand").GetComponentInChildren<ModuleMesh>());
-        Assert.Contains("Hunter", codex.transform.Find("Name").GetComponent<Text>().text);
+    // The stats page: its tabs, its screens with their filter menus, and the overview's rows (the project's stat element).
+    static StatsMenu StatsPage(MenuStyle style)
+    {
+        GameObject go = UI("Stats", null);
+        go.SetActive(false);
+        StatsMenu page = go.AddComponent<StatsMenu>().Set("style", style).Set("_tabsParent", UI("Tabs", go.transform).transform)
+            .Set("_noDataMessage", UI("NoData", go.transform));
+        foreach (string screen in new[] { "Overview", "Weapons", "Enemies", "Modules", "Ammo" })
+        {
+            GameObject s = UI(screen, go.transform);
+            page.Set("_screen" + screen, s);
+            if (screen != "Overview" && screen != "Ammo") page.Set("_menu" + screen, UI("Menu", s.transform).transform);
+        }
+        foreach (string row in new[] { "Runs", "KD", "Dmg", "Acc", "Nanites", "Crafting" })
+        {
+            HUDElement stat = Object.Instantiate(Resources.Load<HUDElement>("GUI/StatElement"));
+            stat.name = row;
+            stat.transform.SetParent(go.transform.Find("Overview"), false);
+            page.Set("_ov" + row, stat);
+        }
+        return page;
+    }
+
+    [Fact]
+    public void StatsPageShowsTheOverviewWithItsRatioNotesAndItsTabsAndFilters()
+    {
+        MainContext context = Boot();
+        IStatsMgr stats = context.injectionBinder.GetInstance<IStatsMgr>();
+        var drone = new Dictionary<StatCat, string> { { StatCat.ENEMY, LangText.ToCompKey("Drone", LangObjs.KEY_NAME) } };
+        stats.AddStat(StatName.KILLS, 30f, PlayerID.ONE, drone);
+        stats.AddStat(StatName.DEATHS, 10f, PlayerID.ONE, drone);
+
+        StatsMenu page = StatsPage(Style());
+        PlaceOptions(PlayerID.ONE, page);
+
+        Assert.Equal("3 : 1", page.transform.Find("Overview/KD/Note").GetComponent<Text>().text);
+        Transform tabs = page.transform.Find("Tabs");
+        Assert.Equal(4, tabs.childCount);
+        foreach (Transform tab in tabs)
+        {
+            tab.GetComponentInChildren<Button>().onClick.Invoke();
+            Engine.Run(1);
+        }
+        Assert.True(page.transform.Find("Modules").gameObject.activeSelf);
+        Assert.All(page.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
+        Assert.DoesNotContain("Exception", log);
     }
 
     // The dev menu as the level scene holds it: its log button template and the grid the log buttons go in.

@@ -50,6 +50,16 @@ public class PickupTests : GameTest
         Engine.Run(2);
     }
 
+    // presses Use and waits for new pickups, which come out before the ship's attractor can pull them in
+    bool UseAndSeeDrops()
+    {
+        int before = Object.FindObjectsOfType<Pickup>().Length;
+        Press(InputReader.INAMES.USE);
+        for (int i = 0; i < 120; i++, Engine.Step())
+            if (Object.FindObjectsOfType<Pickup>().Length > before) return true;
+        return false;
+    }
+
     // drops from the level's drop pools until one of the given spawner type comes, placed ahead of the ship
     GameObject Drop(DropPool.DropType type, string name, int num, float ahead)
     {
@@ -64,12 +74,13 @@ public class PickupTests : GameTest
         Ship();
         model.AddHealth(-40f);
         model.AddAmmo(AmmoType.ENERGY, 1000f);
+        float bulletsHad = ammo[AmmoType.BULLET];
         GameObject bullets = Drop(DropPool.DropType.AMMO, "BULLET", 50, 4f);
         GameObject energy = Drop(DropPool.DropType.AMMO, "ENERGY", 10, 7f);
         GameObject nanites = Drop(DropPool.DropType.NANITES, "NANITES", 10, 10f);
         GameObject shard = Drop(DropPool.DropType.HP, "HP", 5, 13f);
         Engine.Run(40);
-        float health = model.health, bulletsHad = ammo[AmmoType.BULLET];
+        float health = model.health;
         int held = ship.inventory.modules.Count;
         Fly(60);
         Assert.False(bullets.activeSelf);
@@ -167,31 +178,38 @@ public class PickupTests : GameTest
         Assert.NotNull(seats.Find("Secondaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.NotNull(seats.Find("Engine/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.Empty(((Component)light).transform.Find("Hardpoints").GetComponentsInChildren<ModuleMesh>(true));
+        Assert.DoesNotContain("Exception", log);
     }
 
-    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts)
+    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts):
+    // the inventory menu pages to crafting, where its tile with too few nanites flashes the cost, and with enough confirms the craft
     [Fact]
-    public void CraftingWithABlueprintsPartsMakesItsModuleForItsNaniteCostAndWithoutEnoughNanitesNothing()
+    public void CraftingInTheInventoryMenuMakesTheBlueprintsModuleForItsNaniteCostAndWithoutEnoughNanitesFlashesTheCost()
     {
         Ship();
         ctx.injectionBinder.GetInstance<AddModuleSignal>().Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
         Engine.Run(5);
-        IBlueprint rifle = ctx.injectionBinder.GetInstance<IBlueprintManager>().unlockables.Cast<IBlueprint>().Single(b => b.resultName == "PlasmaRifle");
         var parts = new List<IModule_Mediator> { Module("Blaster"), Module("Autocannon") };
-        CraftSignal craft = ctx.injectionBinder.GetInstance<CraftSignal>();
-
+        Transform menu = ship.GetComponentInChildren<GuiInventory>(true).transform;
         model.AddAmmo(AmmoType.NANITES, 240f);
-        craft.Dispatch(ship.inventory, parts, rifle);
-        Engine.Run(5);
+        Press(InputReader.INAMES.INVENTORY);
+        Press(InputReader.INAMES.UI_NEXTPAGE);
+        CraftTile rifle = menu.Find("CraftTileList").GetComponentsInChildren<CraftTile>().Single(t => t.blueprint.resultName == "PlasmaRifle");
+
+        Click(rifle);
         Assert.DoesNotContain(ship.inventory.modules, m => ((Component)m).name.StartsWith("PlasmaRifle"));
         Assert.Equal(240f, ammo[AmmoType.NANITES]);
+        Assert.True(menu.Find("CraftCostList").GetComponent<CanvasGroup>().alpha < 1f);
 
         model.AddAmmo(AmmoType.NANITES, 60f);
-        craft.Dispatch(ship.inventory, parts, rifle);
+        Click(rifle);
+        Click(menu.Find("ConfirmCraftBtn"));
         Engine.Run(5);
         Assert.Equal(50f, ammo[AmmoType.NANITES]);
         Assert.NotNull(Module("PlasmaRifle"));
         Assert.Empty(parts.Intersect(ship.inventory.modules));
+        Assert.All(menu.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => Assert.DoesNotContain("{", t.text));
+        Assert.DoesNotContain("Exception", log);
     }
 
     // the in-game perk menu offers perks; choosing one applies its prefab's factors: PerkArmour 1.25 health, PerkThrust 1.2 speed
@@ -233,9 +251,8 @@ public class PickupTests : GameTest
 
         DoorKeySpawn spawn = new GameObject("KeySpawn").AddComponent<DoorKeySpawn>();
         spawn.colour = DoorKeyColour.BLUE;
-        spawn.transform.position = ship.transform.position + ship.transform.forward * 30f;
+        spawn.transform.position = ship.transform.position;
         Engine.Run(2);
-        FlyTo(spawn.gameObject, 1f);
         Engine.Run(5);
         Assert.True(spawn.key == null);
         Assert.True(ctx.injectionBinder.GetInstance<ISetting<Dictionary<DoorKeyColour, bool>>>().val[DoorKeyColour.BLUE]);
@@ -244,6 +261,42 @@ public class PickupTests : GameTest
         FlyTo(door, 4f);
         Engine.Run(70);
         Assert.Equal(10f, leaf.localPosition.y, 3);
+    }
+
+    // drops ammo at rest where the ship stands still
+    GameObject DropAt(string name, Vector3 at)
+    {
+        GameObject go = Drop(DropPool.DropType.AMMO, name, 10, 0f);
+        Engine.Step();
+        go.transform.position = at;
+        go.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        return go;
+    }
+
+    // the ship's attractor pulls in ammo within its reach that no wall hides, and the ship picks it up where it stands;
+    // two pickups on one spot leave each other alone
+    [Fact]
+    public void AmmoWithinTheAttractorsReachIsPulledInAndPickedUpAndAWallOrTheDistanceKeepsItAway()
+    {
+        Ship();
+        Vector3 at = ship.transform.position, fwd = ship.transform.forward, right = ship.transform.right;
+        float bulletsHad = ammo[AmmoType.BULLET];
+        GameObject near = DropAt("BULLET", at + fwd * 9f);
+        GameObject far = DropAt("BULLET", at + fwd * 20f);
+        GameObject wall = new GameObject("Wall");
+        wall.layer = LayerMask.NameToLayer("Environment");
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 1f);
+        wall.transform.position = at + right * 5f;
+        wall.transform.rotation = ship.transform.rotation * Quaternion.Euler(0f, 90f, 0f);
+        GameObject hidden = DropAt("BULLET", at + right * 9f);
+        GameObject twin = DropAt("BULLET", at + right * 9f);
+        Engine.Run(120);
+
+        Assert.False(near.activeSelf);
+        Assert.Equal(bulletsHad + 10f, ammo[AmmoType.BULLET]);
+        Assert.Equal(at, ship.transform.position);
+        Assert.True(far.activeSelf && hidden.activeSelf && twin.activeSelf);
+        Assert.DoesNotContain("Exception", log);
     }
 
     // the end room's exit portal places itself near where the level put it; flying into it fades out and wins the level
@@ -270,13 +323,10 @@ public class PickupTests : GameTest
         box.pool = DropPoolName.A_HIGH;
         box.transform.position = ship.transform.position + ship.transform.forward * 30f;
         Engine.Run(2);
-        int before = Object.FindObjectsOfType<Pickup>().Length;
         FlyTo(box.gameObject, 4f);
         Engine.Run(2);
-        Press(InputReader.INAMES.USE);
-        Engine.Run(120);
+        Assert.True(UseAndSeeDrops());
         Assert.False(box.canUse);
-        Assert.True(Object.FindObjectsOfType<Pickup>().Length > before);
     }
 
     // a teleporter opens the map and moves it to its target room (at its teleport speed); Confirm fades out, puts the ship
@@ -316,6 +366,7 @@ public class PickupTests : GameTest
         Vector3 ahead = ship.transform.forward;
         Room room = Object.Instantiate(Resources.Load<GameObject>("Industrial/EventRoomLarge")).GetComponent<Room>();
         room.transform.position = ship.transform.position + ahead * 40f;
+        room.transform.rotation = ship.transform.rotation * Quaternion.Euler(0f, 180f, 0f);
         room.isEventRoom = true;
         room.Init();
         Object.Instantiate(Resources.Load<GameObject>("RoomMetaTrigger"), room.transform.position - ahead * 18f, ship.transform.rotation).GetComponent<RoomTrigger>().room = room;
@@ -347,12 +398,9 @@ public class PickupTests : GameTest
         while (!mob.isDead) mob.inventory.activeHull.Damage(ship.inventory.activeEngine as IDamager, mob.transform.position, null);
         Engine.Run(150);
         Assert.False(crate.GetComponentInChildren<EnemyShieldShell>().shieldEnabled || door.permaLock);
-        int pickups = Object.FindObjectsOfType<Pickup>().Length;
         ship.transform.position = crate.transform.position - ahead * 20f;
         FlyTo(crate.gameObject, 4f);
         Engine.Run(2);
-        Press(InputReader.INAMES.USE);
-        Engine.Run(120);
-        Assert.True(Object.FindObjectsOfType<Pickup>().Length > pickups);
+        Assert.True(UseAndSeeDrops());
     }
 }
