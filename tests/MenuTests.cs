@@ -197,7 +197,7 @@ public class MenuTests : GameTest
     }
 
     // The dev menu as the level scene holds it: its log button template and the grid the log buttons go in.
-    static DevMenu PlaceDevMenu()
+    internal static DevMenu PlaceDevMenu()
     {
         GameObject go = new GameObject("DevMenu");
         go.SetActive(false);

@@ -171,6 +171,20 @@ public class ShipTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
+    [Fact]
+    public void TheDevMenusFpsToggleShowsTheCounterOnTheShip()
+    {
+        Player_Mediator ship = StartLevel();
+        HUDFPS fps = ship.transform.Find("Hud").GetComponentInChildren<HUDFPS>(true);
+        Assert.False(fps.gameObject.activeSelf);
+
+        MenuTests.PlaceDevMenu().UI_ToggleFPS();
+        Engine.Run(40);
+
+        Assert.True(fps.gameObject.activeInHierarchy);
+        Assert.Equal("60.0 FPS", fps.GetComponent<Text>().text);
+    }
+
     // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
     [Theory]
     [InlineData("Striker")]
