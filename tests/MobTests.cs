@@ -173,6 +173,26 @@ public class MobTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
+    // a mob destroyed within the shake radius (100) shakes the player's camera with an explosion; one beyond it does not
+    [Fact]
+    public void AMobDestroyedNearThePlayerShakesItsCamera()
+    {
+        Level();
+        MobSpawner near = Spawner(ChassisType.TURRET, "Turret", new Vector3(0f, 0f, 60f));
+        MobSpawner far = Spawner(ChassisType.TURRET, "Turret", new Vector3(0f, 0f, 160f));
+        IPlayer_Mediator player = Generate();
+        var shakes = (List<ShakeData>)typeof(CameraController).GetField("shakeAmps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(player.gameObject.GetComponentInChildren<CameraController>());
+        bool Exploding() { return shakes.Exists(s => s.channel == ShakeType.EXPLODE); }
+
+        Object.Destroy(far.mob.gameObject);
+        Engine.Run(1);
+        Assert.False(Exploding());
+        Object.Destroy(near.mob.gameObject);
+        Engine.Run(1);
+        Assert.True(Exploding());
+    }
+
     [Fact]
     public void SwarmDronesGatherAndCloseInOnThePlayer()
     {
