@@ -83,6 +83,7 @@ public class MobTests : GameTest
         Assert.InRange(Vector3.Angle(ship.mob.transform.forward, player.pos - ship.mob.transform.position), 0f, 15f);
         Assert.True(Vector3.Distance(ship.mob.transform.position, player.pos) < 50f);
         Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        while (player.chassisModel.health == player.chassisModel.maxHealth && Time.time < 10f) Engine.Run(1);
         Assert.True(player.chassisModel.health < player.chassisModel.maxHealth);
     }
 
@@ -172,6 +173,26 @@ public class MobTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
+    // a mob destroyed within the shake radius (100) shakes the player's camera with an explosion; one beyond it does not
+    [Fact]
+    public void AMobDestroyedNearThePlayerShakesItsCamera()
+    {
+        Level();
+        MobSpawner near = Spawner(ChassisType.TURRET, "Turret", new Vector3(0f, 0f, 60f));
+        MobSpawner far = Spawner(ChassisType.TURRET, "Turret", new Vector3(0f, 0f, 160f));
+        IPlayer_Mediator player = Generate();
+        var shakes = (List<ShakeData>)typeof(CameraController).GetField("shakeAmps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(player.gameObject.GetComponentInChildren<CameraController>());
+        bool Exploding() { return shakes.Exists(s => s.channel == ShakeType.EXPLODE); }
+
+        Object.Destroy(far.mob.gameObject);
+        Engine.Run(1);
+        Assert.False(Exploding());
+        Object.Destroy(near.mob.gameObject);
+        Engine.Run(1);
+        Assert.True(Exploding());
+    }
+
     [Fact]
     public void SwarmDronesGatherAndCloseInOnThePlayer()
     {
@@ -182,21 +203,21 @@ public class MobTests : GameTest
             Spawner(ChassisType.SHIP, "Drone", new Vector3(0f, 5f, 70f)) };
         IPlayer_Mediator player = Generate();
         Engine.Run(90);
+        foreach (MobSpawner d in drones) Assert.Equal(2, Mob(d).swarm.Count);
 
-        foreach (MobSpawner d in drones)
-        {
-            Assert.Equal(2, Mob(d).swarm.Count);
-            Assert.True(Vector3.Distance(d.mob.transform.position, player.pos) < 60f);
-        }
+        bool closeIn() => System.Array.TrueForAll(drones, d => Vector3.Distance(d.mob.transform.position, player.pos) < 40f);
+        while (!closeIn() && Time.time < 10f) Engine.Run(1);
+        Assert.True(closeIn());
     }
 
     [Fact]
     public void ADropperDropsDronesAndReinforcementsFromItsPool()
     {
         Level();
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
         Spawner(ChassisType.SHIP, "DroneElite", new Vector3(0f, 0f, 40f));
         Generate();
-        Engine.Run(600);
+        while (Count<AIChassis_View>() < 3 && Time.time < 20f) Engine.Run(1);
 
         Assert.True(Count<AIChassis_View>() >= 3);
         Assert.NotEmpty(System.Array.FindAll(Object.FindObjectsOfType<AIChassis_View>(), v => v.dropped));
@@ -223,6 +244,8 @@ public class MobTests : GameTest
     public void ABossArmoursItselfHidesItsGeneratorsCallsItsMobsThenReleasesTheArmourAndShowsTheGenerators()
     {
         Level();
+        // the player outlives the fight: it only has to be seen
+        ctx.injectionBinder.GetInstance<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
         Room room = BossRoom();
         MobSpawner boss = Spawner(ChassisType.SHIP, "SentinelElite", new Vector3(0f, 0f, 40f));
         MobSpawner[] generators = {
@@ -290,6 +313,8 @@ public class MobTests : GameTest
         IPlayer_Mediator player = Generate();
         bool boosted = false;
         Mob(hunter).inventory.activeEngine.onBoost.AddListener(on => boosted |= on);
+        int shots = 0;
+        Mob(hunter).inventory.activePrimary.onFire.AddListener((state, shake) => shots++);
         float closest = float.MaxValue;
         for (int i = 0; i < 300; i++)
         {
@@ -299,7 +324,7 @@ public class MobTests : GameTest
 
         Assert.True(closest < 20f);
         Assert.True(boosted);
-        Assert.NotEmpty(Object.FindObjectsOfType<Projectile_View>());
+        Assert.True(shots > 0);
     }
 
     [Fact]

@@ -50,6 +50,16 @@ public class PickupTests : GameTest
         Engine.Run(2);
     }
 
+    // presses Use and waits for new pickups, which come out before the ship's attractor can pull them in
+    bool UseAndSeeDrops()
+    {
+        int before = Object.FindObjectsOfType<Pickup>().Length;
+        Press(InputReader.INAMES.USE);
+        for (int i = 0; i < 120; i++, Engine.Step())
+            if (Object.FindObjectsOfType<Pickup>().Length > before) return true;
+        return false;
+    }
+
     // drops from the level's drop pools until one of the given spawner type comes, placed ahead of the ship
     GameObject Drop(DropPool.DropType type, string name, int num, float ahead)
     {
@@ -168,31 +178,38 @@ public class PickupTests : GameTest
         Assert.NotNull(seats.Find("Secondaries/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.NotNull(seats.Find("Engine/Slot0/Mount").GetComponentInChildren<ModuleMesh>());
         Assert.Empty(((Component)light).transform.Find("Hardpoints").GetComponentsInChildren<ModuleMesh>(true));
+        Assert.DoesNotContain("Exception", log);
     }
 
-    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts)
+    // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts):
+    // the inventory menu pages to crafting, where its tile with too few nanites flashes the cost, and with enough confirms the craft
     [Fact]
-    public void CraftingWithABlueprintsPartsMakesItsModuleForItsNaniteCostAndWithoutEnoughNanitesNothing()
+    public void CraftingInTheInventoryMenuMakesTheBlueprintsModuleForItsNaniteCostAndWithoutEnoughNanitesFlashesTheCost()
     {
         Ship();
         ctx.injectionBinder.GetInstance<AddModuleSignal>().Dispatch(ship, new ModuleData { name = "Blaster", mT = ModuleType.PRIMARY, slot = -1 });
         Engine.Run(5);
-        IBlueprint rifle = ctx.injectionBinder.GetInstance<IBlueprintManager>().unlockables.Cast<IBlueprint>().Single(b => b.resultName == "PlasmaRifle");
         var parts = new List<IModule_Mediator> { Module("Blaster"), Module("Autocannon") };
-        CraftSignal craft = ctx.injectionBinder.GetInstance<CraftSignal>();
-
+        Transform menu = ship.GetComponentInChildren<GuiInventory>(true).transform;
         model.AddAmmo(AmmoType.NANITES, 240f);
-        craft.Dispatch(ship.inventory, parts, rifle);
-        Engine.Run(5);
+        Press(InputReader.INAMES.INVENTORY);
+        Press(InputReader.INAMES.UI_NEXTPAGE);
+        CraftTile rifle = menu.Find("CraftTileList").GetComponentsInChildren<CraftTile>().Single(t => t.blueprint.resultName == "PlasmaRifle");
+
+        Click(rifle);
         Assert.DoesNotContain(ship.inventory.modules, m => ((Component)m).name.StartsWith("PlasmaRifle"));
         Assert.Equal(240f, ammo[AmmoType.NANITES]);
+        Assert.True(menu.Find("CraftCostList").GetComponent<CanvasGroup>().alpha < 1f);
 
         model.AddAmmo(AmmoType.NANITES, 60f);
-        craft.Dispatch(ship.inventory, parts, rifle);
+        Click(rifle);
+        Click(menu.Find("ConfirmCraftBtn"));
         Engine.Run(5);
         Assert.Equal(50f, ammo[AmmoType.NANITES]);
         Assert.NotNull(Module("PlasmaRifle"));
         Assert.Empty(parts.Intersect(ship.inventory.modules));
+        Assert.All(menu.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => Assert.DoesNotContain("{", t.text));
+        Assert.DoesNotContain("Exception", log);
     }
 
     // the in-game perk menu offers perks; choosing one applies its prefab's factors: PerkArmour 1.25 health, PerkThrust 1.2 speed
@@ -306,13 +323,10 @@ public class PickupTests : GameTest
         box.pool = DropPoolName.A_HIGH;
         box.transform.position = ship.transform.position + ship.transform.forward * 30f;
         Engine.Run(2);
-        int before = Object.FindObjectsOfType<Pickup>().Length;
         FlyTo(box.gameObject, 4f);
         Engine.Run(2);
-        Press(InputReader.INAMES.USE);
-        Engine.Run(120);
+        Assert.True(UseAndSeeDrops());
         Assert.False(box.canUse);
-        Assert.True(Object.FindObjectsOfType<Pickup>().Length > before);
     }
 
     // a teleporter opens the map and moves it to its target room (at its teleport speed); Confirm fades out, puts the ship
@@ -384,12 +398,9 @@ public class PickupTests : GameTest
         while (!mob.isDead) mob.inventory.activeHull.Damage(ship.inventory.activeEngine as IDamager, mob.transform.position, null);
         Engine.Run(150);
         Assert.False(crate.GetComponentInChildren<EnemyShieldShell>().shieldEnabled || door.permaLock);
-        int pickups = Object.FindObjectsOfType<Pickup>().Length;
         ship.transform.position = crate.transform.position - ahead * 20f;
         FlyTo(crate.gameObject, 4f);
         Engine.Run(2);
-        Press(InputReader.INAMES.USE);
-        Engine.Run(120);
-        Assert.True(Object.FindObjectsOfType<Pickup>().Length > pickups);
+        Assert.True(UseAndSeeDrops());
     }
 }

@@ -50,11 +50,16 @@ public class ShipTests : GameTest
         Assert.Contains(striker.inventory.modules, m => m.actorName == "RepairKit" && m.currentSlot < 0);
         Assert.True(striker.inventory.activePrimary.gameObject.activeInHierarchy);
         Assert.Equal(striker.inventory.activeHull.maxHealth, striker.chassisModel.health);
+        // the class model's factors (0.5 of each range), not rolled ones
+        Assert.Equal(110f, striker.inventory.activeHull.maxHealth, 3);
+        Assert.Equal(6.6f, striker.inventory.activePrimary.damage, 3);
+        Assert.Equal(52.5f, striker.inventory.activeEngine.speed, 3);
 
         Object.Destroy(striker.gameObject);
         Engine.Run(1);
         Player_Mediator bastion = Spawn(PlayerID.ONE, SaveMode.PREFAB, "Bastion", Vector3.zero);
         Assert.Equal(new[] { "HullHeavy", "EngineBoost", "PlasmaRifle", "SwarmMissiles" }, Equipped(bastion.inventory));
+        Assert.Equal(220f, bastion.inventory.activeHull.maxHealth, 3);
         Assert.DoesNotContain("Exception", log);
     }
 
@@ -62,6 +67,8 @@ public class ShipTests : GameTest
     public void ASavedShipComesBackWithItsModulesInTheNextSessionAndAnUnknownClassIsRefused()
     {
         Player_Mediator ship = StartLevel(SaveMode.PREFAB, "Bastion");
+        var health = ship.inventory.activeHull.factors;
+        health[ModuleFactor.HEALTH] = new ModuleFactorData { baseVal = health[ModuleFactor.HEALTH].baseVal, range = health[ModuleFactor.HEALTH].range, factor = 1f };
         Get<SavePlayerSignal>().Dispatch(ship);
         context = Restart();
         Get<ISettingWriter<bool>>(SGame.bTUTORIAL).val = false;
@@ -69,6 +76,7 @@ public class ShipTests : GameTest
         Player_Mediator saved = Spawn(PlayerID.ONE, SaveMode.SAVE, null, Vector3.zero);
 
         Assert.Equal(new[] { "HullHeavy", "EngineBoost", "PlasmaRifle", "SwarmMissiles" }, Equipped(saved.inventory));
+        Assert.Equal(240f, saved.inventory.activeHull.maxHealth, 3);
         KeyNotFoundException refused = Assert.Throws<KeyNotFoundException>(() =>
             Get<SpawnPlayerSignal>().Dispatch(new GameObject().transform, PlayerID.ONE, new PlayerSpawnData { mode = SaveMode.PREFAB, name = "Zeppelin" }));
         Assert.Equal("Actor name not found: Zeppelin", refused.Message);
@@ -96,6 +104,85 @@ public class ShipTests : GameTest
         Assert.True(boosted > 1.5f * cruise);
         Assert.True(Vector3.Angle(Vector3.forward, ship.transform.forward) > 30f || Vector3.Angle(Vector3.up, ship.transform.up) > 30f);
         Assert.True(body.angularVelocity.x < 0f && body.angularVelocity.z < 0f);
+    }
+
+    [Fact]
+    public void HeldBoostHeatsTheEngineUntilItOverheatsAndTheHudsHeatBarFollows()
+    {
+        Player_Mediator ship = StartLevel();
+        List<bool> overheats = new List<bool>();
+        ship.inventory.activeEngine.onOverheat.AddListener(overheats.Add);
+        HUDElement bar = ship.transform.Find("Hud/BoostOverheatBar").GetComponent<HUDElement>();
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Rewired.ReInput.SetButton(0, "Boost", true);
+        Engine.Run(60);
+        float warm = bar.val;
+        while (overheats.Count == 0 && Time.time < 30f) Engine.Run(1);
+
+        Assert.True(warm > 0f);
+        Assert.Equal(new[] { true }, overheats);
+        Assert.True(bar.val > warm);
+        Assert.True(ship.transform.Find("Hud/BoostOverheatWarn").gameObject.activeSelf);
+        Rewired.ReInput.SetButton(0, "Boost", false);
+        Engine.Run(120);
+        Assert.Equal(new[] { true, false }, overheats);
+        Assert.True(bar.val < warm);
+    }
+
+    // the cockpit's World camera: boost widens its view, a biome grades it, the settings and the debug toggles switch its effects
+    [Fact]
+    public void TheWorldCameraWidensOnBoostTakesTheBiomesGradeAndSwitchesItsEffects()
+    {
+        Player_Mediator ship = StartLevel();
+        Camera world = ship.transform.Find("CameraRig/Mount/World").GetComponent<Camera>();
+        Assert.Equal(60f, world.fieldOfView);
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Rewired.ReInput.SetButton(0, "Boost", true);
+        Engine.Run(20);
+        Assert.Equal(66f, world.fieldOfView, 2);
+        Rewired.ReInput.SetButton(0, "Boost", false);
+        Engine.Run(30);
+        Assert.Equal(60f, world.fieldOfView, 2);
+
+        ship.GetComponentInChildren<CameraController>().SetBiome(Biome.LAVA);
+        Engine.Run(150);
+        var grades = (List<MoodMachine.MoodInstance>)typeof(MoodMachine).GetField("instances", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(world.GetComponent<MoodMachine>());
+        Assert.Contains(grades, g => g.mood.name == "LavaGrade" && g.intensity > 0.99f);
+
+        ISettingWriter<AntialiasingMode> aa = Get<ISettingWriter<AntialiasingMode>>(SPerf.eANTIALIASING);
+        (bool, bool) Switched() { return (world.GetComponent<Smaa.SMAA>().enabled, world.GetComponent<UnityStandardAssets.ImageEffects.Antialiasing>().enabled); }
+        aa.val = AntialiasingMode.SMAA;
+        Assert.Equal((true, false), Switched());
+        aa.val = AntialiasingMode.FXAA;
+        Assert.Equal((false, true), Switched());
+        aa.val = AntialiasingMode.OFF;
+        Assert.Equal((false, false), Switched());
+        Assert.False(world.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().enabled);
+
+        // (the pixel toggle: SignalTests)
+        CameraFilterPack_TV_Posterize posterise = world.GetComponent<CameraFilterPack_TV_Posterize>();
+        Assert.False(posterise.enabled);
+        Get<TogglePosteriseSignal>().Dispatch(default(SignalDummy));
+        Assert.True(posterise.enabled);
+        Get<TogglePosteriseSignal>().Dispatch(default(SignalDummy));
+        Assert.False(posterise.enabled);
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
+    public void TheDevMenusFpsToggleShowsTheCounterOnTheShip()
+    {
+        Player_Mediator ship = StartLevel();
+        HUDFPS fps = ship.transform.Find("Hud").GetComponentInChildren<HUDFPS>(true);
+        Assert.False(fps.gameObject.activeSelf);
+
+        MenuTests.PlaceDevMenu().UI_ToggleFPS();
+        Engine.Run(40);
+
+        Assert.True(fps.gameObject.activeInHierarchy);
+        Assert.Equal("60.0 FPS", fps.GetComponent<Text>().text);
     }
 
     // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
@@ -139,6 +226,33 @@ public class ShipTests : GameTest
         Rewired.ReInput.SetButton(0, "Fire2", false);
         Engine.Run(30);
         Assert.Contains(spent, a => a.ammoType == secondary.ammoType && a.newAmmo < a.oldAmmo);
+    }
+
+    // the turret 7 degrees off the nose, inside the weapon's auto-aim cone but wide of a straight shot
+    [Fact]
+    public void SwarmMissilesAimAtATargetOffTheNoseAndHitIt()
+    {
+        MobSpawner spawner = null;
+        Player_Mediator ship = StartLevel(SaveMode.PREFAB, "Bastion", () =>
+        {
+            spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
+            spawner.chassisType = ChassisType.TURRET;
+            spawner.prefabName = "Turret";
+            spawner.transform.position = Quaternion.Euler(0f, 7f, 0f) * new Vector3(0f, 0f, 30f);
+            Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
+        });
+        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        List<float> hits = new List<float>();
+        target.inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(d.damage));
+
+        Rewired.ReInput.SetButton(0, "Fire2", true);
+        Engine.Run(30);
+        Rewired.ReInput.SetButton(0, "Fire2", false);
+        Engine.Run(120);
+
+        Assert.NotEmpty(hits);
+        Assert.All(hits, h => Assert.Equal(ship.inventory.activeSecondary.damage, h, 2));
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
