@@ -299,19 +299,28 @@ public class PickupTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
-    // the end room's exit portal places itself near where the level put it; flying into it fades out and wins the level
+    // the end room's exit portal places itself near where the level put it; pickups lying in it leave it alone, and flying
+    // into it fades out and wins the level
     [Fact]
     public void FlyingIntoTheExitPortalWinsTheLevel()
     {
         Ship();
         IPlayer_Mediator winner = null;
+        int entered = 0;
         ctx.injectionBinder.GetInstance<WinLevelSignal>().AddListener(p => winner = p);
-        Portal portal = Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
+        ctx.injectionBinder.GetInstance<EnterPortalSignal>().AddListener(go => entered++);
+        Portal portal = Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal"), ship.transform.position + ship.transform.forward * 40f, Quaternion.identity).GetComponent<Portal>();
         Engine.Run(2);
         ship.transform.position = portal.transform.position - ship.transform.forward * 20f;
+        DropAt("BULLET", portal.transform.position);
+        Drop(DropPool.DropType.HULL, "HullHeavy", 1, 0f).transform.position = portal.transform.position;
+        Engine.Run(60);
+        Assert.Equal(0, entered);
         FlyTo(portal.gameObject, 3f);
         Engine.Run(180);
         Assert.Same(ship, winner);
+        Assert.Equal(1, entered);
+        Assert.DoesNotContain("Exception", log);
     }
 
     // a loot crate, shot open (used), drops its pool's pickups from its drop point
