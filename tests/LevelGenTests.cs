@@ -233,33 +233,45 @@ public class LevelGenTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
-    // the campaign's first level as the scene holds it: the player spawned at the start room flies into the end room, whose
-    // reactor is shown on the map; shot, then finished off, it explodes, drops its loot and leaves the exit portal, and flying
-    // into the portal wins the level and, once its stats are done, loads the campaign's next level
+    // the campaign's first level as the scene holds it: the player, steered from its spawn along the level's path, flies into
+    // the end room, whose reactor is shown on the map; shot to death it explodes, drops its loot and leaves the exit portal,
+    // and flying into the portal wins the level and, once its stats are done, loads the campaign's next level
     [Fact]
     public void ThePlayerDestroysTheEndRoomsReactorAndFliesThroughItsPortalToTheNextLevel()
     {
         CampaignLevel();
         SUBGEN2 gen = Generate("level one");
-        Engine.Run(60);
+        Engine.Run(150);
 
         Player_Mediator ship = Object.FindObjectOfType<Player_Mediator>();
+        Room start = gen.rooms.Single(r => r.GetComponentInChildren<PlayerSpawner>() != null);
         Room end = gen.rooms.Single(r => r.isReactorRoom);
         MobSpawner reactor = end.GetComponentsInChildren<MobSpawner>().Single(ms => ms.name == "Reactor");
-        Transform door = end.zAlignedExit.exit.transform;
-        ship.transform.position = door.position - door.forward * 3f;
-        ship.transform.rotation = Quaternion.LookRotation(reactor.transform.position - ship.transform.position);
-        Engine.Run(2);
+        List<Pathnode> path = new AStarSearch(start.zAlignedExit.pathnode.GetComponent<Pathnode>(), end.zAlignedExit.pathnode.GetComponent<Pathnode>()).GetPath();
+        path.Add(end.GetComponentsInChildren<Pathnode>().First());
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 1f);
+        foreach (Pathnode node in path)
+            for (int i = 0; i < 600 && Vector3.Distance(ship.transform.position, node.transform.position) > 4f; i++)
+            {
+                ship.transform.rotation = Quaternion.LookRotation(node.transform.position - ship.transform.position);
+                Engine.Step();
+            }
+        Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
+        Engine.Run(60);
+        Assert.Same(end, ship.chassisModel.room);
         Assert.Same(reactor.gameObject, end.reactor);
         Assert.True(reactor.mob.transform.Find("Map").gameObject.activeSelf);
 
         int pickups = Object.FindObjectsOfType<Pickup>().Length;
         AIChassis_Mediator mob = reactor.mob.GetComponent<AIChassis_Mediator>();
         Rewired.ReInput.SetButton(0, "Fire1", true);
-        Engine.Run(120);
+        for (int i = 0; i < 900 && !mob.isDead; i++)
+        {
+            ship.transform.rotation = Quaternion.LookRotation(mob.transform.position - ship.transform.position);
+            Engine.Step();
+        }
         Rewired.ReInput.SetButton(0, "Fire1", false);
-        Assert.True(mob.health < mob.maxHealth);
-        while (!mob.isDead) mob.inventory.activeHull.Damage(ship.inventory.activeEngine as IDamager, mob.transform.position, null);
+        Assert.True(mob.isDead);
         Engine.Run(150);
         Assert.True(reactor.mob == null);
         Assert.NotEmpty(Object.FindObjectsOfType<KillAfterTime>());
