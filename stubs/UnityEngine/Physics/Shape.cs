@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public bool Inside(Vector3 p, float margin = 0f)
         {
-            if (!box) return (p - Segment(p)).magnitude <= r + margin;
+            if (!box) return (p - Segment(p)).sqrMagnitude <= (r + margin) * (r + margin);
             Vector3 l = ToLocal(p);
             return Math.Abs(l.x) <= e.x + margin && Math.Abs(l.y) <= e.y + margin && Math.Abs(l.z) <= e.z + margin;
         }
