@@ -174,6 +174,23 @@ public class GameLoopTests : GameTest
         Assert.Equal("Win", SceneManager.GetActiveScene().name);
     }
 
+    // Escape (the Rewired action Menu) opens the ship's pause menu
+    static GuiMenu PauseMenu()
+    {
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, true);
+        Engine.Run(2);
+        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false);
+        Engine.Run(2);
+        GuiMenu menu = UnityEngine.Object.FindObjectOfType<Player_View>().GetComponentInChildren<GuiMenu>(true);
+        Assert.True(menu.isOpen);
+        return menu;
+    }
+
+    static void Click(Component menu, string button)
+    {
+        menu.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
+
     // in a level, Escape opens the ship's pause menu on its option pages: the music volume and the controller layout changed
     // there are kept, and the menu's restart and its confirm start the run again from its first level, with the same ship
     [Fact]
@@ -184,12 +201,7 @@ public class GameLoopTests : GameTest
         Engine.Run(1);
         SL0Wrapper.OnPostGenerate();
         Engine.Run(200);
-        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, true);
-        Engine.Run(2);
-        Rewired.ReInput.SetButton(0, InputReader.INAMES.MENU, false);
-        Engine.Run(2);
-        GuiMenu menu = UnityEngine.Object.FindObjectOfType<Player_View>().GetComponentInChildren<GuiMenu>(true);
-        Assert.True(menu.isOpen);
+        GuiMenu menu = PauseMenu();
         Transform tabs = menu.transform.Find("TabsParent");
         Assert.Equal(4, tabs.childCount);
 
@@ -203,8 +215,14 @@ public class GameLoopTests : GameTest
         layouts.Find("Next").GetComponent<Button>().onClick.Invoke();
         layouts.Find("Apply").GetComponent<Button>().onClick.Invoke();
         Assert.All(menu.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
-        menu.UI_Restart();
-        menu.transform.Find("ConfirmBtn").GetComponent<Button>().onClick.Invoke();
+        Assert.Contains("Mouse", menu.transform.Find("Controls/Controllers").GetComponentsInChildren<Text>().Select(t => t.text));
+        Click(menu, "Controls/Rebinding");
+        TELDANEX.RebindingMenu rebinding = menu.GetComponentInChildren<TELDANEX.RebindingMenu>();
+        Assert.NotNull(rebinding);
+        rebinding.gameObject.SetActive(false);
+        Click(menu, "RestartBtn");
+        Engine.Run(2);
+        Click(menu, "ConfirmBtn");
         LoadingAndLoad();
 
         Assert.Equal(1, levelNum);
@@ -216,12 +234,24 @@ public class GameLoopTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
+    // the pause menu's Resume closes it; its Quit to menu and the confirm load the menu scene
     [Fact]
-    public void QuitToMenuLoadsTheMenuScene()
+    public void ThePauseMenuResumesAndQuitsToTheMenuScene()
     {
-        MainContext context = StartCampaign("Player");
+        StartCampaign("Player");
+        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
+        Engine.Run(1);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(200);
+        GuiMenu menu = PauseMenu();
+        Click(menu, "Resume");
+        Engine.Run(30);
+        Assert.False(menu.isOpen);
 
-        context.injectionBinder.GetInstance<QuitToMenuSignal>().Dispatch(true);
+        menu = PauseMenu();
+        Click(menu, "QuitToMenu");
+        Engine.Run(2);
+        Click(menu, "ConfirmBtn");
         string[] shown = LoadingAndLoad();
 
         Assert.Equal(("", -1), (level, levelNum));
@@ -310,6 +340,29 @@ public class GameLoopTests : GameTest
         Assert.True(Vector3.Distance(start, ship.transform.position) > 1f);
     }
 
+    // the first level won through its exit portal shows the level's stats; their Save quits to the menu with the run saved
+    // at its next mission
+    [Fact]
+    public void SavingOnTheLevelsStatsQuitsToTheMenuWithTheRunSaved()
+    {
+        MainContext context = StartCampaign("Striker");
+        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
+        Engine.Run(1);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(200);
+        Player_Mediator ship = UnityEngine.Object.FindObjectOfType<Player_Mediator>();
+        Portal portal = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
+        Engine.Run(2);
+        ship.transform.position = portal.transform.position;
+        Engine.Run(240);
+        Click(ship, "ShipMenu/Stats/ButtonsOnWinLevel/Save");
+        LoadingAndLoad();
+
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1, context.injectionBinder.GetInstance<ISaveDataService>().mission);
+        Assert.DoesNotContain("Exception", log);
+    }
+
     // the campaign's last level won through its exit portal: the run's stats show "Run Won", and once they are done the
     // unlocks that the run earned are drawn as their tiles
     [Fact]
@@ -336,7 +389,7 @@ public class GameLoopTests : GameTest
         ship.transform.position = portal.transform.position;
         Engine.Run(240);
         Assert.Equal("Run Won", ship.transform.Find("ShipMenu/Stats/Title").GetComponent<Text>().text);
-        ship.GetComponentInChildren<GuiInGameStats>().UI_Done();
+        Click(ship, "ShipMenu/Stats/ButtonsOnLoseLevel/Done");
         Engine.Run(30);
 
         Transform tiles = ship.GetComponentInChildren<GuiEndRunScreen>().transform.Find("UnlockTilesList");

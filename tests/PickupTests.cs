@@ -145,9 +145,14 @@ public class PickupTests : GameTest
         Engine.Run(60);
         Assert.True(model.health > health);
         Assert.Equal("0", menu.Find("RepairKitCount").GetComponent<UnityEngine.UI.Text>().text);
+        add.Dispatch(ship, new ModuleData { name = "RepairKit", mT = ModuleType.ITEM, slot = -1 });
+        Engine.Run(5);
 
         Press(InputReader.INAMES.INVENTORY);
         Assert.True(gui.isOpen);
+        Click(menu.Find("DropRepairKit"));
+        Assert.DoesNotContain(ship.inventory.modules, m => m.actorName == "RepairKit");
+        Assert.Contains(Object.FindObjectsOfType<ItemPickup>(), p => p.module.actorName == "RepairKit");
         Transform prims = menu.Find("PrimsParent");
         Assert.Same(blaster, prims.GetComponentsInChildren<ModuleTile>(true)[1].module);
         Click(prims.GetComponentsInChildren<ModuleTile>(true)[1]);
@@ -194,6 +199,10 @@ public class PickupTests : GameTest
         model.AddAmmo(AmmoType.NANITES, 240f);
         Press(InputReader.INAMES.INVENTORY);
         Press(InputReader.INAMES.UI_NEXTPAGE);
+        Click(menu.Find("InvTab"));
+        Assert.False(menu.Find("CraftTileList").gameObject.activeSelf);
+        Click(menu.Find("CrfTab"));
+        Assert.True(menu.Find("CraftTileList").gameObject.activeSelf);
         CraftTile rifle = menu.Find("CraftTileList").GetComponentsInChildren<CraftTile>().Single(t => t.blueprint.resultName == "PlasmaRifle");
 
         Click(rifle);
@@ -203,6 +212,7 @@ public class PickupTests : GameTest
 
         model.AddAmmo(AmmoType.NANITES, 60f);
         Click(rifle);
+        Assert.Contains(menu.Find("CraftModalPartList").GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "Cost: 250");
         Click(menu.Find("ConfirmCraftBtn"));
         Engine.Run(5);
         Assert.Equal(50f, ammo[AmmoType.NANITES]);

@@ -41,7 +41,7 @@ public class LangMgr : ILangMgr
         Dictionary<string, Dictionary<Language, string>> table;
         Dictionary<Language, string> texts;
         string text;
-        if (obj == null || string.IsNullOrWhiteSpace(key)) return string.Empty;
+        if (obj == null || string.IsNullOrWhiteSpace(key)) return obj ?? string.Empty;
         if (!tables.TryGetValue(obj, out table) || !table.TryGetValue(key, out texts)
             || !(texts.TryGetValue(_language, out text) || texts.TryGetValue(Language.EN, out text)))
         {
