@@ -228,6 +228,38 @@ public class ShipTests : GameTest
         Assert.Contains(spent, a => a.ammoType == secondary.ammoType && a.newAmmo < a.oldAmmo);
     }
 
+    // a turret 80 m ahead: boosting into it rams it, flying into it without boost only bumps it
+    [Theory]
+    [InlineData("Striker", true)]
+    [InlineData("Bastion", true)]
+    [InlineData("Striker", false)]
+    public void BoostingIntoATurretRamsItAndFlyingIntoItWithoutBoostDoesNot(string shipClass, bool boost)
+    {
+        MobSpawner spawner = null;
+        Player_Mediator ship = StartLevel(SaveMode.PREFAB, shipClass, () =>
+        {
+            spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
+            spawner.chassisType = ChassisType.TURRET;
+            spawner.prefabName = "Turret";
+            spawner.transform.position = new Vector3(0f, 0f, 80f);
+            Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
+        });
+        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        int rams = 0, bumps = 0;
+        ship.inventory.activeEngine.onRam.AddListener(se => rams++);
+        ship.onCollide.AddListener(c => bumps += c.gameObject.GetComponentInParent<AIChassis_Mediator>() == target ? 1 : 0);
+
+        Rewired.ReInput.SetAxis(0, "MoveZ", 1f);
+        Rewired.ReInput.SetButton(0, "Boost", boost);
+        while (bumps == 0 && Time.time < 20f) Engine.Run(1);
+        Engine.Run(10);
+
+        Assert.Equal(1, bumps);
+        Assert.Equal(boost ? 1 : 0, rams);
+        Assert.Equal(target.chassisModel.maxHealth - (boost ? ship.inventory.activeEngine.ram : 0f), target.chassisModel.health, 2);
+        Assert.DoesNotContain("Exception", log);
+    }
+
     // the turret 7 degrees off the nose, inside the weapon's auto-aim cone but wide of a straight shot
     [Fact]
     public void SwarmMissilesAimAtATargetOffTheNoseAndHitIt()

@@ -165,7 +165,7 @@ namespace UnityEngine
 
             // every pair where at least one side has a rigidbody, once
             var now = new Dictionary<(Collider, Collider), bool>();
-            var events = new List<(string, Collider, Collider, Vector3)>();
+            var events = new List<(string, Collider, Collider, Vector3, Vector3)>();
             for (int i = 0; i < n; i++)
                 for (int j = 0; j < n && (object)rbs[i] != null; j++)
                 {
@@ -176,22 +176,23 @@ namespace UnityEngine
                     if (!trigger && ra.isKinematic && (rb == null || rb.isKinematic)) continue;
                     if (s_Ignored.Contains((a, b)) || !LayersCollide(a, b)) continue;
                     if (!Shape.Overlap(shapes[i], shapes[j], out Vector3 point)) continue;
+                    Vector3 rel = ((object)rb != null ? rb.velocity : Vector3.zero) - ra.velocity;
                     if (!trigger) Separate(ra, rb, shapes, i, j);
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now[key] = trigger;
                     bool had = s_Contacts.TryGetValue(key, out bool old) && old == trigger;
-                    events.Add(((trigger ? "OnTrigger" : "OnCollision") + (had ? "Stay" : "Enter"), key.Item1, key.Item2, point));
+                    events.Add(((trigger ? "OnTrigger" : "OnCollision") + (had ? "Stay" : "Enter"), key.Item1, key.Item2, point, key.Item1 == a ? rel : -rel));
                 }
             foreach (var kv in s_Contacts)
                 if (!now.ContainsKey(kv.Key) && kv.Key.Item1.Live && kv.Key.Item2.Live)
-                    events.Add(((kv.Value ? "OnTrigger" : "OnCollision") + "Exit", kv.Key.Item1, kv.Key.Item2, Vector3.zero));
+                    events.Add(((kv.Value ? "OnTrigger" : "OnCollision") + "Exit", kv.Key.Item1, kv.Key.Item2, Vector3.zero, Vector3.zero));
             s_Contacts = now;
 
-            foreach (var (msg, a, b, point) in events)
+            foreach (var (msg, a, b, point, rel) in events)
             {
                 bool trigger = msg.StartsWith("OnTrigger");
-                Send(a, msg, trigger ? b : (object)new Collision(a, b, point));
-                Send(b, msg, trigger ? a : (object)new Collision(b, a, point));
+                Send(a, msg, trigger ? b : (object)new Collision(a, b, point, rel));
+                Send(b, msg, trigger ? a : (object)new Collision(b, a, point, -rel));
             }
         }
 

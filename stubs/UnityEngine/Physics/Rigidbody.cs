@@ -92,15 +92,14 @@ namespace UnityEngine
     // What one side of a collision learns about the other; the normal points from the other towards this side
     public class Collision
     {
-        internal Collision(Collider self, Collider other, Vector3 point)
+        internal Collision(Collider self, Collider other, Vector3 point, Vector3 relative)
         {
             collider = other;
             Shape s = other.Shape;
             Vector3 c = self.Shape.c, n = c - s.Closest(c);
             if (n.sqrMagnitude < 1e-12f) n = c - s.c;
             contacts = new[] { new ContactPoint { point = point, normal = n.sqrMagnitude > 0f ? n.normalized : Vector3.up } };
-            Rigidbody a = self.attachedRigidbody, b = other.attachedRigidbody;
-            relativeVelocity = (b != null ? b.velocity : Vector3.zero) - (a != null ? a.velocity : Vector3.zero);
+            relativeVelocity = relative;
         }
 
         public Collider collider { get; }
