@@ -187,7 +187,8 @@ public class PickupTests : GameTest
     }
 
     // the plasma rifle's blueprint asks for a blaster and an autocannon; a tier 2 primary costs 250 nanites (Data/CraftCosts):
-    // the inventory menu pages to crafting, where its tile with too few nanites flashes the cost, and with enough confirms the craft
+    // the inventory menu pages to crafting once its opening has settled, and its tabs switch between the pages; there its tile
+    // with too few nanites flashes the cost, and with enough confirms the craft
     [Fact]
     public void CraftingInTheInventoryMenuMakesTheBlueprintsModuleForItsNaniteCostAndWithoutEnoughNanitesFlashesTheCost()
     {
@@ -198,7 +199,9 @@ public class PickupTests : GameTest
         Transform menu = ship.GetComponentInChildren<GuiInventory>(true).transform;
         model.AddAmmo(AmmoType.NANITES, 240f);
         Press(InputReader.INAMES.INVENTORY);
+        Engine.Run(20);
         Press(InputReader.INAMES.UI_NEXTPAGE);
+        Assert.True(menu.Find("CraftTileList").gameObject.activeSelf);
         Click(menu.Find("InvTab"));
         Assert.False(menu.Find("CraftTileList").gameObject.activeSelf);
         Click(menu.Find("CrfTab"));
