@@ -108,6 +108,17 @@ public class GameLoopTests : GameTest
         return Scene();
     }
 
+    // the first level with the ship spawned in it, as its spawner does once the level is generated
+    MainContext StartCampaignWithTheShip(string ship)
+    {
+        MainContext context = StartCampaign(ship);
+        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
+        Engine.Run(1);
+        SL0Wrapper.OnPostGenerate();
+        Engine.Run(200);
+        return context;
+    }
+
     [Theory]
     [InlineData("Vanguard")]
     [InlineData("Striker")]
@@ -196,11 +207,7 @@ public class GameLoopTests : GameTest
     [Fact]
     public void ThePauseMenusOptionsAreKeptAndItsRestartStartsTheRunAgainWithTheSameShip()
     {
-        MainContext context = StartCampaign("Striker");
-        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
-        Engine.Run(1);
-        SL0Wrapper.OnPostGenerate();
-        Engine.Run(200);
+        MainContext context = StartCampaignWithTheShip("Striker");
         GuiMenu menu = PauseMenu();
         Transform tabs = menu.transform.Find("TabsParent");
         Assert.Equal(4, tabs.childCount);
@@ -238,11 +245,7 @@ public class GameLoopTests : GameTest
     [Fact]
     public void ThePauseMenuResumesAndQuitsToTheMenuScene()
     {
-        StartCampaign("Player");
-        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
-        Engine.Run(1);
-        SL0Wrapper.OnPostGenerate();
-        Engine.Run(200);
+        StartCampaignWithTheShip("Player");
         GuiMenu menu = PauseMenu();
         Click(menu, "Resume");
         Engine.Run(30);
@@ -345,11 +348,7 @@ public class GameLoopTests : GameTest
     [Fact]
     public void SavingOnTheLevelsStatsQuitsToTheMenuWithTheRunSaved()
     {
-        MainContext context = StartCampaign("Striker");
-        new GameObject("Spawn").AddComponent<PlayerSpawner>().playerID = PlayerID.ONE;
-        Engine.Run(1);
-        SL0Wrapper.OnPostGenerate();
-        Engine.Run(200);
+        MainContext context = StartCampaignWithTheShip("Striker");
         Player_Mediator ship = UnityEngine.Object.FindObjectOfType<Player_Mediator>();
         Portal portal = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
         Engine.Run(2);

@@ -186,10 +186,8 @@ public class ShipTests : GameTest
     }
 
     // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
-    [Theory]
-    [InlineData("Striker")]
-    [InlineData("Bastion")]
-    public void FireUsesAmmoShownOnTheHudAndPooledProjectilesHitTheTargetAsTheWeaponSays(string shipClass)
+    // the ship spawned with a harmless turret placed at a spot of the level
+    Player_Mediator ShipAndTurret(string shipClass, Vector3 at, out AIChassis_Mediator target)
     {
         MobSpawner spawner = null;
         Player_Mediator ship = StartLevel(SaveMode.PREFAB, shipClass, () =>
@@ -197,10 +195,19 @@ public class ShipTests : GameTest
             spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
             spawner.chassisType = ChassisType.TURRET;
             spawner.prefabName = "Turret";
-            spawner.transform.position = new Vector3(0f, 0f, 30f);
+            spawner.transform.position = at;
             Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
         });
-        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        return ship;
+    }
+
+    [Theory]
+    [InlineData("Striker")]
+    [InlineData("Bastion")]
+    public void FireUsesAmmoShownOnTheHudAndPooledProjectilesHitTheTargetAsTheWeaponSays(string shipClass)
+    {
+        Player_Mediator ship = ShipAndTurret(shipClass, new Vector3(0f, 0f, 30f), out AIChassis_Mediator target);
         IModuleWeapon_Mediator primary = ship.inventory.activePrimary, secondary = ship.inventory.activeSecondary;
         List<float> hits = new List<float>();
         target.inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(d.damage));
@@ -235,16 +242,7 @@ public class ShipTests : GameTest
     [InlineData("Striker", false)]
     public void BoostingIntoATurretRamsItAndFlyingIntoItWithoutBoostDoesNot(string shipClass, bool boost)
     {
-        MobSpawner spawner = null;
-        Player_Mediator ship = StartLevel(SaveMode.PREFAB, shipClass, () =>
-        {
-            spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
-            spawner.chassisType = ChassisType.TURRET;
-            spawner.prefabName = "Turret";
-            spawner.transform.position = new Vector3(0f, 0f, 80f);
-            Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
-        });
-        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        Player_Mediator ship = ShipAndTurret(shipClass, new Vector3(0f, 0f, 80f), out AIChassis_Mediator target);
         int rams = 0, bumps = 0;
         ship.inventory.activeEngine.onRam.AddListener(se => rams++);
         ship.onCollide.AddListener(c => bumps += c.gameObject.GetComponentInParent<AIChassis_Mediator>() == target ? 1 : 0);
@@ -264,16 +262,7 @@ public class ShipTests : GameTest
     [Fact]
     public void SwarmMissilesAimAtATargetOffTheNoseAndHitIt()
     {
-        MobSpawner spawner = null;
-        Player_Mediator ship = StartLevel(SaveMode.PREFAB, "Bastion", () =>
-        {
-            spawner = new GameObject("TurretSpawn").AddComponent<MobSpawner>();
-            spawner.chassisType = ChassisType.TURRET;
-            spawner.prefabName = "Turret";
-            spawner.transform.position = Quaternion.Euler(0f, 7f, 0f) * new Vector3(0f, 0f, 30f);
-            Get<ISettingWriter<float>>(WorldFactor.ENEMY_DMG).val = 0f;
-        });
-        AIChassis_Mediator target = spawner.mob.GetComponent<AIChassis_Mediator>();
+        Player_Mediator ship = ShipAndTurret("Bastion", Quaternion.Euler(0f, 7f, 0f) * new Vector3(0f, 0f, 30f), out AIChassis_Mediator target);
         List<float> hits = new List<float>();
         target.inventory.activeHull.onDamaged.AddListener((d, shake) => hits.Add(d.damage));
 
