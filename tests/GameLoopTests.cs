@@ -343,17 +343,24 @@ public class GameLoopTests : GameTest
         Assert.True(Vector3.Distance(start, ship.transform.position) > 1f);
     }
 
+    // the project's exit portal placed on the ship: the ship is in it and the level is won once the portal's fade is over
+    static Player_Mediator WinThroughTheExitPortal()
+    {
+        Player_Mediator ship = UnityEngine.Object.FindObjectOfType<Player_Mediator>();
+        Portal portal = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
+        Engine.Run(2);
+        ship.transform.position = portal.transform.position;
+        Engine.Run(240);
+        return ship;
+    }
+
     // the first level won through its exit portal shows the level's stats; their Save quits to the menu with the run saved
     // at its next mission
     [Fact]
     public void SavingOnTheLevelsStatsQuitsToTheMenuWithTheRunSaved()
     {
         MainContext context = StartCampaignWithTheShip("Striker");
-        Player_Mediator ship = UnityEngine.Object.FindObjectOfType<Player_Mediator>();
-        Portal portal = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
-        Engine.Run(2);
-        ship.transform.position = portal.transform.position;
-        Engine.Run(240);
+        Player_Mediator ship = WinThroughTheExitPortal();
         Click(ship, "ShipMenu/Stats/ButtonsOnWinLevel/Save");
         LoadingAndLoad();
 
@@ -381,12 +388,8 @@ public class GameLoopTests : GameTest
         Engine.Run(5);
         SL0Wrapper.OnPostGenerate();
         Engine.Run(60);
-        Player_Mediator ship = UnityEngine.Object.FindObjectOfType<Player_Mediator>();
 
-        Portal portal = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal")).GetComponent<Portal>();
-        Engine.Run(2);
-        ship.transform.position = portal.transform.position;
-        Engine.Run(240);
+        Player_Mediator ship = WinThroughTheExitPortal();
         Assert.Equal("Run Won", ship.transform.Find("ShipMenu/Stats/Title").GetComponent<Text>().text);
         Click(ship, "ShipMenu/Stats/ButtonsOnLoseLevel/Done");
         Engine.Run(30);

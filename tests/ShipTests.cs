@@ -185,7 +185,6 @@ public class ShipTests : GameTest
         Assert.Equal("60.0 FPS", fps.GetComponent<Text>().text);
     }
 
-    // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
     // the ship spawned with a harmless turret placed at a spot of the level
     Player_Mediator ShipAndTurret(string shipClass, Vector3 at, out AIChassis_Mediator target)
     {
@@ -202,6 +201,7 @@ public class ShipTests : GameTest
         return ship;
     }
 
+    // a turret that the level's spawner puts 30 m ahead is the target; its shots do no harm
     [Theory]
     [InlineData("Striker")]
     [InlineData("Bastion")]
