@@ -17,7 +17,7 @@ public class LevelGenTests : GameTest
         var go = new GameObject("SUBGEN");
         go.SetActive(false);
         BiomeSettings b = go.AddComponent<BiomeSettings>();
-        b.roomGap = 6f;
+        b.roomGap = 8f;
         b.clusterRoomAngleSnap = 90f;
         b.clusterRoomCorridorChance = 0.3f;
         b.rooms = Load(b, "RoomCube", "RoomWide");
@@ -288,5 +288,43 @@ public class LevelGenTests : GameTest
 
         Assert.Contains(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, new[] { "Lava_A", "Lava_B" });
         Assert.DoesNotContain("Exception", log);
+    }
+
+    // a point of the door's leaf, closed or slid its full height open, inside the box of a room, corridor or flange
+    static bool Reaches(BoxCollider leaf, bool open, Room piece)
+    {
+        Bounds box = piece.mainMesh.GetComponent<MeshFilter>().sharedMesh.bounds;
+        box.extents -= Vector3.one * 0.1f;
+        for (int x = 0; x <= 10; x++)
+            for (int y = 0; y <= 10; y++)
+                for (int z = 0; z <= 2; z++)
+                {
+                    Vector3 p = leaf.center + Vector3.Scale(leaf.size, new Vector3(x / 10f, y / 10f, z / 2f) - Vector3.one * 0.5f);
+                    Vector3 world = leaf.transform.parent.TransformPoint(leaf.transform.localPosition + (open ? Vector3.up * 10f : Vector3.zero) + p);
+                    if (box.Contains(piece.mainMesh.transform.InverseTransformPoint(world))) return true;
+                }
+        return false;
+    }
+
+    // each door fits its exit's opening, the 10 by 10 flange that joins it, with the margin (a little more where a corridor's
+    // end meets the opening turned); its leaf, closed or open, stays out of every room, corridor and flange but the two it
+    // joins and the flange between them
+    [Fact]
+    public void EachDoorFitsItsOpeningAndItsLeafStaysOutOfThePiecesBesideIt()
+    {
+        Boot();
+        SUBGEN2 gen = Generate("level one", 3);
+
+        Room[] pieces = gen.world.GetComponentsInChildren<Room>();
+        RoomExit[] doors = pieces.SelectMany(r => r.allExits).Where(e => e.door != null).ToArray();
+        Assert.True(doors.Length > 5);
+        foreach (RoomExit exit in doors)
+        {
+            Assert.InRange(exit.door.transform.lossyScale.x, 1.199f, 1.3f);
+            BoxCollider leaf = exit.door.GetComponentInChildren<BoxCollider>(true);
+            Room[] joined = { exit.room, exit.connectingExit.room };
+            foreach (Room piece in pieces.Where(p => !joined.Contains(p) && !(p.isFlange && joined.Contains(p.transform.parent.GetComponentInParent<Room>()))))
+                Assert.False(Reaches(leaf, false, piece) || Reaches(leaf, true, piece), exit.room.name + "'s door reaches into " + piece.name);
+        }
     }
 }
