@@ -197,11 +197,6 @@ public class GameLoopTests : GameTest
         return menu;
     }
 
-    static void Click(Component menu, string button)
-    {
-        menu.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-    }
-
     // in a level, Escape opens the ship's pause menu on its option pages: the music volume and the controller layout changed
     // there are kept, and the menu's restart and its confirm start the run again from its first level, with the same ship
     [Fact]
@@ -219,8 +214,8 @@ public class GameLoopTests : GameTest
             Engine.Run(2);
         }
         Transform layouts = menu.transform.Find("Controls/Layouts").GetChild(0);
-        layouts.Find("Next").GetComponent<Button>().onClick.Invoke();
-        layouts.Find("Apply").GetComponent<Button>().onClick.Invoke();
+        Click(layouts, "Next");
+        Click(layouts, "Apply");
         Assert.All(menu.GetComponentsInChildren<Text>(true), t => Assert.DoesNotContain("{", t.text));
         Assert.Contains("Mouse", menu.transform.Find("Controls/Controllers").GetComponentsInChildren<Text>().Select(t => t.text));
         Click(menu, "Controls/Rebinding");

@@ -71,6 +71,12 @@ public abstract class GameTest : IDisposable
         return (MainContext)boot.context;
     }
 
+    // a user's click on the button at that path below the menu
+    protected static void Click(Component menu, string button)
+    {
+        menu.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
     public void Dispose()
     {
         Engine.Reset();

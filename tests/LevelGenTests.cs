@@ -283,7 +283,7 @@ public class LevelGenTests : GameTest
         for (int i = 0; i < 300 && Vector3.Distance(ship.transform.position, portal.transform.position) > 2f; i++) Engine.Step();
         Rewired.ReInput.SetAxis(0, InputReader.INAMES.MOVE_Z, 0f);
         Engine.Run(180);
-        ship.transform.Find("ShipMenu/Stats/ButtonsOnWinLevel/Continue").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Click(ship, "ShipMenu/Stats/ButtonsOnWinLevel/Continue");
         for (int i = 0; i < 400 && unloaded == 1; i++) Engine.Step();
 
         Assert.Contains(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, new[] { "Lava_A", "Lava_B" });
