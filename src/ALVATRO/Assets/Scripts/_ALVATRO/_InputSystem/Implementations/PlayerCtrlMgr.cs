@@ -608,7 +608,7 @@ public class PlayerCtrlMgr : IPlayerCtrlMgr
     {
         get 
         {
-            if (string.IsNullOrEmpty(prefs.cLayoutName))
+            if (string.IsNullOrEmpty(prefs.cLayoutName) || ReInput.mapping.GetJoystickLayout(prefs.cLayoutName) == null)
             {
                 Debug.Log(_pid + ": " + ctrlLayouts[1].name);
                 prefs.cLayoutName = ctrlLayouts[1].name;
