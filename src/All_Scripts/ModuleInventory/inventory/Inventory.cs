@@ -271,11 +271,11 @@ public class Inventory : MonoBehaviour, IInventory
         break;
       case ModuleType.PRIMARY:
         modDic = primaries;
-        numSlots = 2;
+        numSlots = primSlots;
         break;
       case ModuleType.SECONDARY:
         modDic = secondaries;
-        numSlots = 2;
+        numSlots = secSlots;
         break;
       case ModuleType.HULL:
         return 0;
@@ -429,7 +429,7 @@ public class Inventory : MonoBehaviour, IInventory
           IModuleWeapon_Mediator prevPrim = activePrimary;
           primaries.Add(module.id, module); //add it to primary dict
           AutoEquipModule(primaries, module);
-          if (ignoreCapacity) //Unequip immediately is INTENDED to be for physical part to physical part changes(such as Hold Shift in KHan to Craft), so if forced, drop previous part. 
+          if (ignoreCapacity && prevPrim != null) //Unequip immediately is INTENDED to be for physical part to physical part changes(such as Hold Shift in KHan to Craft), so if forced, drop previous part. 
           {
             Drop(prevPrim);
           }
@@ -438,7 +438,7 @@ public class Inventory : MonoBehaviour, IInventory
           IModuleWeapon_Mediator prevSec = activeSecondary;
           secondaries.Add(module.id, module); //add it to secondary dict
           AutoEquipModule(secondaries, module);
-          if (ignoreCapacity) //Unequip immediately is INTENDED to be for physical part to physical part changes(such as Hold Shift in KHan to Craft), so if forced, drop previous part. 
+          if (ignoreCapacity && prevSec != null) //Unequip immediately is INTENDED to be for physical part to physical part changes(such as Hold Shift in KHan to Craft), so if forced, drop previous part. 
           {
             Drop(prevSec);
           }
