@@ -87,7 +87,7 @@ public class WeaponBeam_View : WeaponPrimary_View {
                     proto_beam = fd.modify(proto_beam, fd.pData, fd.dT);
                 }
 
-                _beams[index] = proto_beam;
+                _beams[index].AddRange(proto_beam);
                 
             }
 
