@@ -746,9 +746,12 @@ public class Room : Pathnode
     public void RoomExited(IChassis_Mediator player)
     {
         mapMesh.GetComponent<Renderer>().sharedMaterials = _mapMeshSharedMats[0];
-        foreach (var mat in _mapMatInstances)
+        if (_mapMatInstances != null)
         {
-            Destroy(mat);
+            foreach (var mat in _mapMatInstances)
+            {
+                Destroy(mat);
+            }
         }
         _mapMatInstances = null;
 
