@@ -417,6 +417,7 @@ public class Module_Model : Actor_Model, IModule_Model {
         var mf = factors[factor];
         mf.factor = val;
         factors[factor] = mf;
+        dirtyFactors[factor] = true;
     }
 
     protected virtual void PostApplyFactorsOrBuffs(){}
@@ -445,6 +446,7 @@ public class Module_Model : Actor_Model, IModule_Model {
                 f *= chassisModel.GetFactor( factorType ); 
             }
             cachedFactors[factorType] = f;
+            dirtyFactors[factorType] = false;
 
             return f;
 
