@@ -100,7 +100,10 @@ public class CohereSwarm : AgentAction, IActionClass
             }
 
             // Make that our cohesion vector
-            cohereVector = closestCohere - aiInterface.transform.position;
+            if (nearestMateDistance < float.MaxValue)
+            {
+                cohereVector = closestCohere - aiInterface.transform.position;
+            }
 
             // Clamp it to some distance
             cohereVector = cohereVector.normalized * (cohereVector.magnitude / speed);
