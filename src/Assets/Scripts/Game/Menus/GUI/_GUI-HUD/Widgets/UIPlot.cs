@@ -64,17 +64,18 @@ public class UIPlot : MonoBehaviour
     private IEnumerator PlotLoop(List<UIPlotData> values)
     {
         values.Sort();
+        int maxEntries;
         if(_maxEntries < 0) {
-            _maxEntries = values.Count;
+            maxEntries = values.Count;
         } else {
-            _maxEntries = Mathf.Min(_maxEntries, values.Count);
+            maxEntries = Mathf.Min(_maxEntries, values.Count);
         }
         YieldInstruction yi = null;
         if(_delayTimePerEntry > 0f) {
             yi = new WaitForSeconds(_delayTimePerEntry);
         }
 
-        for(int i = 0; i < _maxEntries; ++i)
+        for(int i = 0; i < maxEntries; ++i)
         {
             HUDElement h = Instantiate(_plotElement);
             h.Fade(true);
