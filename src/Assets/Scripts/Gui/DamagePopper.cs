@@ -12,6 +12,7 @@ public class DamagePopper : MonoBehaviour {
 	[SerializeField] private EaseType _easeType;
 	[SerializeField] private Color _initTxtCol;
 	private Color _endTxtCol;
+	private Color _startTxtCol;
 	private Vector3 _dir;
 	private Text _txt;
 	private RectTransform _rt;
@@ -80,7 +81,7 @@ public class DamagePopper : MonoBehaviour {
 	private void Pop(float dmg, float dmgFraction, float lifetime) {
 		txt.text = Mathf.Round(dmg).ToString();
 		float da = Mathf.Clamp(dmgFraction, 0.15f, 0.5f) * 2;
-		txt.color = _endTxtCol = _initTxtCol = Color.Lerp(Color.gray, _initTxtCol, da);
+		txt.color = _endTxtCol = _startTxtCol = Color.Lerp(Color.gray, _initTxtCol, da);
 		_endTxtCol.a = 0;
 		_lifetime = lifetime;
 		_distance = UnityEngine.Random.Range(1000f, 1500f);
@@ -100,7 +101,7 @@ public class DamagePopper : MonoBehaviour {
 			_pool.Add(this);
 			transform.SetParent(_poolParent, false);
 		} else if (_t > _attackTime) {
-			txt.color = Color.Lerp(_initTxtCol, _endTxtCol, (_t - _attackTime) / (_holdTime));
+			txt.color = Color.Lerp(_startTxtCol, _endTxtCol, (_t - _attackTime) / (_holdTime));
 		} else {
 			rt.anchoredPosition3D = _dir * ease(_initPos.y, _distance, _t, _attackTime);
 		}
