@@ -168,7 +168,7 @@ public class HardpointSwitch:Hardpoint {
 		children[slotID].OnDequipModule(mod, slotID, false);
 		
 		//If not empty - try switching.
-		if(numSlots>1) Switch();
+		if(numSlots>1 && !children[activeChild].hasModule) Switch();
 	}
 	
 	protected void OnDequipSecondary(IModule_Mediator module, int slotID, bool hullDeactivating) {
