@@ -65,8 +65,8 @@ public class TrackIRCamera : View {
 			pos.y = Mathf.Clamp(pos.y, posMin.y, posMax.y);
 			pos.z = Mathf.Clamp(pos.z, posMin.z, posMax.z);
 		}
-		cam.localRotation = Quaternion.Euler(rot);
-		cam.localPosition = pos;
+		cam.localRotation = _initRotLocal * Quaternion.Euler(rot);
+		cam.localPosition = _initPosLocal + pos;
 	}
 
 	void LateUpdate () {
