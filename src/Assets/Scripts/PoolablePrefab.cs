@@ -59,6 +59,8 @@ public class PoolablePrefab : MonoBehaviour
 				go.transform.rotation = rot;
 				return go;
 			}
+			else
+				return null;
 		}
 		
 		Transform t = pp.transform;
