@@ -557,6 +557,7 @@ public class Player_Model : Chassis_Model, IChassis_Model, IPlayer_Model, IActor
 
     public override void AddAmmo(AmmoType ammoType, float ammoAdded, bool tested = false, bool autoRegen = false)
     {
+        float rawAmmoAdded = ammoAdded;
         if (ammoType == AmmoType.NANITES)
         {
             ammoAdded *= GetFactor(ModuleFactor.NANITE_VALUE);
@@ -575,7 +576,7 @@ public class Player_Model : Chassis_Model, IChassis_Model, IPlayer_Model, IActor
         }
 
         if (tested)
-            delayedAmmo[ammoType] -= ammoAdded;
+            delayedAmmo[ammoType] -= rawAmmoAdded;
 
         OnUpdateAmmo(ammoType, old, GetAmmo(ammoType), MaxAmmo(ammoType), autoRegen);
     }
@@ -584,6 +585,8 @@ public class Player_Model : Chassis_Model, IChassis_Model, IPlayer_Model, IActor
     {
         if (!baseMaxAmmo.ContainsKey(ammoType))
             baseMaxAmmo.Add(ammoType, 0);
+        if (!maxAmmoFactors.ContainsKey(ammoType))
+            maxAmmoFactors.Add(ammoType, 0);
         CheckAmmoOverflow(ammoType, baseMaxAmmo[ammoType], newMaxAmmo,
             maxAmmoFactors[ammoType], maxAmmoFactors[ammoType]);
         baseMaxAmmo[ammoType] = newMaxAmmo;
