@@ -105,10 +105,7 @@ public class GuiEndRunScreen : GuiBase
         }
         else
         {
-            _statsScreen.onSwitch.AddListener((bool on) => {
-                if (!on)
-                    _onDone();
-            });
+            _statsScreen.onSwitch.AddListener(OnCloseLevelStats);
             _unlocksDone.onBtnClick.RemoveAllListeners();
             _unlocksDone.onBtnClick.AddListener(() =>
             {
@@ -126,6 +123,7 @@ public class GuiEndRunScreen : GuiBase
             else
             {
                 //we wait for stats to close to invoke onDone, so that the dev tile gets selected afterwards and doesn't flash stats
+                _statsScreen.onSwitch.RemoveListener(OnCloseLevelStats);
                 _statsScreen.onSwitch.AddListener(OnCloseLevelStats);
                 _statsScreen.Open();
             }
