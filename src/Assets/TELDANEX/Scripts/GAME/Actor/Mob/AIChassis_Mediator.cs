@@ -221,10 +221,12 @@ public class AIChassis_Mediator : Chassis_Mediator<IAIChassis_Model,AIChassis_Vi
 			
 			if (_fire1SingleState) {
 				_output.EndFire1 (dT);
+				_fire1SingleState = false;
 			}
 
 			if (_fire2SingleState) {
 				_output.EndFire2 (dT);
+				_fire2SingleState = false;
 			}
 
 			// handle perf
