@@ -42,6 +42,8 @@ public class GuiMainMenu : GuiBase, IGuiMainMenu
 	Rewired.Controller[] _ctrls;
 
 	MainMenuState _state;
+
+	PlayerSpawnData _modalPsd;
 	#endregion
 
 	#region Serialized Members
@@ -436,6 +438,7 @@ public class GuiMainMenu : GuiBase, IGuiMainMenu
 	{
 		if (_gamePrefsMgr.tutorial)
 		{
+			_modalPsd = psd;
 			underModalGroup.interactable = false;
 			tutModal.SetActive(true);
 			UIWarn();
@@ -448,6 +451,11 @@ public class GuiMainMenu : GuiBase, IGuiMainMenu
 	}
 	public void UI_StartCmp()
 	{
+		if (tutModal.activeSelf)
+		{
+			StartCmp(_modalPsd);
+			return;
+		}
 		var psd = new PlayerSpawnData();
 		psd.name = "Player";
 		psd.mode = SaveMode.PREFAB;
