@@ -944,6 +944,7 @@ public class Projectile_View : View, IDamagerBase, IDamager {
 		}
 
 		_target = GetDamageable(col);
+		bool bounced = false;
 
 		if (_target != null) {
 			(_target as IDamageable).Damage(this, pos, normal, col);
@@ -962,6 +963,7 @@ public class Projectile_View : View, IDamagerBase, IDamager {
 			}
 		} else if (_bounce && _wBounces > 0) {
 			_wBounces--;
+			bounced = true;
 			if (_postBounceProxRadius > 0f) {
 				_wProximityRadius = _postBounceProxRadius;
 			}
@@ -993,7 +995,7 @@ public class Projectile_View : View, IDamagerBase, IDamager {
 			_damage *= _bounceDmgFactor;
 		}
 
-		if (!_bounce || _wBounces <= 0) {
+		if (!bounced && (!_bounce || _wBounces <= 0)) {
 			if (_wHits >= 0) {
 				_wHits--;
 				if (_wHits <= 0) {
