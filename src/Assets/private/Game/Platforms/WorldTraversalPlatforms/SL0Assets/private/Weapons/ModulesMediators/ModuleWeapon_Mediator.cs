@@ -245,7 +245,7 @@ public abstract class ModuleWeapon_Mediator<TModel, TView> : Module_Mediator<TMo
 				                      AutoAimMode.SHALLOWEST);
 			if (targets != null && targets.Length > 0 && targets[0] != null && targets[0] != _currentManualTarget) {
 				// Make sure we're in FOV & the closest to the cam's line of sight.
-				if (Vector3.Angle(transform.forward, targets[0].position - transform.position) < model.manualTargetMaxAngle) {
+				if (Vector3.Angle(transform.forward, targets[0].position - transform.position) < (model.manualTargetMaxAngle > 0 ? model.manualTargetMaxAngle : aaAngle)) {
 					bool change = false;
 
 					if (_currentManualTarget != null) {
@@ -470,6 +470,7 @@ public abstract class ModuleWeapon_Mediator<TModel, TView> : Module_Mediator<TMo
 	protected virtual void FireChargeRound(float dT = 1f) {
 		if (model.CanFire(view.fireRateFactor)) {
 			AmmoData ammo = GetChargeAmmoData();
+			float chargeFactor = model.chargeFactor;
 
 			// Model fire.
 			model.Fire(ammo.factor);
@@ -481,7 +482,7 @@ public abstract class ModuleWeapon_Mediator<TModel, TView> : Module_Mediator<TMo
 			// View Fire.
 			view.FireRound(dT, model.chargePrjData, this, chassis, rb.velocity, chassisModel.hullColliders, chassisModel.playerID, null, onShuntCollisionLayer, AutoAim());
 
-			OnFireRound();
+			OnFireChargeRound(ammo.factor, chargeFactor);
 		}
 
 		model.isCharging = false;
