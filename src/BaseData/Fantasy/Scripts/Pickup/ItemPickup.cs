@@ -94,7 +94,8 @@ public class ItemPickup : Pickup
 			IModuleManager imgr = _injectionBinder.GetInstance<IModuleManager>(_view.moduleType);
 			GameObject g = imgr.Spawn(_view.name.Replace("(Clone)", string.Empty));
 			g.transform.SetParent(pc.mount, false);
-			SetModule(g.GetComponent<Module_View>(), g.GetInterfaceInChildren<IModuleFactors>(true).gameObject);
+			IModuleFactors mf = g.GetInterfaceInChildren<IModuleFactors>(true);
+			SetModule(g.GetComponent<Module_View>(), mf != null ? mf.gameObject : null);
 		}
 		SetupView(this._view.moduleType);
         GetComponentInChildren<PickupContainer>().transform.localScale *= 2.0f;
