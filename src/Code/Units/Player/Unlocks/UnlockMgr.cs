@@ -427,7 +427,7 @@ public class UnlockMgr : IUnlockMgr {
 	void CacheUnlockables(IUnlockablesMgr ium, UnlockCat cat, bool force = false){
 		Dictionary<string, string> dict = data.unlocks[cat];
 		
-		if(force || ium.unlockables.Count > dict.Count){
+		if(force || ium.unlockables.Count > 0){
 			List<IUnlockable> lockedCache = null;
 			if(!_locked.TryGetValue(cat, out lockedCache)){
 				lockedCache = new List<IUnlockable>();
@@ -638,8 +638,10 @@ public class UnlockMgr : IUnlockMgr {
 
 		Dictionary<string, string> dict = null;
 		if(data.unlocks.TryGetValue(cat, out dict)){
-			foreach(KeyValuePair<string, string> kz in dict){
-				ret.Add(um.GetUnlockable(kz.Key));
+			foreach(IUnlockable iu in um.unlockables){
+				if(dict.ContainsKey(iu.guid)){
+					ret.Add(iu);
+				}
 			}
 
 			return ret.AsReadOnly();
