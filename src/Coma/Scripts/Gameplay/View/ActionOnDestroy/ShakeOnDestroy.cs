@@ -18,7 +18,7 @@ public class ShakeOnDestroy : ActionOnDestroy {
         foreach(var kvp in _camCtrls.val) {
             var dist = Vector3.Distance(transform.position, kvp.Value.pos);
             if(dist <= _maxRadius) {
-                var m = Mathf.Clamp(0f, 1f, (dist - _minRadius) / (_maxRadius - _minRadius));
+                var m = Mathf.Clamp(1f - (dist - _minRadius) / (_maxRadius - _minRadius), 0f, 1f);
                 kvp.Value.Shake(_amp * m, _time,_shakeType);
             }
         }
