@@ -2,9 +2,13 @@ using UnityEngine;
 
 public class Spinner : MonoBehaviour {
     public Vector3 rate;
+    private Vector3 euls;
+
+    void Start() {
+        euls = transform.localRotation.eulerAngles;
+    }
 
     void Update() {
-        var euls = transform.localRotation.eulerAngles;
         euls += rate * Time.deltaTime;
         transform.localRotation = Quaternion.Euler(euls);
     }
