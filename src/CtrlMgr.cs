@@ -33,7 +33,7 @@ public class CtrlMgr : ICtrlMgr {
 		Controller c = ReInput.controllers.GetController(ct, id);
 		//Controllers can shuffle when there are multiples & some are found paired/disconnected.
 		if(string.Compare(name, string.Empty) != 0) {
-		  if(string.Compare(name, c.name) != 0) {
+		  if(c == null || string.Compare(name, c.name) != 0) {
 				Debug.LogWarning("Controller ID has changed for " + name);
 				foreach(Controller search in ReInput.controllers.Controllers) {
 					if(string.Compare(name, search.name) == 0) {
