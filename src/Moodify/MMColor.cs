@@ -121,6 +121,7 @@ public class MMColor
 
 	public float GetSaturation(float fromY)
 	{
+		if (fromY == 0f) return 0f;
 		float minRGB = Min(Min(r, g), b);
 		return 1 - minRGB/fromY;
 	}
