@@ -1152,6 +1152,9 @@ public class SUBGEN2 : MonoBehaviour
                       pathnodes.Remove( pathnode );
                       yield return null;
 
+                      if( pathnode == null )
+                        continue;
+
                       // check for valid spawns using simple sphere checks, both at spawn (to prevent mob clipping), and between nodes (to check for flange clipping)
 
 
