@@ -35,7 +35,8 @@ public abstract class UseableBase : View, IUseable
 			if(trigger != null) {
 				var asSC = trigger as SphereCollider;
 				if (asSC != null) {
-					return asSC.radius * transform.lossyScale.magnitude;
+					Vector3 s = transform.lossyScale;
+					return asSC.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
 				}
 			}
 			return -1;
@@ -78,15 +79,13 @@ public abstract class UseableBase : View, IUseable
 	}
 
 	void OnTriggerExit(Collider col) {
-		if (this.canUse) { //Unsure this is needed as an additional check, but safe
-			//Pings player on enter, add/removes ProximityUseable when able to use
-			IPlayer_Mediator p = Ext_MB_GetInterface.GetInterfaceInParent<IPlayer_Mediator>(col.gameObject);
+		//Pings player on enter, add/removes ProximityUseable when able to use
+		IPlayer_Mediator p = Ext_MB_GetInterface.GetInterfaceInParent<IPlayer_Mediator>(col.gameObject);
 
-			if (p != null && _touching.Contains (p)) {
-				OnTouch(p, false);
-				p.OnTouchUseable(this, false); 
-				_touching.Remove(p);
-			}
+		if (p != null && _touching.Contains (p)) {
+			OnTouch(p, false);
+			p.OnTouchUseable(this, false); 
+			_touching.Remove(p);
 		}
 	}
 	#endregion
