@@ -19,6 +19,7 @@ public class WorldCam : WorldCamBase
 	[SerializeField]
 	private bool						_ignoreDrawDistance;
 	private int							_guiAA = 1;
+	private bool						_aaForced;
 	private DirectionalBlur				_blur;
 	private DepthFog					_fog;
 
@@ -164,7 +165,10 @@ public class WorldCam : WorldCamBase
 	}
 
 	private void OnSwitchVertexLit( bool on ) {
-		_guiAA = QualitySettings.antiAliasing;
+		if (!_aaForced) {
+			_guiAA = QualitySettings.antiAliasing;
+		}
+		_aaForced = on;
 		foreach(Camera cam in cams	) {
 			cam.renderingPath = on ? RenderingPath.VertexLit : RenderingPath.UsePlayerSettings;
 			Tonemapping t = cam.GetComponent<Tonemapping>();
