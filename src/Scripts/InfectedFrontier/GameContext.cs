@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 #region STRANGE
 using strange.extensions.injector.api;
@@ -151,10 +152,10 @@ public class GameContext : MainContext
         };
 
         injectionBinder.Bind<List<IUnlockablesMgr>>().ToName(UnlockCat.MODULE).ToValue(moduleManagers);
-        injectionBinder.Bind<List<IModuleManager>>().ToValue(moduleManagers);
+        injectionBinder.Bind<List<IModuleManager>>().ToValue(moduleManagers.ConvertAll(m => (IModuleManager)m));
 
 
-        injectionBinder.Bind<Dictionary<ModuleType, IUnlockablesMgr>>().ToValue(moduleManagerDictionary);
+        injectionBinder.Bind<Dictionary<ModuleType, IUnlockablesMgr>>().ToValue(moduleManagerDictionary.ToDictionary(kv => kv.Key, kv => (IUnlockablesMgr)kv.Value));
         injectionBinder.Bind<Dictionary<ModuleType, IModuleManager>>().ToValue(moduleManagerDictionary);
 
         injectionBinder.Bind<IUnlockablesMgr>().ToName(UnlockCat.DATA).ToValue(injectionBinder.GetInstance<ICodexMgr>());
