@@ -212,6 +212,12 @@ public class DamageZone : View, IDamagerBase, IDamager {
         _active = false;
     }
 
+    private void OnDisable()
+    {
+        _active = false;
+        _targets.Clear();
+    }
+
     protected override void Start()
     {
         base.Start();
