@@ -42,6 +42,6 @@ public class DummyDamageable : MonoBehaviour, IDamageable {
     {
     }
 
-    public DamageSignal onDamaged { get { return _onDamaged; } }
+    public DamageSignal onDamaged { get { return child != null ? child.onDamaged : _onDamaged; } }
     Transform IDamageableBase.transform { get {return transform; } }
 }
