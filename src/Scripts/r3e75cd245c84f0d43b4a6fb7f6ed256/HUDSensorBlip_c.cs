@@ -52,6 +52,7 @@ public class HUDSensorBlip : MonoBehaviour {
 			t += Time.fixedDeltaTime;
 			yield return TELDANEX.Wait.fu;
 		}
+		_transform.localScale = _initScale;
 		t = 0;
 		while(t < _susTime) {
 			t += Time.fixedDeltaTime;
