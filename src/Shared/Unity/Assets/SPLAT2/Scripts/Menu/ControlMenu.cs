@@ -10,6 +10,7 @@ public class ControlMenu : SubmenuBase {
 
 	IPlayerCtrlMgr                    _pCtrlMgr;
 	ICtrlMgr                          _ctrlMgr;
+	ISetting<Dictionary<PlayerID,string>> _ctrlLayoutSetting;
 	[Inject]	public ICtrlMgr          ctrlMgr   {
 		set {
 			_ctrlMgr = value;
@@ -31,6 +32,7 @@ public class ControlMenu : SubmenuBase {
 	[Inject(SInput.fSMOOTH_TIME)]         public ISetting<Dictionary<PlayerID,float>> _settingSmoothTime      { get; set; }
 	[Inject(SInput.sCTRL_LAYOUT)] public ISetting<Dictionary<PlayerID,string>>     _settingCLayoutName     {
 		set {
+			_ctrlLayoutSetting = value;
 			value.onChange.AddListener( UpdateCtrlLayoutName );
 		}
 	}
@@ -291,6 +293,9 @@ public class ControlMenu : SubmenuBase {
 		base.PreDestroy();
 		if ( _ctrlMgr != null ) {
 			_ctrlMgr.onControllersUpdated.RemoveListener( OnControllersUpdated );
+		}
+		if ( _ctrlLayoutSetting != null ) {
+			_ctrlLayoutSetting.onChange.RemoveListener( UpdateCtrlLayoutName );
 		}
 	}
 }
