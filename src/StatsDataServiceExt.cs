@@ -44,6 +44,7 @@ public class StatsDataServiceExt : ServiceSaveBaseExt, IStatsDataService {
 	}
 
 	public void SaveRunStats(Dictionary<StatName, StatNameData> s) {
+		_savedRunStats = s;
 		WriteData(s, FOLDER, RUNFILE);
 	}
 
