@@ -175,12 +175,12 @@ public class StatsMgr : IStatsMgr {
 	}
 
 	public void OnRunStart(GameMode mode, bool cont) {
+		_currentMode = mode;
 		if(!cont) {
 			_service.DeleteRunStats();
 			_runStats = null;
 			AddStat(StatName.RUNS_PLAYED, 1f, PlayerID.ONE);
 		}
-		_currentMode = mode;
 		ForceSaveStats();
 	}
 
