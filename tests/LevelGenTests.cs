@@ -171,7 +171,7 @@ public class LevelGenTests : GameTest
     public void FlyingIntoALevelsTextLogShowsItInTheLogViewerAndUnlocksTheNext()
     {
         MainContext context = CampaignLevel();
-        SUBGEN2 gen = Generate("level one");
+        SUBGEN2 gen = Generate("level two");
         Engine.Run(10);
 
         Player_Mediator ship = Object.FindObjectOfType<Player_Mediator>();

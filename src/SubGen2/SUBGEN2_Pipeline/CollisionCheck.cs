@@ -12,7 +12,12 @@ public static class CollisionCheck
         if (method == CollisionCheckMethod.NONE) return false;
         Transform mesh = room.mainMesh.transform;
         Bounds local = room.mainMesh.GetComponent<MeshFilter>().sharedMesh.bounds;
-        Vector3 ext = mesh.TransformVector(local.extents);
+        Vector3 ax = mesh.TransformVector(new Vector3(local.extents.x, 0f, 0f));
+        Vector3 ay = mesh.TransformVector(new Vector3(0f, local.extents.y, 0f));
+        Vector3 az = mesh.TransformVector(new Vector3(0f, 0f, local.extents.z));
+        Vector3 ext = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x),
+                                  Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y),
+                                  Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
         var box = new Bounds(mesh.TransformPoint(local.center), new Vector3(Mathf.Abs(ext.x), Mathf.Abs(ext.y), Mathf.Abs(ext.z)) * 2f);
         foreach (Collider c in Physics.OverlapSphere(box.center, ext.magnitude))
         {
