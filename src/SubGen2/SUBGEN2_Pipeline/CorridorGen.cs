@@ -102,7 +102,7 @@ public class CorridorGen {
                 if (i == 0) {
                     segmentUp = start.exit.transform.up;
                     yield return null;
-                } else if (i < curve.curvePoints.Count - 1) {
+                } else if (i < curve.curvePoints.Count - 2) {
                     segmentUp = lastCorridorSegment.transform.up;
                     yield return null;
                 } else {
@@ -368,8 +368,9 @@ public class CorridorGen {
             
             // expensive (needs an optimization)
             // also some risk where vertex isn't there or a different object is there based on a faulty offset
+            Vector3 originalVertex = fromVertices[o];
             for (int k = 0; k < fromVertices.Length; k++) {
-                if (fromVertices[k] == fromVertices[o]) {
+                if (fromVertices[k] == originalVertex) {
                     fromVertices[k] = fromExit.room.mainMesh.transform.InverseTransformPoint(b);
                 }
             }
