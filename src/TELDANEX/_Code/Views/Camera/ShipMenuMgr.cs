@@ -47,9 +47,9 @@ public class ShipMenuMgr : View, IShipMenuMgr
     private ShipMenuState state {
         get {return _state;}
         set {
-            if (_state == ShipMenuState.NONE && value != ShipMenuState.NONE && value != ShipMenuState.MAP)
+            if ((_state == ShipMenuState.NONE || _state == ShipMenuState.MAP) && value != ShipMenuState.NONE && value != ShipMenuState.MAP)
                 _fade.Dispatch(new FadeStage[] { new FadeStage(0, 0.5f, 0.2f) }, delegate () { }, true);
-            else if (_state != ShipMenuState.NONE && _state != ShipMenuState.MAP && value == ShipMenuState.NONE)
+            else if (_state != ShipMenuState.NONE && _state != ShipMenuState.MAP && (value == ShipMenuState.NONE || value == ShipMenuState.MAP))
                 _fade.Dispatch(new FadeStage[] { new FadeStage(.5f, 0, 0.2f) }, delegate () { }, true);
             _state = value;
             isOpen = _state != ShipMenuState.NONE;
