@@ -84,7 +84,7 @@ public class GuiPickups : GuiBase, IGuiPickups
     private void OnChangeComparison(IModule_Mediator mod)
     {
         //Only change if the thing we're currently showing is in the process of being changed
-        if (mod == null || (_on && mod.moduleType == _itemViewer.module.moduleType && mod != _itemViewer.module))
+        if (mod == null || (_on && _itemViewer.module != null && mod.moduleType == _itemViewer.module.moduleType && mod != _itemViewer.module))
         {
             _itemViewer.module = mod;
         }
