@@ -41,6 +41,7 @@ public class DirectionalBlur : MonoBehaviour {
 
 	void OnRenderImage(RenderTexture src, RenderTexture dest) {
 		if (!_blur && !_tunnel) {
+			Graphics.Blit(src, dest);
 			return;
 		}
 		Vector3 max = new Vector3(Mathf.Max(_shipAv.x, 0), Mathf.Max(_shipAv.y, 0), Mathf.Max(_shipAv.z, 0));
