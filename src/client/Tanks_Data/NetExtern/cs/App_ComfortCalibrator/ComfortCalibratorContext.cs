@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using strange.extensions.context.api;
 using strange.extensions.command.api;
@@ -131,8 +132,8 @@ namespace TELDANEX.ComfortCalibrator
                 { ModuleType.SECONDARY, injectionBinder.GetInstance<IModuleManager>(ModuleType.SECONDARY) }
             };
             injectionBinder.Bind<List<IUnlockablesMgr>>().ToName(UnlockCat.MODULE).ToValue(mods);
-            injectionBinder.Bind<List<IModuleManager>>().ToValue(mods);
-            injectionBinder.Bind<Dictionary<ModuleType, IUnlockablesMgr>>().ToValue(dictie);
+            injectionBinder.Bind<List<IModuleManager>>().ToValue(mods.ConvertAll(m => (IModuleManager)m));
+            injectionBinder.Bind<Dictionary<ModuleType, IUnlockablesMgr>>().ToValue(dictie.ToDictionary(kv => kv.Key, kv => (IUnlockablesMgr)kv.Value));
             injectionBinder.Bind<Dictionary<ModuleType, IModuleManager>>().ToValue(dictie);
             injectionBinder.Bind<IUnlockablesMgr>().ToName(UnlockCat.DATA).ToValue(injectionBinder.GetInstance<ICodexMgr>());
 
