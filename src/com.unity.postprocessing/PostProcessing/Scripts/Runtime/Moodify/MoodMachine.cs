@@ -354,8 +354,7 @@ public class MoodMachine : MonoBehaviour
 	{
 		if (instances.Contains(mi))
 		{
-			instances.Remove(mi);
-			dirty = true;
+			mi.Destroy();
 		}
 	}
 
