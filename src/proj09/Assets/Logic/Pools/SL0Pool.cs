@@ -52,8 +52,13 @@ public class SL0Pool<TEnum, TData> where TEnum : struct where TData : SL0PoolDat
         {
             float totalWeight = 0;
             
-            foreach (TData dd in data)
+            for (int k = 0; k < data.Count; k++)
             {
+                TData dd = data[k];
+                if (indeciesUsed.Contains(k))
+                {
+                    continue;
+                }
                 if (flatness >= 0)
                 {
                     totalWeight += Mathf.Lerp((float) dd.weight, 1, flatness);
@@ -73,6 +78,10 @@ public class SL0Pool<TEnum, TData> where TEnum : struct where TData : SL0PoolDat
                 
                 for (int j = 0; j < data.Count; j ++)
                 {
+                    if (indeciesUsed.Contains(j))
+                    {
+                        continue;
+                    }
                     if (flatness >= 0)
                     {
                         currWeight += Mathf.Lerp(data[j].weight, 1, flatness);
@@ -82,7 +91,7 @@ public class SL0Pool<TEnum, TData> where TEnum : struct where TData : SL0PoolDat
                         currWeight += Mathf.Lerp(data[j].weight, data[j].weight * data[j].weight, -flatness);
                     }
                     
-                    if (randVal < currWeight)
+                    if (randVal < currWeight || totalWeight <= 0f)
                     {
                         if (!indeciesUsed.Contains(j))
                         {
