@@ -113,7 +113,7 @@ public class TextLogMgr : ManagerBase, ITextLogMgr, IUnlockablesMgr
                     {
                         _allLogsFound = -1;
                     }
-                    break;
+                    return _allLogsFound == 1;
 
                 case 1:
                     return true;
