@@ -13,6 +13,7 @@ public class Portal : View
 	[FMODUnity.EventRef, SerializeField]
 	private string loop;
 	FMOD.Studio.EventInstance loopInstance;
+	private bool entered;
 
 	[SerializeField] 
 	private float minRadiusFromSpawner = 10;
@@ -60,12 +61,26 @@ public class Portal : View
 	
 	private void OnTriggerEnter(Collider col) 
 	{
+		if (entered)
+			return;
+		entered = true;
 		Sound.PlayOneShot(enterSound, transform.position);
 		enterPortal.Dispatch(col.gameObject);
 		enabled = false;
 		
 		if (loopInstance != null)
 		{	
+			loopInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+			loopInstance.release();
+		}
+	}
+
+	protected override void PreDestroy()
+	{
+		base.PreDestroy();
+		if (!entered && loopInstance != null)
+		{
+			entered = true;
 			loopInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
 			loopInstance.release();
 		}
