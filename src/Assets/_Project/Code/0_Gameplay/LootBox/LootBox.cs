@@ -66,7 +66,8 @@ public class LootBox : strange.extensions.mediation.impl.View, IUseable
         get
         {
             SphereCollider sc = trigger as SphereCollider;
-            return sc == null ? -1 : sc.radius * transform.lossyScale.magnitude;
+            Vector3 s = transform.lossyScale;
+            return sc == null ? -1 : sc.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
         }
     }
 
