@@ -144,6 +144,27 @@ public class GameLoopTests : GameTest
         Assert.Equal(ship, Scene().injectionBinder.GetInstance<ILevelMgr>().GetPlayerSpawnData(PlayerID.ONE).name);
     }
 
+    // with the tutorial preference on, a ship's button opens the tutorial modal; its button that turns the tutorial off
+    // starts the campaign with that ship
+    [Fact]
+    public void TheTutorialModalsNoTutorialStartsTheCampaignWithTheShipClicked()
+    {
+        MainContext context = Scene();
+        GuiMainMenu menu = MainMenu(context);
+        Button noTutorial = Obj("NoTutorial", menu.transform.Find("TutModal")).AddComponent<Button>();
+        noTutorial.onClick.AddListener(menu.UI_DisableTutorial);
+
+        menu.UI_Campaign();
+        Engine.Run(1);
+        Click(menu, "Vanguard");
+        Engine.Run(1);
+        Assert.True(menu.transform.Find("TutModal").gameObject.activeSelf);
+        noTutorial.onClick.Invoke();
+        LoadingAndLoad();
+
+        Assert.Equal("Vanguard", Scene().injectionBinder.GetInstance<ILevelMgr>().GetPlayerSpawnData(PlayerID.ONE).name);
+    }
+
     [Fact]
     public void ContinueStartsTheSavedRunAtItsNextMissionWithTheSaveKept()
     {

@@ -12,7 +12,7 @@ public class LevelGenTests : GameTest
     }
 
     // the level's mob tiers (L_A for Lava_A, C_A for Crystal_A) and its event room pools; a failed attempt fails the test
-    SUBGEN2 Generate(string seed, int zones = 0, string tiers = "L_A")
+    SUBGEN2 Generate(string seed, int zones = 0, string tiers = "L_A", int spawns = 1)
     {
         var go = new GameObject("SUBGEN");
         go.SetActive(false);
@@ -39,7 +39,7 @@ public class LevelGenTests : GameTest
         c.seed = seed;
         c.randomizeSeed = false;
         c.numZones = zones;
-        c.minNumSpawnsPerRoom = 1;
+        c.minNumSpawnsPerRoom = spawns;
         c.teleporterPrefab = Resources.Load<Teleporter>(b.biomePrefabPath + "Teleporter");
         c.pickupTiers = new[] { new PickupSpawnTier { minScore = 0f, maxScore = 1f, dropPool = DropPoolName.A_LOW_CHEST } };
         c.startRooms = Load(b, "RoomStart");
@@ -163,6 +163,42 @@ public class LevelGenTests : GameTest
         CameraController cam = Object.FindObjectOfType<CameraController>();
         Color fog = (Color)typeof(CameraController).GetField("_fogColTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cam);
         Assert.Equal(context.injectionBinder.GetInstance<ISetting<Dictionary<Biome, Color>>>().val[Biome.INDUSTRIAL], fog);
+    }
+
+    // rooms given the config's most spawns (12) run out of pathnodes to try: the seed's level is still generated, without a retry
+    [Fact]
+    public void RoomsWithMoreSpawnsThanPathnodesStillGenerateTheSeedsLevel()
+    {
+        Boot();
+        SUBGEN2 gen = Generate("level one", 0, "L_A", 12);
+
+        Assert.False(gen.config.randomizeSeed);
+    }
+
+    // two players in the start room fly one after the other into the next room: both are in it and nothing throws
+    [Fact]
+    public void TwoPlayersLeavingTheStartRoomOneAfterTheOtherBothEnterTheNextRoom()
+    {
+        MainContext context = Boot();
+        SUBGEN2 gen = Generate("level one");
+        Engine.Run(10);
+        Player_Mediator one = Object.FindObjectOfType<Player_Mediator>();
+        context.injectionBinder.GetInstance<SpawnPlayerSignal>().Dispatch(one.transform, PlayerID.TWO, new PlayerSpawnData { mode = SaveMode.PREFAB, name = "Striker" });
+        Engine.Run(10);
+        Player_Mediator two = Object.FindObjectsOfType<Player_Mediator>().Single(m => m.playerID == PlayerID.TWO);
+        Room start = one.chassisModel.room;
+        Assert.Same(start, two.chassisModel.room);
+        RoomTrigger door = gen.world.GetComponentsInChildren<RoomTrigger>().First(t => !t.room.isClusterCorridor && t.room != start);
+
+        foreach (Player_Mediator ship in new[] { one, two })
+        {
+            ship.transform.position = door.transform.position;
+            Engine.Run(2);
+        }
+
+        Assert.Same(door.room, one.chassisModel.room);
+        Assert.Same(door.room, two.chassisModel.room);
+        Assert.DoesNotContain("Exception", log);
     }
 
     // the level's text log: flying into it and using it opens it in the ship's log viewer, with its header and its text,

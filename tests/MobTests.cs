@@ -173,7 +173,8 @@ public class MobTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
-    // a mob destroyed within the shake radius (100) shakes the player's camera with an explosion; one beyond it does not
+    // a mob destroyed within the shake radius (100) shakes the player's camera with an explosion, weaker the farther it is
+    // beyond 50 (at 60, 0.8 of its full 2); one beyond it does not
     [Fact]
     public void AMobDestroyedNearThePlayerShakesItsCamera()
     {
@@ -191,6 +192,7 @@ public class MobTests : GameTest
         Object.Destroy(near.mob.gameObject);
         Engine.Run(1);
         Assert.True(Exploding());
+        Assert.InRange(shakes.Find(s => s.channel == ShakeType.EXPLODE).amp, 1.59f, 1.61f);
     }
 
     [Fact]
