@@ -115,7 +115,7 @@ namespace TELDANEX.ComfortCalibrator
             injectionBinder.Bind<IUnlockablesMgr>().ToName(UnlockCat.CLASS).ToValue(injectionBinder.GetInstance<IChassisManager>(ChassisType.PLAYER));
             injectionBinder.Bind<IUnlockablesMgr>().ToName(UnlockCat.CAMPAIGN).ToValue(injectionBinder.GetInstance<ICampaignUnlockMgr>());
 
-            List<IUnlockablesMgr> mods = new List<IUnlockablesMgr>()
+            List<IUnlockablesMgr> moduleManagers = new List<IUnlockablesMgr>()
             {
                 injectionBinder.GetInstance<IModuleManager>(ModuleType.ENGINE),
                 injectionBinder.GetInstance<IModuleManager>(ModuleType.HULL),
@@ -123,7 +123,7 @@ namespace TELDANEX.ComfortCalibrator
                 injectionBinder.GetInstance<IModuleManager>(ModuleType.PRIMARY),
                 injectionBinder.GetInstance<IModuleManager>(ModuleType.SECONDARY)
             };
-            Dictionary<ModuleType, IModuleManager> dictie = new Dictionary<ModuleType, IModuleManager>()
+            Dictionary<ModuleType, IModuleManager> moduleManagerDictionary = new Dictionary<ModuleType, IModuleManager>()
             {
                 { ModuleType.ENGINE, injectionBinder.GetInstance<IModuleManager>(ModuleType.ENGINE) },
                 { ModuleType.HULL, injectionBinder.GetInstance<IModuleManager>(ModuleType.HULL) },
@@ -131,10 +131,10 @@ namespace TELDANEX.ComfortCalibrator
                 { ModuleType.PRIMARY, injectionBinder.GetInstance<IModuleManager>(ModuleType.PRIMARY) },
                 { ModuleType.SECONDARY, injectionBinder.GetInstance<IModuleManager>(ModuleType.SECONDARY) }
             };
-            injectionBinder.Bind<List<IUnlockablesMgr>>().ToName(UnlockCat.MODULE).ToValue(mods);
-            injectionBinder.Bind<List<IModuleManager>>().ToValue(mods.ConvertAll(m => (IModuleManager)m));
-            injectionBinder.Bind<Dictionary<ModuleType, IUnlockablesMgr>>().ToValue(dictie.ToDictionary(kv => kv.Key, kv => (IUnlockablesMgr)kv.Value));
-            injectionBinder.Bind<Dictionary<ModuleType, IModuleManager>>().ToValue(dictie);
+            injectionBinder.Bind<List<IUnlockablesMgr>>().ToName(UnlockCat.MODULE).ToValue(moduleManagers);
+            injectionBinder.Bind<List<IModuleManager>>().ToValue(moduleManagers.ConvertAll(m => (IModuleManager)m));
+            injectionBinder.Bind<Dictionary<ModuleType, IUnlockablesMgr>>().ToValue(moduleManagerDictionary.ToDictionary(kv => kv.Key, kv => (IUnlockablesMgr)kv.Value));
+            injectionBinder.Bind<Dictionary<ModuleType, IModuleManager>>().ToValue(moduleManagerDictionary);
             injectionBinder.Bind<IUnlockablesMgr>().ToName(UnlockCat.DATA).ToValue(injectionBinder.GetInstance<ICodexMgr>());
 
             mediationBinder.Bind<ShipEngine_View>().To<ShipEngine_Mediator>();
