@@ -135,11 +135,11 @@ public class GameContext : MainContext
 
         var moduleManagers = new List<IUnlockablesMgr>
         {
-            (IUnlockablesMgr)injectionBinder.GetInstance<IModuleManager>(ModuleType.ENGINE),
-            (IUnlockablesMgr)injectionBinder.GetInstance<IModuleManager>(ModuleType.HULL),
-            (IUnlockablesMgr)injectionBinder.GetInstance<IModuleManager>(ModuleType.ITEM),
-            (IUnlockablesMgr)injectionBinder.GetInstance<IModuleManager>(ModuleType.PRIMARY),
-            (IUnlockablesMgr)injectionBinder.GetInstance<IModuleManager>(ModuleType.SECONDARY)
+            injectionBinder.GetInstance<IModuleManager>(ModuleType.ENGINE),
+            injectionBinder.GetInstance<IModuleManager>(ModuleType.HULL),
+            injectionBinder.GetInstance<IModuleManager>(ModuleType.ITEM),
+            injectionBinder.GetInstance<IModuleManager>(ModuleType.PRIMARY),
+            injectionBinder.GetInstance<IModuleManager>(ModuleType.SECONDARY)
         };
 
         var moduleManagerDictionary = new Dictionary<ModuleType, IModuleManager>
