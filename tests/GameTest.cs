@@ -34,6 +34,7 @@ public abstract class GameTest : IDisposable
         "AmmoPickup._healthPool", "DamagePopper._pool", "DamagePopper._poolSize", "DamagePopper._fillLoop",
         "DamageZone._pool", "PoolablePrefab._pool", "HUDSensorBlip._pool", "ExplosionSplashFX._pool", "HUDWepDisplay._meshCache",
         "ItemViewer._meshCache", "null:AmmoPickup.__pool", "null:ItemPickup._dropPrefabs", "MusicMgr._track", "MusicMgr._trackPath",
+        "SUBGEN2.tutorial",
     };
 
     // a new session: an empty engine, the game's statics as a new run has them, and the Steam API may be started again
