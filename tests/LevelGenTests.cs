@@ -276,7 +276,7 @@ public class LevelGenTests : GameTest
     public void ThePlayerDestroysTheEndRoomsReactorAndFliesThroughItsPortalToTheNextLevel()
     {
         CampaignLevel();
-        SUBGEN2 gen = Generate("level one");
+        SUBGEN2 gen = Generate("level three");
         Engine.Run(150);
 
         Player_Mediator ship = Object.FindObjectOfType<Player_Mediator>();
