@@ -18,7 +18,7 @@ public static class CollisionCheck
         Vector3 ext = new Vector3(Mathf.Abs(ax.x) + Mathf.Abs(ay.x) + Mathf.Abs(az.x),
                                   Mathf.Abs(ax.y) + Mathf.Abs(ay.y) + Mathf.Abs(az.y),
                                   Mathf.Abs(ax.z) + Mathf.Abs(ay.z) + Mathf.Abs(az.z));
-        var box = new Bounds(mesh.TransformPoint(local.center), new Vector3(Mathf.Abs(ext.x), Mathf.Abs(ext.y), Mathf.Abs(ext.z)) * 2f);
+        var box = new Bounds(mesh.TransformPoint(local.center), ext * 2f);
         foreach (Collider c in Physics.OverlapSphere(box.center, ext.magnitude))
         {
             if (c.isTrigger || c.transform.IsChildOf(room.transform)) continue;
