@@ -123,7 +123,6 @@ public class GuiEndRunScreen : GuiBase
             else
             {
                 //we wait for stats to close to invoke onDone, so that the dev tile gets selected afterwards and doesn't flash stats
-                _statsScreen.onSwitch.RemoveListener(OnCloseLevelStats);
                 _statsScreen.onSwitch.AddListener(OnCloseLevelStats);
                 _statsScreen.Open();
             }
