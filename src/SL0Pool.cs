@@ -93,13 +93,9 @@ public class SL0Pool<TEnum, TData> where TEnum : struct where TData : SL0PoolDat
                     
                     if (randVal < currWeight || totalWeight <= 0f)
                     {
-                        if (!indeciesUsed.Contains(j))
-                        {
-                            dataOut.Add(data[j]);
-                            indeciesUsed.Add(j);
-                            didChoose = true;
-                        }
-                        
+                        dataOut.Add(data[j]);
+                        indeciesUsed.Add(j);
+                        didChoose = true;
                         break;
                     }
                 }
