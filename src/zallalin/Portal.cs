@@ -80,7 +80,6 @@ public class Portal : View
 		base.PreDestroy();
 		if (!entered && loopInstance != null)
 		{
-			entered = true;
 			loopInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
 			loopInstance.release();
 		}
