@@ -107,6 +107,17 @@ public class PickupTests : GameTest
         Assert.Contains(ship.inventory.modules, m => ((Component)m).name.StartsWith("RepairKit"));
     }
 
+    // a model whose hull has not yet set its ammo factors, as a new one, keeps the ammo it is given up to its base max
+    [Fact]
+    public void AModelBeforeItsHullSetsTheAmmoFactorsKeepsTheAmmoItIsGiven()
+    {
+        Player_Model fresh = new Player_Model();
+        float bullets = -1f;
+        fresh.onUpdateAmmo.AddListener((a, p, m) => bullets = a.newAmmo);
+        fresh.AddAmmo(AmmoType.BULLET, 50f);
+        Assert.Equal(1050f, bullets);
+    }
+
     static void Click(Component ui)
     {
         ui.GetComponentInChildren<UnityEngine.UI.Button>(true).onClick.Invoke();

@@ -586,7 +586,7 @@ public class Player_Model : Chassis_Model, IChassis_Model, IPlayer_Model, IActor
         if (!baseMaxAmmo.ContainsKey(ammoType))
             baseMaxAmmo.Add(ammoType, 0);
         if (!maxAmmoFactors.ContainsKey(ammoType))
-            maxAmmoFactors.Add(ammoType, 0);
+            maxAmmoFactors.Add(ammoType, 1);
         CheckAmmoOverflow(ammoType, baseMaxAmmo[ammoType], newMaxAmmo,
             maxAmmoFactors[ammoType], maxAmmoFactors[ammoType]);
         baseMaxAmmo[ammoType] = newMaxAmmo;
@@ -647,7 +647,8 @@ public class Player_Model : Chassis_Model, IChassis_Model, IPlayer_Model, IActor
         float f2 = 1f;
 
         baseMaxAmmo.TryGetValue(at, out max);
-        maxAmmoFactors.TryGetValue(at, out f);
+        if (!maxAmmoFactors.TryGetValue(at, out f))
+            f = 1f;
 
         ModuleFactor am;
         if (ammoToFactor.TryGetValue(at, out am))
