@@ -347,6 +347,25 @@ public class PickupTests : GameTest
         Assert.DoesNotContain("Exception", log);
     }
 
+    // an exit portal with geometry all around it, within its reach in every direction, stays where the level put it
+    [Fact]
+    public void AnExitPortalWalledInOnEverySideStaysWhereItWasPut()
+    {
+        Boot();
+        Vector3 at = new Vector3(0f, 0f, 100f);
+        foreach (Vector3 side in new[] { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back })
+        {
+            GameObject wall = new GameObject("Wall");
+            wall.layer = LayerMask.NameToLayer("Environment");
+            wall.AddComponent<BoxCollider>().size = new Vector3(8f, 8f, 1f);
+            wall.transform.position = at + side * 3f;
+            wall.transform.rotation = Quaternion.FromToRotation(Vector3.forward, side);
+        }
+        Portal portal = Object.Instantiate(Resources.Load<GameObject>("Industrial/Portal"), at, Quaternion.identity).GetComponent<Portal>();
+        Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Run(2)).Wait(10000));
+        Assert.Equal(at, portal.transform.position);
+    }
+
     // a loot crate, shot open (used), drops its pool's pickups from its drop point
     [Fact]
     public void ALootBoxDropsItsPoolWhenOpened()

@@ -40,7 +40,7 @@ public class Portal : View
 		spherette.radius = triggerRadius;
 
 		bool safeSpawn = false;
-		while (!safeSpawn)
+		for (int tries = 0; !safeSpawn && tries < 100; tries++)
 		{
 			transform.rotation = Random.rotation;
 			float r = Random.Range(minRadiusFromSpawner, maxRadiusFromSpawner);
