@@ -407,6 +407,31 @@ public class PickupTests : GameTest
         Assert.True(tp.canUse);
     }
 
+    // an event room's locked crate, used before the ship is in its room, stays usable, and is let go once the ship is out of reach
+    [Fact]
+    public void ALockedCrateUsedFromOutsideItsRoomIsLetGoWhenTheShipLeavesIt()
+    {
+        Ship();
+        new GameObject("SUBGEN2").AddComponent<SUBGEN2>().enabled = false;
+        Room room = Object.Instantiate(Resources.Load<GameObject>("Industrial/EventRoomLarge")).GetComponent<Room>();
+        room.transform.position = ship.transform.position - ship.transform.forward * 300f;
+        room.isEventRoom = true;
+        room.Init();
+        LootBoxLocked crate = Object.Instantiate(Resources.Load<GameObject>("Industrial/EventRoomCrate")).GetComponent<LootBoxLocked>();
+        crate.transform.position = ship.transform.position + ship.transform.forward * 20f;
+        crate.room = room;
+        room.eventCrate = crate.gameObject;
+        int letGo = 0;
+        ship.onDetargetUseable.AddListener(u => letGo++);
+        Engine.Run(2);
+        FlyTo(crate.gameObject, 4f);
+        Press(InputReader.INAMES.USE);
+        Assert.True(crate.canUse);
+        ship.transform.position = crate.transform.position - ship.transform.forward * 60f;
+        Engine.Run(10);
+        Assert.Equal(1, letGo);
+    }
+
     // an event room as the generator leaves it (its locked crate, a waiting spawner, a trigger at its entrance): shooting the
     // crate locks the room, shields the crate and calls the mob in through a portal; killing it unlocks the crate, which
     // then drops its pool when opened

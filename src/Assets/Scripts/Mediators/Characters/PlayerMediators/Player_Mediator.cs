@@ -666,8 +666,8 @@ public class Player_Mediator : Chassis_Mediator<IPlayer_Model, Player_View>, IPl
             targetedUseable.Use(this);
             onUseUseable.Dispatch(targetedUseable);
             targetedUseable.PostUse();
-            touchingUseables.Remove(targetedUseable);
             if (!targetedUseable.canUse) {
+                touchingUseables.Remove(targetedUseable);
                 OnTargetUseable(targetedUseable, null);
                 targetedUseable = null;
             }
