@@ -103,6 +103,9 @@ public class LevelGenTests : GameTest
         List<Pathnode> path = new AStarSearch(start.zAlignedExit.pathnode.GetComponent<Pathnode>(), end.zAlignedExit.pathnode.GetComponent<Pathnode>()).GetPath();
         Assert.Contains(path, n => n.GetComponentInParent<Room>().isClusterCorridor);
         Assert.Equal(end.zAlignedExit.pathnode, path[path.Count - 1].gameObject);
+        // a corridor that collided and was taken down leaves no link to it behind
+        Assert.All(gen.rooms, r => Assert.DoesNotContain(r.neighbours, n => n == null));
+        Assert.All(gen.rooms, r => Assert.DoesNotContain(r.allExits, e => e.connectingExit != null && e.connectingExit.room == null && !ReferenceEquals(e.connectingExit.room, null)));
     }
 
     [Fact]

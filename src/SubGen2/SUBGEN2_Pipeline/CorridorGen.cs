@@ -216,6 +216,8 @@ public class CorridorGen {
             }
 
             if (collided) {
+                start.connectingExit = null;
+                start.room.neighbours.Remove(allCorridorSegments[0].transform.GetChild(0).GetComponent<Room>());
                 for (int i = allCorridorSegments.Count-1; i >= 0; --i) {
                     Object.DestroyImmediate(allCorridorSegments[i]);
                     yield return null;
